@@ -1,0 +1,14 @@
+using System.Collections;
+using System.Collections.Specialized;
+using System.ComponentModel;
+
+namespace OblaDor.Maui.Application.Interfaces.Collections;
+
+/// <summary>
+/// A live list that raises change notices; Unsubscribe stops updates without disposing.
+/// </summary>
+public interface IObservableDisposableCollection
+    : INotifyCollectionChanged, INotifyPropertyChanged, IList, IDisposable
+{
+    void Unsubscribe();
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace OblaDor.Maui.Infrastructure.Exceptions;
+
+/// <summary>
+/// Separate type so catch blocks can handle cancellation apart from failures.
+/// </summary>
+public class UserCanceledException : Exception
+{
+    public UserCanceledException(){} public UserCanceledException(string message, System.Exception innerException) : base(message, innerException) {}
+}

@@ -1,0 +1,13 @@
+namespace Extensions.CouchbaseLite.Configuration;
+
+/// <summary>
+/// Authentication types
+/// </summary>
+public enum AuthenticationType {
+    /// <summary>
+    /// No credentials are sent; LogInAsync then takes an empty token.
+    /// </summary>
+    Anonymous,
+    Basic,
+    OpenIdConnect
+}

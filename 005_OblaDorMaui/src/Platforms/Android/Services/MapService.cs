@@ -1,0 +1,7 @@
+namespace OblaDor.Maui.Platforms.Android.Services;
+
+using Interfaces;
+
+public partial class MapService : IMapService
+{
+}

@@ -1,0 +1,8 @@
+using OblaDor.Maui.ViewModels;
+
+namespace OblaDor.Maui.Views;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabViewModel>
+{
+}
