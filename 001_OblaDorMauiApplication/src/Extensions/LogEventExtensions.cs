@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using OblaDor.Maui.Application.Common;
 using OblaDor.Maui.Application.Exceptions;
 using OblaDor.Maui.Application.Interfaces.Data;
-using OblaDor.Maui.Core.Enums;
 using OblaDor.Maui.Core.Extensions;
 using OblaDor.Maui.Core.Models;
 using MediatR;

@@ -8,7 +8,7 @@ namespace OblaDor.Maui.Application.Services;
 public class SegmentAnalyticsService : IAnalyticsService
 {
     private readonly string _writeKey;
-    private readonly Analytics _analytics;
+    private readonly Segment.Analytics.Analytics _analytics;
 
     public SegmentAnalyticsService(string writeKey)
     {
@@ -16,7 +16,7 @@ public class SegmentAnalyticsService : IAnalyticsService
         // Events are sent in batches, after 20 have queued or after a 30-second interval,
         // whichever comes first. Save forces an immediate send.
         var config = new Configuration(writeKey, flushAt: 20, flushInterval: 30);
-        _analytics = new Analytics(config);
+        _analytics = new Segment.Analytics.Analytics(config);
     }
 
     /// <summary>

@@ -8,6 +8,14 @@ namespace OblaDor.Maui.Core.Extensions
 	public static class DictionaryExtensions
 	{
 		/// <summary>
+		/// Turns (name, value) tuples into a parameter dictionary.
+		/// </summary>
+		public static IDictionary<string, object> ToParametersDictionary(this Tuple<string, object>[] tuples)
+		{
+			return tuples.ToDictionary(t => t.Item1, t => t.Item2);
+		}
+
+		/// <summary>
 		/// Gives "[a: 1, b: x]" for two entries and "[]" when empty. Null values show as nothing
 		/// after the colon.
 		/// </summary>

@@ -10,6 +10,7 @@ namespace OblaDor.Maui.Core.Models
         public string? meridianLocationId       { get; set; }
         public string? name                     { get; set; }
         public string? number                   { get; set; }
+        public int? floorNumber                 { get; set; }
 
         public Floor()
         {
@@ -24,6 +25,7 @@ namespace OblaDor.Maui.Core.Models
             meridianLocationId  = floor.meridianLocationId;
             name                = floor.name;
             number              = floor.number;
+            floorNumber         = floor.floorNumber;
         }
     }
 }

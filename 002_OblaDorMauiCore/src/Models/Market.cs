@@ -18,7 +18,7 @@ namespace OblaDor.Maui.Core.Models
         public FloorPlan? floorPlan             { get; set; }
         public DateTimeOffset? fromDate         { get; set; }
         public string[]? headlines              { get; set; }
-        public bool? isANDMORERegistration      { get; set; }
+        public bool? isSELVELIXRegistration      { get; set; }
         public int? marketId                    { get; set; }
         public MarketInformation[]? marketInformation { get; set; }
         public string? name                     { get; set; }
@@ -29,6 +29,7 @@ namespace OblaDor.Maui.Core.Models
         public DateTimeOffset? toDate           { get; set; }
         public string? unRegisteredBackgroundImageUrl { get; set; }
         public string? eventLogoUrl             { get; set; }
+        public string? heroImageUrl             { get; set; }
 
         public Market()
         {
@@ -85,7 +86,7 @@ namespace OblaDor.Maui.Core.Models
             // it in place.
             fromDate            = market.fromDate;
             headlines           = market.headlines;
-            isANDMORERegistration = market.isANDMORERegistration;
+            isSELVELIXRegistration = market.isSELVELIXRegistration;
             marketId            = market.marketId;
 
             if(market.marketInformation != null )
@@ -108,6 +109,7 @@ namespace OblaDor.Maui.Core.Models
             toDate              = market.toDate;
             unRegisteredBackgroundImageUrl  = market.unRegisteredBackgroundImageUrl;
             eventLogoUrl        = market.eventLogoUrl;
+            heroImageUrl        = market.heroImageUrl;
         }
 
         public override string ToString()

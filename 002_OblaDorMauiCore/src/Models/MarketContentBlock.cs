@@ -35,6 +35,7 @@ namespace OblaDor.Maui.Core.Models
         public string? name                     { get; set; }
         public string? glyph                    { get; set; }
         public string? uri                      { get; set; }
+        public bool? navigateInApp              { get; set; }
 
         public MarketContentBlockDataIconPresets()
         {
@@ -46,6 +47,7 @@ namespace OblaDor.Maui.Core.Models
             name = marketContentBlockDataIconPresets.name;
             glyph = marketContentBlockDataIconPresets.glyph;
             uri = marketContentBlockDataIconPresets.uri;
+            navigateInApp = marketContentBlockDataIconPresets.navigateInApp;
         }
     }
 
@@ -54,9 +56,11 @@ namespace OblaDor.Maui.Core.Models
     /// </summary>
     public class MarketContentBlockDetails
     {
-        public string? title                    { get; set; }
-        public string? actionText               { get; set; }
-        public string? actionUri                { get; set; }
+        public string? header                   { get; set; }
+        public string? uriText                  { get; set; }
+        public string? uri                      { get; set; }
+        public bool? navigateInApp              { get; set; }
+        public MarketContentBlockDataFeaturedContent[]? featuredTiles { get; set; }
         public string[]? exhibitor_ids          { get; set; }
         public MarketContentBlockDataIconPresets[]? iconPresets    { get; set; }
         public string? imageUri                 { get; set; }
@@ -69,9 +73,11 @@ namespace OblaDor.Maui.Core.Models
         // Copy constructor
         public MarketContentBlockDetails(MarketContentBlockDetails marketContentBlockDetails)
         {
-            title         = marketContentBlockDetails.title;
-            actionText    = marketContentBlockDetails.actionText;
-            actionUri     = marketContentBlockDetails.actionUri;
+            header        = marketContentBlockDetails.header;
+            uriText       = marketContentBlockDetails.uriText;
+            uri           = marketContentBlockDetails.uri;
+            navigateInApp = marketContentBlockDetails.navigateInApp;
+            featuredTiles = marketContentBlockDetails.featuredTiles;
             // Exhibitor ids and icon presets are arrays shared with the source, even though a
             // MarketContentBlockDataIconPresets copy constructor exists.
             exhibitor_ids = marketContentBlockDetails.exhibitor_ids;

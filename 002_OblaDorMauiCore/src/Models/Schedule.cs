@@ -6,7 +6,7 @@ namespace OblaDor.Maui.Core.Models
     public class Schedule
     {
         public DateTimeOffset? createdOn { get; set; }
-        public DateTimeOffset? datetime  { get; set; }
+        public DateTimeOffset? dateTime  { get; set; }
 
         public Schedule()
         {
@@ -17,7 +17,7 @@ namespace OblaDor.Maui.Core.Models
         {
             // The parameter is named period but holds a Schedule.
             createdOn = period.createdOn;
-            datetime = period.datetime;
+            dateTime = period.dateTime;
         }
     }
 }

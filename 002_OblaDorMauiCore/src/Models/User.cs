@@ -10,26 +10,35 @@ namespace OblaDor.Maui.Core.Models
         public string LastName { get; }
         public string Email { get; }
 
+        public string Type { get; }
+
         public string Initials { get; }
         public string FullName { get; }
 
         public User(string id, string firstName, string lastName, string email)
+            : this(id, firstName, lastName, email, string.Empty)
         {
-            // Ensure that none of the provided values are null or empty
+        }
+
+        public User(string id, string firstName, string lastName, string email, string type)
+        {
+            // The id must not be null or empty; the other values may be empty (a missing claim)
+            // but not null.
             ArgumentException.ThrowIfNullOrEmpty(id);
-            // Every value must be non-empty, which also makes the single-character Substring calls
-            // below safe.
-            ArgumentException.ThrowIfNullOrEmpty(firstName);
-            ArgumentException.ThrowIfNullOrEmpty(lastName);
-            ArgumentException.ThrowIfNullOrEmpty(email);
+            ArgumentNullException.ThrowIfNull(firstName);
+            ArgumentNullException.ThrowIfNull(lastName);
+            ArgumentNullException.ThrowIfNull(email);
+            ArgumentNullException.ThrowIfNull(type);
 
             Id = id;
             FirstName = firstName;
             LastName = lastName;
             Email = email;
+            Type = type;
 
-            // Example: "Ada", "Byron" gives Initials "AB" and FullName "Ada Byron".
-            Initials = FirstName.Substring(0, 1) + LastName.Substring(0, 1);
+            // Example: "Ada", "Byron" gives Initials "AB" and FullName "Ada Byron"; an empty name
+            // adds no initial.
+            Initials = FirstName[..Math.Min(1, FirstName.Length)] + LastName[..Math.Min(1, LastName.Length)];
             FullName = FirstName + " " + LastName;
         }
 

@@ -12,3 +12,10 @@ public interface IObservableDisposableCollection
 {
     void Unsubscribe();
 }
+
+/// <summary>
+/// The typed view of a live list.
+/// </summary>
+public interface IObservableDisposableCollection<out T> : IObservableDisposableCollection, IEnumerable<T>
+{
+}

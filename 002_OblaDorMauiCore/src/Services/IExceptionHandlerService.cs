@@ -1,4 +1,4 @@
-namespace OblaDor.Maui.Infrastructure.Interfaces;
+namespace OblaDor.Maui.Core.Services;
 
 /// <summary>
 /// Implementations receive any exception thrown in the app and decide how it is reported.

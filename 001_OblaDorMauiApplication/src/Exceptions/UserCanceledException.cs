@@ -1,6 +1,6 @@
 using System;
 
-namespace OblaDor.Maui.Infrastructure.Exceptions;
+namespace OblaDor.Maui.Application.Exceptions;
 
 /// <summary>
 /// Separate type so catch blocks can handle cancellation apart from failures.
