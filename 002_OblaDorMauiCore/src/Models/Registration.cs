@@ -6,7 +6,7 @@ namespace OblaDor.Maui.Core.Models
     public class Registration : Entity
     {
         public string? accountName      { get; set; }
-        public int? badgeId             { get; set; }
+        public string? badgeId          { get; set; }
         public string? eventCode        { get; set; }
         public string? firstName        { get; set; }
         public string? lastName         { get; set; }

@@ -2,9 +2,12 @@ using Couchbase.Lite;
 using Couchbase.Lite.Query;
 using Extensions.CouchbaseLite.Models;
 
-namespace OblaDor.Maui.Infrastructure.Extensions;
+namespace Extensions.CouchbaseLite.Extensions;
 
-public static class IDictionaryObjectExtensions
+/// <summary>
+/// Parsing of nested values in a stored row; the getters themselves come from Extensions.CouchbaseLite.
+/// </summary>
+public static class RowParseExtensions
 {
     public static string[]? ParseStringArray(this IEnumerable<KeyValuePair<string, object?>> row, string key)
     {
@@ -92,111 +95,11 @@ public static class IDictionaryObjectExtensions
     }
 
     /// <summary>
-    /// Returns null when the key holds no blob; the whole content is loaded into memory.
+    /// Serializes each item, for storing a list of nested objects.
     /// </summary>
-    public static byte[]? GetDataEntityBlob(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
+    public static IDictionary<string, object>[] SerializeObjectArray<TDataSerializable>(this IEnumerable<TDataSerializable> items)
+        where TDataSerializable : IDataSerializable
     {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        // Row must be a Couchbase Lite dictionary; any other enumerable throws ArgumentException.
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-         return dictionaryObject.GetBlob(key)?.Content;
-    }
-
-    /// <summary>
-    /// Typed getters below rely on Couchbase Lite defaults, so a missing key gives false, 0 or null
-    /// instead of throwing.
-    /// </summary>
-    public static bool GetDataEntityBoolean(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetBoolean(key);
-    }
-
-    public static DateTimeOffset GetDataEntityDate(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetDate(key);
-    }
-
-    public static double GetDataEntityDouble(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetDouble(key);
-    }
-
-    /// <summary>
-    /// GetFloat is widened to double on return.
-    /// </summary>
-    public static double GetDataEntityFloat(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetFloat(key);
-    }
-
-    public static int GetDataEntityInt(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetInt(key);
-    }
-
-    public static long GetDataEntityLong(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetLong(key);
-    }
-
-    public static string? GetDataEntityString(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
-
-        return dictionaryObject.GetString(key);
-    }
-
-    /// <summary>
-    /// Raw accessor used by the Parse methods; the caller inspects the returned type.
-    /// </summary>
-    public static object? GetDataEntityValue(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        return keyValuePairs.EnsureType<IDictionaryObject>().GetValue(key);
-    }
-
-    /// <summary>
-    /// A stored 0 means no expiration and maps to null; other values are Unix milliseconds, e.g.
-    /// 1000 gives one second after the epoch.
-    /// </summary>
-    public static DateTimeOffset? GetMetaExpiration(this Result result, string key)
-    {
-        ArgumentException.ThrowIfNullOrEmpty(key);
-
-        var longResult = result.GetLong(key);
-
-        if (longResult == 0)
-            return null;
-
-        return DateTimeOffset.FromUnixTimeMilliseconds(longResult);
+        return items.Select(item => item.Serialize()).ToArray();
     }
 }

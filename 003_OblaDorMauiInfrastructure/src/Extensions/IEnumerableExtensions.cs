@@ -1,3 +1,6 @@
+using OblaDor.Maui.Application.Events;
+using OblaDor.Maui.Application.Collections;
+using OblaDor.Maui.Application.Interfaces.Collections;
 using OblaDor.Maui.Infrastructure.Data.Collections;
 using Couchbase.Lite;
 using Couchbase.Lite.Query;
@@ -39,7 +42,7 @@ public static class IEnumerableExtensions
     /// Differs from SubscribeToResultsChanges by using the application-layer model interface and
     /// CbLiteCollection.
     /// </summary>
-    public static IDisposable SubscribeToQueryResultsChanges<TDataSerializable>(this IEnumerable<TDataSerializable> results, EventHandler<IEnumerable<TDataSerializable>> handler, EventHandler<Exception> errorHandler)
+    public static IDisposable SubscribeToQueryResultsChanges<TDataSerializable>(this IEnumerable<TDataSerializable> results, EventHandler<QueryResultChangedEventArgs<TDataSerializable>> handler, EventHandler<Exception> errorHandler)
         where TDataSerializable : class, Application.Interfaces.Data.IDataModelDeserializable
     {
         return results.AsCbLiteCollection().SubscribeForNotifications(handler, errorHandler);

@@ -1,4 +1,5 @@
 using MediatR.Pipeline;
+using Microsoft.Extensions.Logging;
 
 namespace OblaDor.Maui.Infrastructure.Processors;
 

@@ -1,4 +1,4 @@
-using OblaDor.Maui.Infrastructure.Interfaces;
+using OblaDor.Maui.Core.Services;
 using Microsoft.Extensions.Logging;
 
 namespace OblaDor.Maui.Infrastructure.Services;

@@ -7,6 +7,8 @@ using Extensions.CouchbaseLite;
 using Extensions.CouchbaseLite.Configuration;
 using Extensions.CouchbaseLite.Events;
 using Extensions.CouchbaseLite.Services;
+using Microsoft.Extensions.Logging;
+using SyncChannelConfiguration = Extensions.CouchbaseLite.Configuration.SyncChannelConfiguration;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace OblaDor.Maui.Infrastructure.Services

@@ -5,7 +5,7 @@ namespace Extensions.CouchbaseLite.Configuration;
 /// </summary>
 public enum AuthenticationType {
     /// <summary>
-    /// No credentials are sent; LogInAsync then takes an empty token.
+    /// No credentials are sent; LogIn then takes an empty token.
     /// </summary>
     Anonymous,
     Basic,

@@ -56,4 +56,30 @@ internal static class LoggingConstants
 	public static readonly string QueryingForSoftDeletedDocuments = "querying for soft-deleted {@collectionName} documents";
     public static readonly string QueriedForSoftDeletedDocuments = "found {@count} soft-deleted {@collectionName} documents: {@metaIds}";
     public static readonly string DocumentToPurgeCouldNotBeFound = "could not find document-to-be-purged with id {@metaId} from {@collectionName}";
+    // Templates of the data source and sync manager events; the extension methods put
+    // DatabasePrefix in front of those that do not name the database.
+    public static readonly string DatabasePrefix = "database {@databaseName}: ";
+    public static readonly string ChannelRemovedFromCollection = "removed channel {@channel} from the {@collectionName} collection for {@syncConfigurationId}";
+    public static readonly string ReplicatorStartingTemplate = "starting {@syncConfigurationId} replicator with configuration: {@replicatorConfiguration}";
+    public static readonly string ReplicatorStartedTemplate = "started {@syncConfigurationId} replicator with configuration: {@replicatorConfiguration}";
+    public static readonly string ReplicatorStatusChangedTemplate = "{@syncConfigurationId} replicator status changed {@replicatorStatus}";
+    public static readonly string ReplicatorStoppingTemplate = "{@syncConfigurationId} replicator stopping";
+    public static readonly string ReplicatorStoppedTemplate = "{@syncConfigurationId} replicator stopped";
+    public static readonly string WaitingForReplicatorToStopTemplate = "waiting for {@syncConfigurationId} replicator to stop";
+    public static readonly string DoneWaitingForReplicatorToStopTemplate = "done waiting for {@syncConfigurationId} replicator to stop";
+    public static readonly string DataSourceLoggingIn = "data source {@databaseName} logging in for: {@syncChannelConfigurations}";
+    public static readonly string DataSourceLoggedIn = "data source {@databaseName} logged in";
+    public static readonly string DataSourceLoggingOut = "data source {@databaseName} logging out";
+    public static readonly string DataSourceLoggedOut = "data source {@databaseName} logged out";
+    public static readonly string FoundSyncService = "found sync service {@syncConfigurationId} with configuration: {@replicatorConfiguration}";
+    public static readonly string DidNotFindSyncService = "did not find sync service {@syncConfigurationId}";
+    public static readonly string RemovedSyncService = "removed sync service {@syncConfigurationId} with configuration: {@replicatorConfiguration}";
+    public static readonly string RemovingChannelCollections = "removing channel {@channel} from {@syncConfigurationId} replicator for collections: {@collectionNames}";
+    public static readonly string AddedChannelCollectionsWithConfiguration = "added channel {@channel} to {@syncConfigurationId} replicator for collections: {@collectionNames} configuration: {@replicatorConfiguration}";
+    public static readonly string RemovedChannelCollections = "removed channel {@channel} from {@syncConfigurationId} replicator for collections: {@collectionNames} configuration: {@replicatorConfiguration}";
+    public static readonly string DidNotRemoveChannelCollections = "did not remove channel {@channel} from {@syncConfigurationId} replicator for collections: {@collectionNames}";
+    public static readonly string OneShotSyncServiceDisposedAndRemoved = "one-shot {@syncConfigurationId} replicator stopped, disposed and removed: channel {@channel} collections: {@collectionNames}";
+    public static readonly string OneShotSyncServiceCancelledDisposedAndRemoved = "one-shot {@syncConfigurationId} replicator cancelled, disposed and removed: channel {@channel} collections: {@collectionNames}";
+    public static readonly string Disposing = "disposing {@fullName} for {@context}";
+    public static readonly string Disposed = "disposed {@fullName} for {@context}";
 }

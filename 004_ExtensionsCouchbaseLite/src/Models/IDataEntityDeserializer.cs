@@ -14,4 +14,16 @@ public interface IDataEntityDeserializer {
     /// <returns>The new instance of a IDataEntityReadOnly deserialized</returns>
     TDataEntityReadOnly DeserializeDataEntity<TDataEntityReadOnly>(Result result)
         where TDataEntityReadOnly : class, IDataEntityReadOnly;
+
+    /// <summary>
+    /// As above; the entity argument only lets a dynamic call infer its type.
+    /// </summary>
+    TDataEntityReadOnly? DeserializeDataEntity<TDataEntityReadOnly>(Result result, TDataEntityReadOnly dataEntity)
+        where TDataEntityReadOnly : class, IDataEntityReadOnly;
+
+    /// <summary>
+    /// Reads the "{Name}Exists" column that <see cref="Services.IQueryHelper.GetExistsSelectResult{TDataEntityReadOnly}"/> selects.
+    /// </summary>
+    bool DeserializeDataEntityExists<TDataEntityReadOnly>(Result result)
+        where TDataEntityReadOnly : class, IDataEntityReadOnly;
 }

@@ -33,6 +33,8 @@ public class CollectionMetadata
 
   public string IsDeletedAlias => $"{Name}IsDeleted";
 
+  public string ExistsAlias => $"{Name}Exists";
+
   public CollectionMetadata(string name, string scope, bool purgeSoftDeletedData)
   {
     Name = name;
@@ -170,5 +172,24 @@ public class CouchbaseDataSource : IDataSource, IDisposable, ISoftDeletedMetaIds
     _logger?.LogQueriedForSoftDeletedDocuments(_dataManager.DatabaseName, list.Count, collection.Name, list.ToArray());
 
     return list.ToArray();
+  }
+
+  /// <summary>
+  /// Queries the collection of TDataEntityReadOnly by meta ID; a soft-deleted document is not
+  /// found.
+  /// </summary>
+  public TDataEntityReadOnly? Get<TDataEntityReadOnly>(string id)
+    where TDataEntityReadOnly : class, IDataEntityReadOnly
+  {
+    var result = QueryBuilder
+      .Select(_queryHelper.GetSelectResults<TDataEntityReadOnly>())
+      .From(_queryHelper.GetDataSource<TDataEntityReadOnly>())
+      .Where(_queryHelper.GetMetaIdExpression<TDataEntityReadOnly>().EqualTo(Expression.String(id))
+        .And(_queryHelper.GetIsNotDeletedExpression<TDataEntityReadOnly>()))
+      .Execute()
+      .AllResults()
+      .FirstOrDefault();
+
+    return result is null ? null : _dataManager.DeserializeDataEntity<TDataEntityReadOnly>(result);
   }
 }

@@ -1,6 +1,8 @@
 using Couchbase.Lite;
+using Couchbase.Lite.Query;
 
 using Extensions.CouchbaseLite.Configuration;
+using DatabaseConfiguration = Extensions.CouchbaseLite.Configuration.DatabaseConfiguration;
 using Extensions.CouchbaseLite.Exceptions;
 using Extensions.CouchbaseLite.Extensions;
 using Extensions.CouchbaseLite.Models;
@@ -307,6 +309,27 @@ namespace Extensions.CouchbaseLite.Services
             }
 
             return collectionConfiguration;
+        }
+
+        /// <summary>
+        /// Gets the <see cref="CollectionMetadata"/> for the type of the given entity. The argument
+        /// is never read; it lets a dynamic call infer TDataEntity from the runtime type.
+        /// </summary>
+        public CollectionMetadata GetCollectionMetadata<TDataEntity>(TDataEntity dataEntity) where TDataEntity : IDataEntityReadOnly
+            => GetCollectionMetadata<TDataEntity>();
+
+        /// <summary>
+        /// Gets the template instance registered for TDataEntity.
+        /// </summary>
+        /// <exception cref="CbLiteException">Thrown when TDataEntity is not configured.</exception>
+        public IDataEntityReadOnly GetDataEntity<TDataEntity>()
+        {
+            if (!_dataEntityInstancesByType.TryGetValue(typeof(TDataEntity), out IDataEntityReadOnly? dataEntity))
+            {
+                throw new CbLiteException($"Could not get type: {typeof(TDataEntity).ToFullName()}.");
+            }
+
+            return dataEntity;
         }
 
         /// <summary>
@@ -658,6 +681,19 @@ namespace Extensions.CouchbaseLite.Services
 
             return dataEntityOut;
         }
+
+        /// <summary>
+        /// Deserializes a data entity from the query result. The entity argument is never read; it
+        /// lets a dynamic call infer TDataEntityReadOnly from the runtime type.
+        /// </summary>
+        public TDataEntityReadOnly? DeserializeDataEntity<TDataEntityReadOnly>(Result result, TDataEntityReadOnly dataEntity) where TDataEntityReadOnly : class, IDataEntityReadOnly
+            => DeserializeDataEntity<TDataEntityReadOnly>(result);
+
+        /// <summary>
+        /// Reads the exists column of the collection of TDataEntityReadOnly from the query result.
+        /// </summary>
+        public bool DeserializeDataEntityExists<TDataEntityReadOnly>(Result result) where TDataEntityReadOnly : class, IDataEntityReadOnly
+            => result.GetBoolean(GetCollectionMetadata<TDataEntityReadOnly>().ExistsAlias);
 
         /// <summary>
         /// Purges documents from the collection based on the provided meta ids.

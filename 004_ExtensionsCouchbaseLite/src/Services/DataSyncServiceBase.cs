@@ -2,6 +2,8 @@ using System.Security.Cryptography.X509Certificates;
 using Couchbase.Lite;
 using Couchbase.Lite.Sync;
 using Extensions.CouchbaseLite.Configuration;
+using Extensions.CouchbaseLite.Events;
+using Extensions.CouchbaseLite.Models;
 using Microsoft.Extensions.Logging;
 using Extensions.CouchbaseLite.Exceptions;
 using Extensions.CouchbaseLite.Extensions;
@@ -24,7 +26,7 @@ internal abstract class DataSyncServiceBase : IDisposable
     /// channel, because removing the last channel also removes the key.
     /// </summary>
     private readonly Dictionary<CollectionFullName, List<string>> _channelsByCollectionFullName;
-    private readonly Action<ReplicatorStatusChangedEventArgs>? _onReplicationStatusChanged;
+    private readonly Action<SyncServiceStatusChangedEventArgs>? _onReplicationStatusChanged;
     private const char CollectionFullNameDelimiter = '.';
 
 
@@ -32,6 +34,11 @@ internal abstract class DataSyncServiceBase : IDisposable
     private ListenerToken? _replicatorListenerToken;
 
     protected abstract void OnReplicatorStopped();
+
+    /// <summary>
+    /// Whether a stop was requested, reported with every status.
+    /// </summary>
+    protected virtual bool IsCancelling => false;
 
     internal DataSyncConfiguration DataSyncConfiguration { get; }
     /// <summary>
@@ -51,7 +58,7 @@ internal abstract class DataSyncServiceBase : IDisposable
                                 ICollectionProvider collectionProvider,
                                 ILogger? logger,
                                 ICertificateProvider? certificateProvider,
-                                Action<ReplicatorStatusChangedEventArgs>? onReplicationStatusChanged)
+                                Action<SyncServiceStatusChangedEventArgs>? onReplicationStatusChanged)
     {
         DataSyncConfiguration = dataSyncConfiguration;
         _collectionProvider = collectionProvider;
@@ -287,7 +294,7 @@ internal abstract class DataSyncServiceBase : IDisposable
     private void OnReplicatorStatusChanged(object? sender, ReplicatorStatusChangedEventArgs args)
     {
         _logger?.LogReplicatorStatusChanged(_collectionProvider.DatabaseName, DataSyncConfiguration.Id, args.Status);
-        _onReplicationStatusChanged?.Invoke(args);
+        _onReplicationStatusChanged?.Invoke(new SyncServiceStatusChangedEventArgs(new SyncServiceStatus(args.Status, IsCancelling)));
         // Subclasses get a hook for the Stopped activity after the logger and the status callback
         // have run.
         if (args.Status.Activity == ReplicatorActivityLevel.Stopped)

@@ -1,6 +1,7 @@
 using Extensions.CouchbaseLite.Configuration;
 using Microsoft.Extensions.Logging;
 using Couchbase.Lite.Sync;
+using Extensions.CouchbaseLite.Events;
 
 namespace Extensions.CouchbaseLite.Services;
 
@@ -13,7 +14,7 @@ internal class DataSyncServiceContinuous : DataSyncServiceBase
                                         ICollectionProvider collectionProvider,
                                         ILoggerFactory? loggerFactory,
                                         ICertificateProvider? certificateProvider,
-                                        Action<ReplicatorStatusChangedEventArgs>? onReplicationStatusChanged)
+                                        Action<SyncServiceStatusChangedEventArgs>? onReplicationStatusChanged)
         : base(dataSyncConfiguration, collectionProvider, loggerFactory?.CreateLogger<DataSyncServiceContinuous>(), certificateProvider, onReplicationStatusChanged) => ValidateConfiguration(true);
 
     /// <summary>

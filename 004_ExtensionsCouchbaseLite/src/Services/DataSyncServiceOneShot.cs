@@ -23,7 +23,7 @@ internal class DataSyncServiceOneShot : DataSyncServiceBase
                                     ICollectionProvider collectionProvider,
                                     ILoggerFactory? loggerFactory,
                                     ICertificateProvider? certificateProvider,
-                                    Action<ReplicatorStatusChangedEventArgs>? onReplicationStatusChanged,
+                                    Action<SyncServiceStatusChangedEventArgs>? onReplicationStatusChanged,
                                     Action<OneShotReplicatorStoppedEventArgs>? onReplicatorStopped)
         : base(dataSyncConfiguration, collectionProvider, loggerFactory?.CreateLogger<DataSyncServiceOneShot>(), certificateProvider, onReplicationStatusChanged)
     {
@@ -32,6 +32,8 @@ internal class DataSyncServiceOneShot : DataSyncServiceBase
         ValidateConfiguration(false);
     }
   
+    protected override bool IsCancelling => _replicatorCancelling;
+
     protected override void OnReplicatorStopped() => _onReplicatorStopped?.Invoke(new OneShotReplicatorStoppedEventArgs(_syncChannelConfiguration, _replicatorCancelling));
 
     internal override bool TryAddConfiguration(SyncChannelConfiguration syncChannelConfiguration, out IList<string> addedCollectionNames)

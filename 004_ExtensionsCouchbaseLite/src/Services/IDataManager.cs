@@ -64,4 +64,20 @@ public interface IDataManager {
     /// </summary>
     Collection GetCollection<TDataEntityReadOnly>(out CollectionMetadata dataEntityMetaData)
         where TDataEntityReadOnly : IDataEntityReadOnly;
+
+    /// <summary>
+    /// Gets the collection metadata of the entity type.
+    /// </summary>
+    CollectionMetadata GetCollectionMetadata<TDataEntity>() where TDataEntity : IDataEntityReadOnly;
+
+    /// <summary>
+    /// Gets the collection metadata of the entity's type; the argument only lets a dynamic call
+    /// infer that type.
+    /// </summary>
+    CollectionMetadata GetCollectionMetadata<TDataEntity>(TDataEntity dataEntity) where TDataEntity : IDataEntityReadOnly;
+
+    /// <summary>
+    /// Gets the template instance registered for the entity type.
+    /// </summary>
+    IDataEntityReadOnly GetDataEntity<TDataEntity>();
 }

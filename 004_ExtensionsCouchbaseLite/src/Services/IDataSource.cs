@@ -32,4 +32,9 @@ public interface IDataSource : IDisposable {
     /// Gets the query helper.
     /// </summary>
     IQueryHelper QueryHelper { get; }
+
+    /// <summary>
+    /// Gets the entity with the meta id, or null when there is none or it is soft-deleted.
+    /// </summary>
+    TDataEntityReadOnly? Get<TDataEntityReadOnly>(string id) where TDataEntityReadOnly : class, IDataEntityReadOnly;
 }

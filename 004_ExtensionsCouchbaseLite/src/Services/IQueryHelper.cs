@@ -12,8 +12,9 @@ public interface IQueryHelper {
     /// Gets the select results for a custom <see cref="IDataEntityReadOnly"/>
     /// </summary>
     /// <typeparam name="TDataEntityReadOnly">The custom data entity</typeparam>
+    /// <param name="propertyNames">The properties the caller reads; the whole document is selected anyway</param>
     /// <returns>The array of select results</returns>
-    ISelectResult[] GetSelectResults<TDataEntityReadOnly>() where TDataEntityReadOnly : IDataEntityReadOnly;
+    ISelectResult[] GetSelectResults<TDataEntityReadOnly>(params string[] propertyNames) where TDataEntityReadOnly : IDataEntityReadOnly;
 
     /// <summary>
     /// Gets the select results for two custom <see cref="IDataEntityReadOnly"/>
@@ -94,6 +95,14 @@ public interface IQueryHelper {
     /// </summary>
     /// <typeparam name="TDataEntityReadOnly">A data entity of custom type</typeparam>
     /// <returns>The <see cref="IExpression"/> center instance</returns>
-    IExpression GetIsNotDeletedExpression<TDataEntityReadOnly>(bool includeDeleted = false)
+    IExpression GetIsNotDeletedExpression<TDataEntityReadOnly>(bool isDeleted = false)
         where TDataEntityReadOnly : IDataEntityReadOnly;
+
+    /// <summary>
+    /// Gets the select result aliased "{Name}Exists" that is true when the custom data entity's
+    /// collection contributed a document to the row, e.g. after a left outer join and a group by
+    /// </summary>
+    /// <typeparam name="TDataEntityReadOnly">A data entity of custom type</typeparam>
+    /// <returns>The <see cref="ISelectResult"/> center instance</returns>
+    ISelectResult GetExistsSelectResult<TDataEntityReadOnly>() where TDataEntityReadOnly : IDataEntityReadOnly;
 }

@@ -1,5 +1,6 @@
 using Couchbase.Lite.Sync;
 using Extensions.CouchbaseLite.Configuration;
+using Extensions.CouchbaseLite.Events;
 
 namespace Extensions.CouchbaseLite.Services;
 
@@ -14,7 +15,7 @@ public interface ISyncManager {
     /// </summary>
     /// <param name="idToken">The id or authorization token for database access</param>
     /// <param name="syncChannelConfigurations">The sync replicator configuration parameters</param>
-    Task LogInAsync(string idToken, params SyncChannelConfiguration[] syncChannelConfigurations);
+    Task LogIn(string idToken, params SyncChannelConfiguration[] syncChannelConfigurations);
 
     /// <summary>
     /// Sets the sync listener Log out or removes authorization code
@@ -28,22 +29,28 @@ public interface ISyncManager {
     Task StartContinuousReplicationAsync(SyncChannelConfiguration syncChannelConfiguration);
 
     /// <summary>
+    /// Starts the sync listener for each configuration in turn
+    /// </summary>
+    /// <param name="syncChannelConfigurations">The sync replicator configuration parameters</param>
+    Task StartContinuousReplicationAsync(params SyncChannelConfiguration[] syncChannelConfigurations);
+
+    /// <summary>
     /// Stops the sync listener
     /// </summary>
     /// <param name="syncChannelConfigurations">The sync replicator configuration parameters</param>
-    Task StopReplicationContinuousAsync(params SyncChannelConfiguration[] syncChannelConfigurations);
+    Task StopContinuousReplicationAsync(params SyncChannelConfiguration[] syncChannelConfigurations);
 
     /// <summary>
     /// Starts the represented on shot replication
     /// </summary>
     /// <param name="syncChannelConfiguration">The sync replicator configuration parameters</param>
     Task StartOneShotReplicationAsync(SyncChannelConfiguration syncChannelConfiguration,
-        Action<ReplicatorStatusChangedEventArgs>? onReplicationStatusChanged);
+        Action<SyncServiceStatusChangedEventArgs>? onReplicationStatusChanged);
 
     /// <summary>
     /// Stops the represented one shot replication
     /// </summary>
-    Task StopReplicationOneShotAsync(params SyncChannelConfiguration[] syncChannelConfigurations);
+    Task StopOneShotReplicationAsync(params SyncChannelConfiguration[] syncChannelConfigurations);
 
     /// <summary>
     /// Pauses the sync listener

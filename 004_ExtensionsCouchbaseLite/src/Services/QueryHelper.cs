@@ -15,9 +15,10 @@ public class QueryHelper : IQueryHelper
 
     /// <summary>
     /// Gives the metadata columns under their aliases followed by the whole document, all qualified
-    /// by the collection name so joined collections do not clash.
+    /// by the collection name so joined collections do not clash. The whole document is selected
+    /// even when property names are given, because the entity is deserialized from it.
     /// </summary>
-    public ISelectResult[] GetSelectResults<TDataEntityReadOnly>() where TDataEntityReadOnly : IDataEntityReadOnly
+    public ISelectResult[] GetSelectResults<TDataEntityReadOnly>(params string[] propertyNames) where TDataEntityReadOnly : IDataEntityReadOnly
     {
         var metadata = _dataManager.GetCollectionMetadata<TDataEntityReadOnly>();
         List<ISelectResult> commonSelectResults = [                
@@ -98,15 +99,25 @@ public class QueryHelper : IQueryHelper
     }
 
     /// <summary>
-    /// With includeDeleted every document matches; otherwise a document counts as not deleted when
+    /// With isDeleted every document matches; otherwise a document counts as not deleted when
     /// its deletedOn property has no value, independent of the metadata deleted flag.
     /// </summary>
-    public IExpression GetIsNotDeletedExpression<TDataEntityReadOnly>(bool includeDeleted = false) where TDataEntityReadOnly : IDataEntityReadOnly
+    public IExpression GetIsNotDeletedExpression<TDataEntityReadOnly>(bool isDeleted = false) where TDataEntityReadOnly : IDataEntityReadOnly
     {
-        if (includeDeleted)
+        if (isDeleted)
         {
             return Expression.Value(true);    // returns true for all documents
         }
         return GetPropertyExpression<TDataEntityReadOnly>("deletedOn").IsNotValued(); // returns true for those documents that are not deleted
+    }
+
+    /// <summary>
+    /// The meta id is valued only when the collection's document is in the row; a left outer join
+    /// without a match leaves it missing, and within a group every row agrees on it.
+    /// </summary>
+    public ISelectResult GetExistsSelectResult<TDataEntityReadOnly>() where TDataEntityReadOnly : IDataEntityReadOnly
+    {
+        var metadata = _dataManager.GetCollectionMetadata<TDataEntityReadOnly>();
+        return SelectResult.Expression(Meta.ID.From(metadata.Name).IsValued()).As(metadata.ExistsAlias);
     }
 }

@@ -58,7 +58,7 @@ namespace Extensions.CouchbaseLite.Services
       _syncServiceSemaphore = new SemaphoreSlim(1, 1);
     }
 
-    public async Task LogInAsync(string idToken, params SyncChannelConfiguration[] syncChannelConfigurations)
+    public async Task LogIn(string idToken, params SyncChannelConfiguration[] syncChannelConfigurations)
     {
       ArgumentException.ThrowIfNullOrEmpty(idToken);
       ArgumentNullException.ThrowIfNull(syncChannelConfigurations);
@@ -258,7 +258,15 @@ namespace Extensions.CouchbaseLite.Services
       }
     }
 
-    public async Task StartOneShotReplicationAsync(SyncChannelConfiguration syncChannelConfiguration, Action<ReplicatorStatusChangedEventArgs>? onReplicationStatusChanged)
+    public async Task StartContinuousReplicationAsync(params SyncChannelConfiguration[] syncChannelConfigurations)
+    {
+      foreach (var syncChannelConfiguration in syncChannelConfigurations)
+      {
+        await StartContinuousReplicationAsync(syncChannelConfiguration);
+      }
+    }
+
+    public async Task StartOneShotReplicationAsync(SyncChannelConfiguration syncChannelConfiguration, Action<SyncServiceStatusChangedEventArgs>? onReplicationStatusChanged)
     {
       ValidateSyncChannelConfiguration(syncChannelConfiguration, null, true, false, true, onReplicationStatusChanged);
       _logger?.LogAttemptingToAddChannelCollection(_databaseName, syncChannelConfiguration.SyncServiceId, syncChannelConfiguration.Channel, syncChannelConfiguration.CollectionNames.ToDebugString());
@@ -283,7 +291,7 @@ namespace Extensions.CouchbaseLite.Services
       }
     }
 
-    public async Task StopReplicationContinuousAsync(params SyncChannelConfiguration[] syncChannelConfigurations)
+    public async Task StopContinuousReplicationAsync(params SyncChannelConfiguration[] syncChannelConfigurations)
     {
       foreach (var syncChannelConfiguration in syncChannelConfigurations)
       {
@@ -356,7 +364,7 @@ namespace Extensions.CouchbaseLite.Services
       }
     }
 
-    public async Task StopReplicationOneShotAsync(params SyncChannelConfiguration[] syncChannelConfigurations)
+    public async Task StopOneShotReplicationAsync(params SyncChannelConfiguration[] syncChannelConfigurations)
     {
       foreach (var syncChannelConfiguration in syncChannelConfigurations)
       {
@@ -445,7 +453,7 @@ namespace Extensions.CouchbaseLite.Services
     /// expectedIsLoggedInForOidc true requires a token and false requires none. A status callback
     /// is allowed only for a one-shot service.
     /// </summary>
-    private void ValidateSyncChannelConfiguration(SyncChannelConfiguration syncChannelConfiguration, AuthenticationType? expectedAuthenticationType, bool requireChannelAndCollections, bool? expectedIsContinuous, bool? expectedIsLoggedInForOidc, Action<ReplicatorStatusChangedEventArgs>? onOneShotReplicationChanged = null)
+    private void ValidateSyncChannelConfiguration(SyncChannelConfiguration syncChannelConfiguration, AuthenticationType? expectedAuthenticationType, bool requireChannelAndCollections, bool? expectedIsContinuous, bool? expectedIsLoggedInForOidc, Action<SyncServiceStatusChangedEventArgs>? onOneShotReplicationChanged = null)
     {
       ArgumentNullException.ThrowIfNull(syncChannelConfiguration);
       ArgumentException.ThrowIfNullOrEmpty(syncChannelConfiguration.SyncServiceId);
@@ -503,7 +511,7 @@ namespace Extensions.CouchbaseLite.Services
       }
     }
 
-    private async Task UpdateSyncServiceAsync(SyncChannelConfiguration syncChannelConfiguration, Action<ReplicatorStatusChangedEventArgs>? onReplicationStatusChanged = null)
+    private async Task UpdateSyncServiceAsync(SyncChannelConfiguration syncChannelConfiguration, Action<SyncServiceStatusChangedEventArgs>? onReplicationStatusChanged = null)
     {
       if (!_syncConfigurationById.TryGetValue(syncChannelConfiguration.SyncServiceId, out var dataSyncConfiguration))
       {

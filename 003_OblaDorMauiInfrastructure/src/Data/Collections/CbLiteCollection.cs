@@ -86,13 +86,13 @@ public class CbLiteCollection<TDataModelDeserializable> : IEnumerable<TDataModel
 				// The handler is scheduled on the synchronization context captured at this point
 				// in the callback; a faulted task is logged and routed to errorHandler, not
 				// thrown.
-				_ = Task.Factory.StartNew(() =>
+				Task.Factory.StartNew(() =>
 					{
 						eventHandlerToRunInBackgroundThread(this,
 							new QueryResultChangedEventArgs<TDataModelDeserializable>(newResults, _queryName,
 								(exc) => errorHandler(this, exc)));
 					}, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext())
-					.SafeFireAndForgetWithTypeLogging(nameof(SubscribeForNotifications), _logger, exc => errorHandler(this, exc));
+					.SafeFireAndForgetWithTypeLogging<Task>(nameof(SubscribeForNotifications), _logger, exc => errorHandler(this, exc));
 			}
 			catch (Exception ex)
 			{

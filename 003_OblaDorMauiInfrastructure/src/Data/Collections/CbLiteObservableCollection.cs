@@ -107,7 +107,7 @@ public class CbLiteObservableCollection<TDataModelDeserializable, TModel> : Bett
 					_initialResultsLoadedCallback?.Invoke();
 					_initialResultsLoaded = true;
 				}
-			}).SafeFireAndForgetWithTypeLogging(nameof(OnQueryResultChanged), _logger, args.ErrorHandler);
+			}).SafeFireAndForgetWithTypeLogging<Task>(nameof(OnQueryResultChanged), _logger, args.ErrorHandler);
 		}
 		catch (Exception exc)
 		{

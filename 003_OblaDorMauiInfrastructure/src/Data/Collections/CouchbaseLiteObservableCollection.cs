@@ -1,3 +1,5 @@
+using OblaDor.Maui.Application.Collections;
+using OblaDor.Maui.Application.Interfaces.Collections;
 using OblaDor.Maui.Application.Interfaces.Data;
 using OblaDor.Maui.Infrastructure.Data.Events;
 using OblaDor.Maui.Infrastructure.Logging;

@@ -1,3 +1,5 @@
+using OblaDor.Maui.Application.Collections;
+using OblaDor.Maui.Application.Interfaces.Collections;
 using OblaDor.Maui.Application.Interfaces.Data;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -93,5 +95,7 @@ namespace OblaDor.Maui.Infrastructure.Data.Collections
         {
             _modelCollection.Dispose();
         }
+
+        public void Unsubscribe() => _modelCollection.Unsubscribe();
     }
 }

@@ -1,4 +1,5 @@
 using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Infrastructure.Data.Extensions;
 using Extensions.CouchbaseLite.Extensions;
 using Extensions.CouchbaseLite.Models;
 

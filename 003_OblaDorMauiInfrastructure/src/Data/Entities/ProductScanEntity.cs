@@ -1,5 +1,6 @@
 using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Infrastructure.Data.Deserializables;
+using OblaDor.Maui.Infrastructure.Data.Extensions;
 using Extensions.CouchbaseLite.Extensions;
 using Extensions.CouchbaseLite.Models;
 

@@ -4,7 +4,6 @@ using OblaDor.Maui.Application.Interfaces.Data;
 using OblaDor.Maui.Application.Interfaces.Repositories;
 using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Core.Services;
-using OblaDor.Maui.Core.Utils;
 using OblaDor.Maui.Infrastructure.Data.Collections;
 using OblaDor.Maui.Infrastructure.Data.Entities;
 using Couchbase.Lite.Query;

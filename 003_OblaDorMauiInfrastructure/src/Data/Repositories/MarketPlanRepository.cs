@@ -190,7 +190,7 @@ public class MarketPlanRepository(
 
         // Only the name sort orders by exhibitor name ascending. Every other sort type orders
         // newest-created first, and schedule presence and time only break ties.
-        var orderByName = sortType.Equals(MarketPlanSortType.name) ? Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.name))).Ascending() : Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<MarketPlanItemEntity>(nameof(MarketPlanItemEntity.createdOn))).Descending();
+        var orderByName = sortType.Equals(MarketPlanSortType.ExhibitorNameAscending) ? Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.name))).Ascending() : Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<MarketPlanItemEntity>(nameof(MarketPlanItemEntity.createdOn))).Descending();
 
         var selectResultsList = new List<ISelectResult>();
         selectResultsList.AddRange(_dataSource.QueryHelper.GetSelectResults<MarketPlanItemEntity, ExhibitorEntity>());
@@ -244,8 +244,8 @@ public class MarketPlanRepository(
         // Sorting by building orders building ascending, then floor ascending. Every other sort
         // type reverses both, so schedule order only decides ties within the same building and
         // floor.
-        var orderByDefaultBuildingId = sortType.Equals(MarketPlanSortType.building) ? Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultBuildingId))).Ascending() : Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultBuildingId))).Descending();
-        var orderByDefaultFloorNumber = sortType.Equals(MarketPlanSortType.building) ? Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultFloorNumber))).Ascending() : Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultFloorNumber))).Descending();
+        var orderByDefaultBuildingId = sortType.Equals(MarketPlanSortType.BuildingAscendingFloorAscending) ? Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultBuildingId))).Ascending() : Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultBuildingId))).Descending();
+        var orderByDefaultFloorNumber = sortType.Equals(MarketPlanSortType.BuildingAscendingFloorAscending) ? Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultFloorNumber))).Ascending() : Ordering.Expression(_dataSource.QueryHelper.GetPropertyExpression<ExhibitorEntity>(nameof(ExhibitorEntity.defaultFloorNumber))).Descending();
 
         var selectResultsList = new List<ISelectResult>();
         selectResultsList.AddRange(_dataSource.QueryHelper.GetSelectResults<MarketPlanItemEntity, ExhibitorEntity>());
