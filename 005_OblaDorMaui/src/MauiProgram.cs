@@ -78,11 +78,13 @@ public static class MauiProgram {
             .ConfigureMauiHandlers(handlers => {
                 // Each custom control is paired with its own platform handler; a control without a
                 // registered handler has no native view to render.
+#if ANDROID
                 handlers.AddHandler<MapControl, MapViewHandler>();
                 // Registering a handler for the stock SearchBar replaces the default handler for
                 // every SearchBar in the app, not only selected ones.
                 handlers.AddHandler<SearchBar, CustomSearchBarHandler>();
                 handlers.AddHandler<TouchTrackingView, TouchTrackingViewHandler>();
+#endif
             })
             .UseFFImageLoading()
             .UseBarcodeScanning();

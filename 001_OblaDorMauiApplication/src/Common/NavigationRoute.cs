@@ -70,6 +70,11 @@ public class NavigationRoute
     /// </summary>
     public bool AlreadyNavigated { get; set; }
 
+    /// <summary>
+    /// A deep link waiting for sign-in, carried on the landing route; excluded from Equals.
+    /// </summary>
+    public NavigationRoute? PendingNavigationRoute { get; set; }
+
     public NavigationRoute(string route, bool alreadyNavigated, IDictionary<string, object>? routeParameters)
     {
         // A null route or null routeParameters throws ArgumentNullException.

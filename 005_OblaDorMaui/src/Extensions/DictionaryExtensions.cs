@@ -2,6 +2,7 @@ using OblaDor.Maui.Application.Common;
 using OblaDor.Maui.Application.Enums;
 using OblaDor.Maui.Core.Extensions;
 using OblaDor.Maui.Enums;
+using TabType = OblaDor.Maui.Application.Enums.TabType;
 using System.Text;
 
 namespace OblaDor.Maui.Extensions

@@ -1,7 +1,6 @@
 using OblaDor.Maui.Application.Logging;
 using OblaDor.Maui.Infrastructure.Data.Configuration;
 using OblaDor.Maui.Infrastructure.Extensions;
-using OblaDor.Maui.Infrastructure.HttpClients.ImageUrlValidator;
 using OblaDor.Maui.Infrastructure.Identity;
 using OblaDor.Maui.Infrastructure.Logging;
 using Extensions.CouchbaseLite.Configuration;

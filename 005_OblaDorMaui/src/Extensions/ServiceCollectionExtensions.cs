@@ -5,14 +5,11 @@ using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Application.Navigation;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Handlers;
-using OblaDor.Maui.Infrastructure.Balances.Queries.GetBalanceSheet;
 using OblaDor.Maui.Infrastructure.Identity;
 using OblaDor.Maui.Infrastructure.Navigation;
-using OblaDor.Maui.Infrastructure.Offers.Queries.GetTurnoverSchedule;
 using OblaDor.Maui.Infrastructure.Processors;
 using OblaDor.Maui.Infrastructure.Services;
 using OblaDor.Maui.Interfaces;
-using OblaDor.Maui.Mapping;
 using OblaDor.Maui.Platforms.Android.Services;
 using OblaDor.Maui.Services;
 using OblaDor.Maui.ViewModels;
@@ -72,7 +69,8 @@ public static class ServiceCollectionExtensions
 
     public static IServiceCollection AddShellPages(this IServiceCollection services)
     {
-        services.AddTransient<AppShell, AppShellViewModel>();
+        services.AddTransient<AppShell>();
+        services.AddTransient<AppShellViewModel>();
 
         // The startup, landing and market list pages pass needsNavigation false. The market tab
         // pages below pass true.
@@ -134,7 +132,10 @@ public static class ServiceCollectionExtensions
                 .WithRedirectUri(options.RedirectUri)
                 .WithB2CAuthority(options.BaseAddress + "/" + options.SignInPolicy)
                 .WithHttpClientFactory(new MsalHttpClientInterceptor(options))
-                .WithParentActivityOrWindow(() => Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
+#if ANDROID
+                .WithParentActivityOrWindow(() => Microsoft.Maui.ApplicationModel.Platform.CurrentActivity)
+#endif
+                ;
 
             return builder.Build();
         });

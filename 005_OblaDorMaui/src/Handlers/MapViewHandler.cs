@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.Widget;
 using OblaDor.Maui.Controls;
 using Microsoft.Maui.Handlers;
@@ -10,3 +11,4 @@ namespace OblaDor.Maui.Handlers;
 public abstract class MapViewHandler(IPropertyMapper mapper, CommandMapper? commandMapper = null) : ViewHandler<MapControl, FrameLayout>(mapper, commandMapper)
 {
 }
+#endif

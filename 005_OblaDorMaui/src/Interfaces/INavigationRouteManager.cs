@@ -1,6 +1,7 @@
 using OblaDor.Maui.Application.Common;
 using OblaDor.Maui.Application.Enums;
 using OblaDor.Maui.Enums;
+using TabType = OblaDor.Maui.Application.Enums.TabType;
 using OblaDor.Maui.ViewModels;
 using System;
 

@@ -3,7 +3,7 @@ namespace OblaDor.Maui.Services;
 
 using Application.Common;
 using Application.Enums;
-using Application.Interfaces.Managers;
+using TabType = OblaDor.Maui.Application.Enums.TabType;
 using Application.Navigation;
 
 using CommunityToolkit.Maui;
@@ -22,7 +22,6 @@ using Microsoft.Maui.Controls;
 using ViewModels;
 using Views;
 
-using BaseException = OblaDor.Maui.Core.Exceptions.BaseException;
 
 public class NavigationRouteManager : INavigationRouteManager
 {
@@ -44,9 +43,7 @@ public class NavigationRouteManager : INavigationRouteManager
     private static readonly Dictionary<string, QueryParameter>
         NonStringQueryParametersByName = new()
         {
-            { "BrandId", IntParameter },
-            { "MarketId", IntParameter },
-            { "MarketPlanItemId", IntParameter }
+            { "MarketId", IntParameter }
         };
 
     private readonly Dictionary<TabType, string> _tabRoutesByType = new()
@@ -116,8 +113,9 @@ public class NavigationRouteManager : INavigationRouteManager
         where TBaseContentPage : BaseContentPage<TBasePageModel>
         where TBasePageModel : BasePageModel
     {
-        // Register as a singleton.
-        services.AddSingleton<TBaseContentPage, TBasePageModel>();
+        // Register the page and its view model as singletons.
+        services.AddSingleton<TBaseContentPage>();
+        services.AddSingleton<TBasePageModel>();
         // Shell pages are only recorded here; they get no entry in the view-model maps, so
         // GetRelativeRoute does not resolve them.
         ShellNavigationRoutes.Add(new Tuple<string, bool>(absoluteRoute, isTab));

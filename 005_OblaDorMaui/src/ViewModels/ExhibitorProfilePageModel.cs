@@ -306,7 +306,7 @@ public partial class ExhibitorProfilePageModel(
                 { "ExhibitorLocationId", showroom!.floorMapId },
                 { "ShortChannelName", market.channel.channelShortName }
             };
-            appNavigation.SwitchTabs(TabType.ExploreMap, parameters);
+            appNavigation.SwitchTabs(TabType.Maps, parameters);
         }
         catch (Exception ex)
         {

@@ -6,6 +6,7 @@ using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Models;
 using Microsoft.Maui.Devices;
+using Microsoft.Extensions.Logging;
 using OperationCanceledException = System.OperationCanceledException;
 using Exception = System.Exception;
 using IAlertService = OblaDor.Maui.Interfaces.IAlertService;

@@ -6,7 +6,6 @@ using OblaDor.Maui.Controls;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Models;
-using OblaDor.Maui.ViewModels.Picker;
 using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;

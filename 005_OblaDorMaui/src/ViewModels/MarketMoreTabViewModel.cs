@@ -6,7 +6,6 @@ using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Application.Models;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Models;
-using OblaDor.Maui.ViewModels.Picker;
 using Microsoft.Extensions.Logging;
 
 namespace OblaDor.Maui.ViewModels

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Collections.ObjectModel;
 using OblaDor.Maui.Application.Common;
 using OblaDor.Maui.Application.Interfaces.Services;
-using OblaDor.Maui.Constants;
 using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Interfaces;

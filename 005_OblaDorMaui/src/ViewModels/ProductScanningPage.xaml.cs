@@ -7,7 +7,6 @@ using OblaDor.Maui.Application.Common;
 using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Interfaces;
-using OblaDor.Maui.Resources.Strings;
 using OblaDor.Maui.ViewModels;
 using BarcodeScanning;
 using CommunityToolkit.Mvvm.ComponentModel;

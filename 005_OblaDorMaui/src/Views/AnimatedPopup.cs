@@ -3,6 +3,7 @@ using CommunityToolkit.Maui.Core.Extensions;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Primitives;
 using Colors = Microsoft.Maui.Graphics.Colors;
+using LayoutAlignment = Microsoft.Maui.Primitives.LayoutAlignment;
 
 namespace OblaDor.Maui.Views;
 

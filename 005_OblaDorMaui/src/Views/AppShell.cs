@@ -58,6 +58,26 @@ public partial class AppShell : Microsoft.Maui.Controls.Shell
         }
     }
 
+    /// <summary>
+    /// Goes to a route that was put into the app state without navigating (AlreadyNavigated false);
+    /// AppNavigation marks the routes it navigates itself, so those are skipped.
+    /// </summary>
+    private async void AppStateManager_AppStateChanged(AppStateChangedEventArgs args)
+    {
+        try
+        {
+            if (!args.AppState.NavigationRoute.AlreadyNavigated)
+            {
+                args.AppState.NavigationRoute.AlreadyNavigated = true;
+                await NavigateAsync(args.AppState.NavigationRoute);
+            }
+        }
+        catch (Exception e)
+        {
+            _exceptionHandlerService.HandleThrownException(e);
+        }
+    }
+
     protected override void OnNavigated(ShellNavigatedEventArgs args)
     {
         // The base handler runs first, so the shell's current state is already updated before back

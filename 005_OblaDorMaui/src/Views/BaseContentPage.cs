@@ -68,6 +68,64 @@ where TBasePageModel : BasePageModel
         }
     }
 
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        _logger.LogTrace(LoggingConstants.ContentPageAppearing);
+
+        try
+        {
+            var firstAppearing = !hasAppeared;
+            hasAppeared = true;
+            await ViewModel.OnAppearing(firstAppearing);
+        }
+        catch (Exception e)
+        {
+            await HandleException(e);
+        }
+    }
+
+    protected override async void OnDisappearing()
+    {
+        base.OnDisappearing();
+        _logger.LogTrace(LoggingConstants.ContentPageDisappearing);
+
+        try
+        {
+            await ViewModel.OnDisappearing();
+        }
+        catch (Exception e)
+        {
+            await HandleException(e);
+        }
+    }
+
+    protected override async void OnNavigatedTo(NavigatedToEventArgs args)
+    {
+        base.OnNavigatedTo(args);
+
+        try
+        {
+            var firstNavigation = !hasBeenNavigatedTo;
+            hasBeenNavigatedTo = true;
+            await ViewModel.OnNavigatedTo(firstNavigation);
+        }
+        catch (Exception e)
+        {
+            await HandleException(e);
+        }
+    }
+
+    /// <summary>
+    /// For errors caught by the page's async void handlers: logged and passed to the exception handler.
+    /// </summary>
+    protected Task HandleException(Exception exception)
+    {
+        _logger.LogError(exception, "{Page} error", GetType().Name);
+        _exceptionHandlerService.HandleThrownException(exception);
+        return Task.CompletedTask;
+    }
+
     /// <summary>
     /// Updates the existing behavior in place rather than adding another one.
     /// </summary>

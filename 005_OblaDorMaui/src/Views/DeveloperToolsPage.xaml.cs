@@ -1,4 +1,3 @@
-using OblaDor.Maui.Core.Constants;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.ViewModels;
 using Microsoft.Extensions.Logging;

@@ -3,8 +3,10 @@ namespace OblaDor.Maui.Views;
 using System.Runtime.CompilerServices;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Interfaces;
+#if ANDROID
 using Android.Content;
 using Android.Util;
+#endif
 using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls.Shapes;
 using ViewModels;
@@ -214,6 +216,7 @@ public abstract class Drawer<TViewModel> : BaseContentPage<TViewModel>
 
     private double GetMaxHeight()
     {
+#if ANDROID
         //https://stackoverflow.com/questions/55147961/xamarin-android-get-screen-size-without-virtual-button-bar
         int sbHeightValue = 0;
         int nbHeightValue = 0;
@@ -238,6 +241,11 @@ public abstract class Drawer<TViewModel> : BaseContentPage<TViewModel>
         // device-independent units MAUI layout uses.
         return (DeviceDisplay.Current.MainDisplayInfo.Height - sbHeightValue - nbHeightValue) /
                DeviceDisplay.Current.MainDisplayInfo.Density;
+#else
+        // Without Android's status and navigation bar resources the whole display height is used.
+        return DeviceDisplay.Current.MainDisplayInfo.Height /
+               DeviceDisplay.Current.MainDisplayInfo.Density;
+#endif
     }
 
     public async Task Open()

@@ -16,7 +16,7 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
 			// yielding null.
 			var invertedBoolConverter = (IValueConverter)(this.Resources.TryGetValue("InvertedBoolConverter", out var resource)
 				? resource
-				: Application.Current?.Resources["InvertedBoolConverter"]);
+				: Microsoft.Maui.Controls.Application.Current?.Resources["InvertedBoolConverter"]);
 
 			// Bindings with source: this resolve against the page's ViewModel, while the two
 			// without a source use each item's binding context.

@@ -2,11 +2,24 @@ using OblaDor.Maui.ViewModels;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Core.Services;
 using Microsoft.Extensions.Logging;
+using OblaDor.Maui.Converters;
+using OblaDor.Maui.Models;
+using OblaDor.Maui.Selectors;
+using OblaDor.Maui.ViewsPartial;
+using CommunityToolkit.Maui.Converters;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Devices;
+using Microsoft.Maui.Graphics;
+using Syncfusion.Maui.Toolkit.PullToRefresh;
 
 namespace OblaDor.Maui.Views;
 
 public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabViewModel>
 {
+    private MarketHomeTabPage ThisMarketHomeTabPage;
+    private SfPullToRefresh PullToRefresh;
 
 	public MarketHomeTabPage(MarketHomeTabViewModel marketHomeViewModel,
 		IAppNavigation appNavigation, IExceptionHandlerService exceptionHandlerService,
@@ -22,5 +35,355 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
         // Restarting pull-to-refresh reloads the content through the same path as a manual pull,
         // so retry needs no separate load logic.
         PullToRefresh.StartRefreshing();
+    }
+
+    /// <summary>
+    /// Builds the page in code: templates and converters go into Resources first, so later
+    /// FindResource lookups and bindings can use them; missing keys fall back to application
+    /// resources.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        INameScope nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+        NameScope.SetNameScope(this, nameScope);
+        nameScope.RegisterName("ThisMarketHomeTabPage", this);
+        StyleId ??= "ThisMarketHomeTabPage";
+        ThisMarketHomeTabPage = this;
+
+        object FindResource(string key)
+        {
+            if (Resources.TryGetValue(key, out var value))
+                return value;
+            var application = Microsoft.Maui.Controls.Application.Current;
+            return application != null && application.Resources.TryGetValue(key, out value) ? value : null;
+        }
+
+        var unknownTemplate = new DataTemplate(new dc { root = this }.LoadDataTemplate);
+        var marketPlansTemplate = new DataTemplate(new dd { root = this }.LoadDataTemplate);
+        var iconPresetsTemplate = new DataTemplate(new de { root = this }.LoadDataTemplate);
+        var bigImageTemplate = new DataTemplate(new df { root = this }.LoadDataTemplate);
+        var featuredContentTemplate = new DataTemplate(new dg { root = this }.LoadDataTemplate);
+        var marketPlanCtaTemplate = new DataTemplate(new dh { root = this }.LoadDataTemplate);
+
+        var templateSelector = new MarketContentBlockTemplateSelector
+        {
+            DefaultTemplate = unknownTemplate,
+            MarketPlansTemplate = marketPlansTemplate,
+            IconPresetsTemplate = iconPresetsTemplate,
+            BigImageTemplate = bigImageTemplate,
+            FeaturedContentTemplate = featuredContentTemplate,
+            MarketPlanCtaTemplate = marketPlanCtaTemplate
+        };
+        var syncStatusConverter = new OneShotSyncStatusToProgressDoubleConverter();
+        var allTrueConverter = new VariableMultiValueConverter { ConditionType = MultiBindingCondition.All };
+        var anyTrueConverter = new VariableMultiValueConverter { ConditionType = MultiBindingCondition.Any };
+
+        Resources = new ResourceDictionary
+        {
+            { "UnknownTemplate", unknownTemplate },
+            { "MarketPlansTemplate", marketPlansTemplate },
+            { "IconPresetsTemplate", iconPresetsTemplate },
+            { "BigImageTemplate", bigImageTemplate },
+            { "FeaturedContentTemplate", featuredContentTemplate },
+            { "InvertedBoolConverter", new InvertedBoolConverter() },
+            { "MarketPlanCtaTemplate", marketPlanCtaTemplate },
+            { "MarketContentBlockTemplateSelector", templateSelector },
+            { "OneShotSyncStatusToProgressDoubleConverter", syncStatusConverter },
+            { "AllTrueConverter", allTrueConverter },
+            { "AnyTrueConverter", anyTrueConverter }
+        };
+
+        SetBinding(TitleProperty, new Binding("MarketViewModel.MarketId", stringFormat: "{0} - Home"));
+        SetValue(BackgroundColorProperty, FindResource("SecondaryBackgroundLight"));
+
+        var layoutGrid = new Grid
+        {
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
+        layoutGrid.SetValue(BackgroundColorProperty, FindResource("PrimaryBackgroundLight"));
+
+        var busyIndicator = new ActivityIndicator
+        {
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+        Grid.SetRow(busyIndicator, 0);
+        Grid.SetColumn(busyIndicator, 0);
+        Grid.SetRowSpan(busyIndicator, 4);
+        busyIndicator.SetBinding(IsVisibleProperty, new MultiBinding
+        {
+            Converter = anyTrueConverter,
+            Bindings =
+            {
+                new Binding("IsBusy"),
+                new Binding("IsMarketContentBlocksQueryRefreshing"),
+                new Binding("IsMarketPlanItemCardsQueryRefreshing")
+            }
+        });
+        busyIndicator.SetBinding(ActivityIndicator.IsRunningProperty, new MultiBinding
+        {
+            Converter = anyTrueConverter,
+            Bindings =
+            {
+                new Binding("IsBusy"),
+                new Binding("IsMarketContentBlocksQueryRefreshing"),
+                new Binding("IsMarketPlanItemCardsQueryRefreshing")
+            }
+        });
+        layoutGrid.Children.Add(busyIndicator);
+
+        var titleBar = new FakeTitleBarView();
+        Grid.SetRow(titleBar, 0);
+        titleBar.SetBinding(FakeTitleBarView.UserInitialsProperty, new Binding("UserInitials"));
+        titleBar.SetBinding(FakeTitleBarView.UserIsVisibleProperty, new Binding("UserIsVisible"));
+        titleBar.SetBinding(FakeTitleBarView.SelectedMarketIdProperty, new Binding("SelectedMarketId"));
+        titleBar.SetBinding(FakeTitleBarView.MarketLogoUrlProperty, new Binding("MarketLogoUrl"));
+        titleBar.SetBinding(FakeTitleBarView.BackCommandProperty, new Binding("BackCommand"));
+        titleBar.SetBinding(FakeTitleBarView.ShowScanAndGoCommandProperty, new Binding("ShowScanAndGoCommand"));
+        titleBar.SetBinding(FakeTitleBarView.ShowProfileCommandProperty, new Binding("ShowProfileCommand"));
+        layoutGrid.Children.Add(titleBar);
+
+        var syncProgressBar = new ProgressBar();
+        Grid.SetRow(syncProgressBar, 1);
+        syncProgressBar.SetBinding(IsVisibleProperty, new Binding("IsRefreshing"));
+        syncProgressBar.SetBinding(ProgressBar.ProgressProperty, new Binding("OneShotSyncStatus", converter: syncStatusConverter));
+        syncProgressBar.SetValue(ProgressBar.ProgressColorProperty, FindResource("OrangeBackgroundLight"));
+        syncProgressBar.HeightRequest = 5;
+        layoutGrid.Children.Add(syncProgressBar);
+
+        PullToRefresh = new SfPullToRefresh();
+        nameScope.RegisterName("PullToRefresh", PullToRefresh);
+        PullToRefresh.StyleId ??= "PullToRefresh";
+        Grid.SetRow(PullToRefresh, 2);
+        PullToRefresh.TransitionMode = PullToRefreshTransitionType.SlideOnTop;
+        PullToRefresh.SetBinding(SfPullToRefresh.IsRefreshingProperty, new Binding("IsRefreshing"));
+        PullToRefresh.SetBinding(SfPullToRefresh.RefreshCommandProperty, new Binding("RefreshCommand"));
+        PullToRefresh.SetValue(BackgroundColorProperty, FindResource("SecondaryBackgroundLight"));
+        PullToRefresh.PullingViewTemplate = new DataTemplate(new di { root = this }.LoadDataTemplate);
+        PullToRefresh.RefreshingViewTemplate = new DataTemplate(new dj { root = this }.LoadDataTemplate);
+
+        var contentBlocksView = new CollectionView
+        {
+            ItemSizingStrategy = ItemSizingStrategy.MeasureAllItems,
+            ItemTemplate = templateSelector,
+            SelectionMode = SelectionMode.None,
+            VerticalScrollBarVisibility = ScrollBarVisibility.Never
+        };
+        contentBlocksView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("MarketContentBlocks"));
+
+        var noInternetView = new NoInternetConnectionView();
+        noInternetView.TryAgainTapped += Button_OnTryAgainClicked;
+        noInternetView.SetBinding(IsVisibleProperty, new MultiBinding
+        {
+            Converter = allTrueConverter,
+            Bindings =
+            {
+                new Binding("IsNotBusy"),
+                new Binding("IsMarketContentBlocksQueryNotRefreshing"),
+                new Binding("IsMarketPlanItemCardsQueryNotRefreshing")
+            }
+        });
+        contentBlocksView.EmptyView = noInternetView;
+
+        var headerSpacer = new BoxView();
+        headerSpacer.SetValue(BoxView.ColorProperty, FindResource("SecondaryBackgroundLight"));
+        headerSpacer.HeightRequest = DeviceInfo.Platform == DevicePlatform.iOS ? 24d : 0d;
+        contentBlocksView.Header = headerSpacer;
+
+        contentBlocksView.ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Vertical) { ItemSpacing = 24 };
+
+        PullToRefresh.PullableContent = contentBlocksView;
+        layoutGrid.Children.Add(PullToRefresh);
+
+        var tabBar = new FakeTabBarView();
+        Grid.SetRow(tabBar, 3);
+        tabBar.SetBinding(FakeTabBarView.SelectedTabProperty, new Binding("SelectedTab"));
+        tabBar.SetBinding(FakeTabBarView.TabTappedCommandProperty, new Binding("TabTappedCommand"));
+        layoutGrid.Children.Add(tabBar);
+
+        Content = layoutGrid;
+    }
+
+    // Template loaders used by InitializeComponent: each realizes one item of the template built
+    // by the matching Create... method below (or in a kept piece of this class).
+    private sealed class dc
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreateUnknownBlockTemplate().CreateContent();
+    }
+
+    private sealed class dd
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreateContentBlockCardTemplate().CreateContent();
+    }
+
+    private sealed class de
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.LoadDataTemplate();
+    }
+
+    private sealed class df
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreateBigImageBlockTemplate().CreateContent();
+    }
+
+    private sealed class dg
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreateFeaturedContentBlockTemplate().CreateContent();
+    }
+
+    private sealed class dh
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreateBigImageCardTemplate().CreateContent();
+    }
+
+    private sealed class di
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreatePullToRefreshLabel();
+    }
+
+    private sealed class dj
+    {
+        public MarketHomeTabPage root;
+
+        public object LoadDataTemplate() => root.CreatePullToRefreshLabel();
+    }
+
+    // A block of a type this app does not know shows its type name, so it is visible but harmless.
+    private DataTemplate CreateUnknownBlockTemplate()
+    {
+        return new DataTemplate(() =>
+        {
+            var label = new Label();
+            // A null TypeString still shows some text, so the label never renders empty.
+            label.SetBinding(Label.TextProperty, new Binding(nameof(MarketContentBlockModel.TypeString), stringFormat: "Unknown MarketContentBlockType: {0}")
+            {
+                TargetNullValue = "null"
+            });
+            label.SetDynamicResource(Label.TextColorProperty, "OrangeBackgroundLight");
+            label.FontFamily = "CentraSelvelix-Book";
+            label.FontSize = 10;
+            return label;
+        });
+    }
+
+   private DataTemplate CreateContentBlockCardTemplate()
+   {
+      return new DataTemplate(() =>
+      {
+         var cardView = new MarketPlanCardView
+         {
+            Padding = new Thickness(7,
+               0,
+               0,
+               0),
+         };
+
+         cardView.SetBinding(MarketPlanCardView.HeaderProperty,
+            nameof(MarketContentBlockModel.Header));
+         cardView.SetBinding(MarketPlanCardView.UriTextProperty,
+            nameof(MarketContentBlockModel.UriText));
+         // These bindings use the page as their source because the item's BindingContext is a
+         // content block, which has no commands or card list.
+         cardView.SetBinding(MarketPlanCardView.HasItemsProperty,
+            new Binding("ViewModel.HasMarketPlanItemCards", source: this));
+         cardView.SetBinding(MarketPlanCardView.LoadDataCommandProperty,
+            new Binding("ViewModel.LoadMarketPlanCardViewDataCommand", source: this));
+         cardView.SetBinding(MarketPlanCardView.CtaCommandProperty,
+            new Binding("ViewModel.GoToUriCommand", source: this));
+         cardView.SetBinding(MarketPlanCardView.CtaCommandParameterProperty,
+            nameof(MarketContentBlockModel.MarketContentBlockUri));
+         cardView.SetBinding(MarketPlanCardView.MarketPlanItemCardsProperty,
+            new Binding("ViewModel.MarketPlanItemCards", source: this));
+         cardView.SetBinding(MarketPlanCardView.TappedMarketPlanItemCardCommandProperty,
+            new Binding("ViewModel.GoToExhibitorCommand", source: this));
+
+         return cardView;
+      });
+   }
+
+    object LoadDataTemplate()
+    {
+        var iconPresetsCardView = new IconPresetsCardView
+        {
+            Padding = new Thickness(12, 0, 0, 0)
+        };
+
+        iconPresetsCardView.SetBinding(IconPresetsCardView.HeaderProperty, new Binding(nameof(MarketContentBlockModel.Header)));
+        iconPresetsCardView.SetBinding(IconPresetsCardView.UriTextProperty, new Binding(nameof(MarketContentBlockModel.UriText)));
+        // Commands bind to the page, not the item, because each card's BindingContext is a
+        // MarketContentBlockModel; the path resolves ViewModel.GoToUriCommand on the page.
+        iconPresetsCardView.SetBinding(IconPresetsCardView.CtaCommandProperty, new Binding($"{nameof(ViewModel)}.{nameof(ViewModel.GoToUriCommand)}", source: ThisMarketHomeTabPage));
+        // The card's link passes the block's MarketContentBlockUri as the command parameter.
+        iconPresetsCardView.SetBinding(IconPresetsCardView.CtaCommandParameterProperty, new Binding(nameof(MarketContentBlockModel.MarketContentBlockUri)));
+        iconPresetsCardView.SetBinding(IconPresetsCardView.IconPresetsProperty, new Binding(nameof(MarketContentBlockModel.IconPresets)));
+        iconPresetsCardView.SetBinding(IconPresetsCardView.TappedIconPresetCommandProperty, new Binding($"{nameof(ViewModel)}.{nameof(ViewModel.GoToIconPresetCommand)}", source: ThisMarketHomeTabPage));
+
+        return iconPresetsCardView;
+    }
+
+    // Large image card for a content block; tapping the image runs the view model's GoToUriCommand.
+    private DataTemplate CreateBigImageBlockTemplate()
+    {
+        // The factory runs once per realized item, so each card gets its own bindings and view
+        // instance.
+        return new DataTemplate(() =>
+        {
+            var bigImageCard = new BigImageCardView();
+            bigImageCard.SetBinding(BigImageCardView.HeaderProperty, nameof(MarketContentBlockModel.Header));
+            // The command binds to this page's ViewModel rather than the card's
+            // BindingContext, because each card's context is a MarketContentBlockModel, which
+            // has no GoToUriCommand.
+            bigImageCard.SetBinding(BigImageCardView.ImageCommandProperty, new Binding("ViewModel.GoToUriCommand", source: this));
+            // The block's own URI is what the command receives when the image is tapped.
+            bigImageCard.SetBinding(BigImageCardView.ImageCommandParameterProperty, nameof(MarketContentBlockModel.MarketContentBlockUri));
+            bigImageCard.SetBinding(BigImageCardView.ImageUriProperty, nameof(MarketContentBlockModel.ImageUri));
+            return bigImageCard;
+        });
+    }
+
+    private Label CreatePullToRefreshLabel()
+    {
+        var label = new Label
+        {
+            Text = "Pull to Refresh",
+            FontSize = 12,
+            FontFamily = "CentraSelvelix-Book",
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+        label.TextColor = FindResource("SecondaryForegroundLight") as Color;
+        return label;
+    }
+
+    /// <summary>
+    /// Page resources override application resources. Returns null when neither has the key.
+    /// </summary>
+    private object FindResource(string key)
+    {
+        if (Resources != null && Resources.TryGetValue(key, out var value))
+            return value;
+        if (Microsoft.Maui.Controls.Application.Current?.Resources != null && Microsoft.Maui.Controls.Application.Current.Resources.TryGetValue(key, out value))
+            return value;
+        return null;
     }
 }

@@ -1,6 +1,7 @@
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.ViewModels;
+using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Layouts;
@@ -16,9 +17,9 @@ public partial class MarketPlanAllTabPage : BaseMarketTabContentPage<MarketPlanA
     private SwipeView openSwipeView;
 
     public MarketPlanAllTabPage(MarketPlanAllTabViewModel marketPlanAllTabViewModel,
-    IAppNavigation appNavigation, IExceptionHandlerService exceptionHandlerService
-    )
-        : base(marketPlanAllTabViewModel, appNavigation, exceptionHandlerService)
+    IAppNavigation appNavigation, IExceptionHandlerService exceptionHandlerService,
+    ILogger<MarketPlanAllTabPage> logger)
+        : base(marketPlanAllTabViewModel, appNavigation, exceptionHandlerService, logger)
     {
         InitializeComponent();
     }

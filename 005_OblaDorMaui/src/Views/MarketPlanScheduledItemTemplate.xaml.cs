@@ -11,4 +11,24 @@ public partial class MarketPlanScheduledItemTemplate
         // Builds the swipe card from its XAML; the card binds to a MarketPlanItemCard.
         this.InitializeComponent();
     }
+
+    /// <summary>
+    /// The card's SwipeView once a swipe on it has started; stays null until then.
+    /// </summary>
+    private SwipeView openSwipeView;
+
+    private void SwipeView_SwipeStarted(object sender, SwipeStartedEventArgs e)
+    {
+        openSwipeView = (SwipeView)sender;
+    }
+
+    private void MarkAsVisited_Tapped(object sender, TappedEventArgs e)
+    {
+        // The command marks the item as visited; the swipe actions are closed so the card shows
+        // its new state.
+        if (openSwipeView != null)
+        {
+            openSwipeView.Close(true);
+        }
+    }
 }

@@ -2,6 +2,7 @@ using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Services;
 using OblaDor.Maui.ViewModels;
+using Microsoft.Extensions.Logging;
 
 namespace OblaDor.Maui.Views
 {
@@ -11,8 +12,8 @@ namespace OblaDor.Maui.Views
         /// Last SwipeView whose swipe started; the only one the page closes.
         /// </summary>
         SwipeView openSwipeView;
-        public MarketPlanScheduledTabPage(MarketPlanScheduledTabViewModel marketPlanScheduledTabViewModel, IAppNavigation appNavigation, IExceptionHandlerService exceptionHandlerService)
-        : base(marketPlanScheduledTabViewModel, appNavigation, exceptionHandlerService)
+        public MarketPlanScheduledTabPage(MarketPlanScheduledTabViewModel marketPlanScheduledTabViewModel, IAppNavigation appNavigation, IExceptionHandlerService exceptionHandlerService, ILogger<MarketPlanScheduledTabPage> logger)
+        : base(marketPlanScheduledTabViewModel, appNavigation, exceptionHandlerService, logger)
         {
             InitializeComponent();
         }

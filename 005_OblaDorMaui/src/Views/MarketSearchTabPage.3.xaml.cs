@@ -24,7 +24,7 @@ public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearch
         if (Resources.TryGetValue(key, out var value))
             return value;
 
-        return Application.Current != null && Application.Current.Resources.TryGetValue(key, out value) ? value : null;
+        return Microsoft.Maui.Controls.Application.Current != null && Microsoft.Maui.Controls.Application.Current.Resources.TryGetValue(key, out value) ? value : null;
     }
 
     /// <summary>
