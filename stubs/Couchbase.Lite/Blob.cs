@@ -27,11 +27,11 @@ public sealed class Blob
         Length = (int)Values.AsLong(properties.GetValueOrDefault("length"));
     }
 
-    public string ContentType { get; }
+    internal string ContentType { get; }
 
-    public int Length { get; }
+    internal int Length { get; }
 
-    public string Digest { get; }
+    internal string Digest { get; }
 
     /// <summary>The bytes, or null when they are not in the blob store.</summary>
     public byte[]? Content => _content ??= _database?.ReadBlob(Digest);

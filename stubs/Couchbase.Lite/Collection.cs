@@ -4,10 +4,10 @@ using System.Text.Json;
 
 namespace Couchbase.Lite;
 
+/// <summary>How Save treats a concurrent change: the stand-in always lets the last write win.</summary>
 public enum ConcurrencyControl
 {
-    LastWriteWins,
-    FailOnConflict
+    LastWriteWins
 }
 
 public sealed class CollectionChangedEventArgs : EventArgs
@@ -91,7 +91,7 @@ public sealed class Collection
 
     public Scope Scope { get; }
 
-    public Database Database { get; }
+    internal Database Database { get; }
 
     /// <summary>"scope.name".</summary>
     public string FullName => $"{Scope.Name}.{Name}";
@@ -111,7 +111,7 @@ public sealed class Collection
             {
                 return null;
             }
-            return new Document(id, this) { RevisionID = record.Rev, Sequence = (ulong)record.Seq };
+            return new Document(id, this);
         }
     }
 
@@ -125,17 +125,10 @@ public sealed class Collection
             var body = (Dictionary<string, object?>)Values.ToInternal(document.Data, Database)!;
             var id = string.IsNullOrEmpty(document.Id) ? "-" + Guid.NewGuid().ToString("N") : document.Id;
             Records.TryGetValue(id, out var existing);
-            if (concurrencyControl == ConcurrencyControl.FailOnConflict && existing is { Deleted: false } &&
-                existing.Rev != document.RevisionID)
-            {
-                return false;
-            }
             var record = new DocumentRecord(id, DocumentRecord.NextRev(existing, body), Database.NextSequence(),
                 Deleted: false, Local: true, existing?.RemoteRev, body);
             Records[id] = record;
             document.Id = id;
-            document.RevisionID = record.Rev;
-            document.Sequence = (ulong)record.Seq;
             document.Collection = this;
             Database.Changed(this, [id]);
             return true;
@@ -158,7 +151,7 @@ public sealed class Collection
     }
 
     /// <summary>Indexes only speed up real queries; the stand-in records the name.</summary>
-    public void CreateIndex(string name, Query.IIndex index)
+    public void CreateIndex(string name, Query.IValueIndex index)
     {
         ArgumentException.ThrowIfNullOrEmpty(name);
         ArgumentNullException.ThrowIfNull(index);

@@ -15,7 +15,7 @@ public static class Service
         [typeof(IDefaultDirectoryResolver)] = () => new DefaultDirectoryResolver()
     };
 
-    public static void Register<T>(Func<T> factory) where T : class
+    internal static void Register<T>(Func<T> factory) where T : class
     {
         lock (Factories) Factories[typeof(T)] = factory;
     }

@@ -22,16 +22,16 @@ public sealed class Scope
 
     public string Name { get; }
 
-    public Database Database { get; }
+    internal Database Database { get; }
 }
 
 /// <summary>
 /// A database of scopes and collections, held in memory and written through to
 /// {Directory}/{Name}.cblite2/db.json (blob bytes in Attachments/) after every change, once per InBatch.
 /// </summary>
-public sealed class Database : IDisposable
+public sealed class Database
 {
-    public const string DefaultScopeName = "_default";
+    internal const string DefaultScopeName = "_default";
 
     private readonly Dictionary<string, Collection> _collections = [];
     private readonly Dictionary<string, Scope> _scopes = [];
@@ -60,7 +60,7 @@ public sealed class Database : IDisposable
     public string Name { get; }
 
     /// <summary>The database's folder.</summary>
-    public string Path { get; }
+    internal string Path { get; }
 
     internal object Sync { get; } = new();
 
@@ -138,8 +138,6 @@ public sealed class Database : IDisposable
         }
         Log.Write(LogLevel.Info, LogDomain.Database, $"Closed database {Name}");
     }
-
-    public void Dispose() => Close();
 
     // ---- internals for Collection and Replicator (callers hold Sync)
 

@@ -3,15 +3,10 @@ using System.Collections;
 
 namespace Couchbase.Lite;
 
-/// <summary>Read access to a dictionary: nested dictionaries come back as DictionaryObject, arrays as ArrayObject.</summary>
+/// <summary>Read access to a dictionary: nested dictionaries come back as DictionaryObject, arrays as ArrayObject,
+/// blobs as Blob; the typed getters coerce as Couchbase Lite does (missing or mismatched → 0, false or null).</summary>
 public interface IDictionaryObject : IEnumerable<KeyValuePair<string, object?>>
 {
-    int Count { get; }
-
-    ICollection<string> Keys { get; }
-
-    bool Contains(string key);
-
     object? GetValue(string key);
 
     string? GetString(string key);
@@ -29,35 +24,16 @@ public interface IDictionaryObject : IEnumerable<KeyValuePair<string, object?>>
     DateTimeOffset GetDate(string key);
 
     Blob? GetBlob(string key);
-
-    ArrayObject? GetArray(string key);
-
-    DictionaryObject? GetDictionary(string key);
-
-    Dictionary<string, object?> ToDictionary();
 }
 
 /// <summary>Read access to an array by index.</summary>
 public interface IArray : IEnumerable<object?>
 {
-    int Count { get; }
-
     object? GetValue(int index);
-
-    string? GetString(int index);
 
     int GetInt(int index);
 
-    long GetLong(int index);
-
-    double GetDouble(int index);
-
-    bool GetBoolean(int index);
-
-    ArrayObject? GetArray(int index);
-
-    DictionaryObject? GetDictionary(int index);
-
+    /// <summary>The items as plain .NET values (nested dictionaries and lists, blobs as Blob).</summary>
     List<object?> ToList();
 }
 
@@ -73,12 +49,6 @@ public class DictionaryObject : IDictionaryObject
     internal Dictionary<string, object?> Data { get; }
 
     internal Database? Database { get; }
-
-    public int Count => Data.Count;
-
-    public ICollection<string> Keys => Data.Keys;
-
-    public bool Contains(string key) => Data.ContainsKey(key);
 
     private object? Raw(string key) => Data.GetValueOrDefault(key);
 
@@ -99,12 +69,6 @@ public class DictionaryObject : IDictionaryObject
     public DateTimeOffset GetDate(string key) => Values.AsDate(Raw(key));
 
     public Blob? GetBlob(string key) => GetValue(key) as Blob;
-
-    public ArrayObject? GetArray(string key) => GetValue(key) as ArrayObject;
-
-    public DictionaryObject? GetDictionary(string key) => GetValue(key) as DictionaryObject;
-
-    public Dictionary<string, object?> ToDictionary() => (Dictionary<string, object?>)Values.ToPlain(Data, Database)!;
 
     public IEnumerator<KeyValuePair<string, object?>> GetEnumerator() =>
         Data.Select(kv => new KeyValuePair<string, object?>(kv.Key, Values.ToPublic(kv.Value, Database))).GetEnumerator();
@@ -127,25 +91,9 @@ public class ArrayObject : IArray
 
     internal Database? Database { get; }
 
-    public int Count => Data.Count;
+    public object? GetValue(int index) => Values.ToPublic(index >= 0 && index < Data.Count ? Data[index] : null, Database);
 
-    private object? Raw(int index) => index >= 0 && index < Data.Count ? Data[index] : null;
-
-    public object? GetValue(int index) => Values.ToPublic(Raw(index), Database);
-
-    public string? GetString(int index) => Raw(index) as string;
-
-    public int GetInt(int index) => (int)Values.AsLong(Raw(index));
-
-    public long GetLong(int index) => Values.AsLong(Raw(index));
-
-    public double GetDouble(int index) => Values.AsDouble(Raw(index));
-
-    public bool GetBoolean(int index) => Values.AsBoolean(Raw(index));
-
-    public ArrayObject? GetArray(int index) => GetValue(index) as ArrayObject;
-
-    public DictionaryObject? GetDictionary(int index) => GetValue(index) as DictionaryObject;
+    public int GetInt(int index) => (int)Values.AsLong(index >= 0 && index < Data.Count ? Data[index] : null);
 
     public List<object?> ToList() => (List<object?>)Values.ToPlain(Data, Database)!;
 
@@ -167,11 +115,7 @@ public class Document : IDisposable
 
     public string Id { get; internal set; }
 
-    public Collection? Collection { get; internal set; }
-
-    public string? RevisionID { get; internal set; }
-
-    public ulong Sequence { get; internal set; }
+    internal Collection? Collection { get; set; }
 
     public void Dispose()
     {

@@ -20,35 +20,23 @@ public enum CouchbaseLiteError
     RemoteError
 }
 
-/// <summary>Where an error came from.</summary>
-public enum CouchbaseLiteErrorType
-{
-    CouchbaseLite,
-    POSIX,
-    Network,
-    WebSocket
-}
-
 public abstract class CouchbaseException : Exception
 {
-    protected CouchbaseException(CouchbaseLiteErrorType domain, CouchbaseLiteError error, string message, Exception? inner = null)
+    protected CouchbaseException(CouchbaseLiteError error, string message, Exception? inner = null)
         : base(message, inner)
     {
-        Domain = domain;
         Error = error;
     }
 
     public CouchbaseLiteError Error { get; }
 
-    public CouchbaseLiteErrorType Domain { get; }
-
-    public override string ToString() => $"{GetType().Name} ({Domain}/{Error}): {Message}";
+    public override string ToString() => $"{GetType().Name} ({Error}): {Message}";
 }
 
 public sealed class CouchbaseLiteException : CouchbaseException
 {
     public CouchbaseLiteException(CouchbaseLiteError error, string message, Exception? inner = null)
-        : base(CouchbaseLiteErrorType.CouchbaseLite, error, message, inner)
+        : base(error, message, inner)
     {
     }
 }
@@ -56,7 +44,7 @@ public sealed class CouchbaseLiteException : CouchbaseException
 public sealed class CouchbaseNetworkException : CouchbaseException
 {
     public CouchbaseNetworkException(CouchbaseLiteError error, string message, Exception? inner = null)
-        : base(CouchbaseLiteErrorType.Network, error, message, inner)
+        : base(error, message, inner)
     {
     }
 }

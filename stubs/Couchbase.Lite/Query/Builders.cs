@@ -48,11 +48,7 @@ public interface ISortOrder : IOrdering
     IOrdering Descending();
 }
 
-public interface IIndex
-{
-}
-
-public interface IValueIndex : IIndex
+public interface IValueIndex
 {
 }
 

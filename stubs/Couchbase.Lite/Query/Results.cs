@@ -3,7 +3,7 @@ using System.Collections;
 
 namespace Couchbase.Lite.Query;
 
-/// <summary>One result row: columns by name (IDictionaryObject) and by index (IArray).</summary>
+/// <summary>One result row: columns by name (IDictionaryObject; a MISSING column has no key) and by index (IArray).</summary>
 public sealed class Result : IDictionaryObject, IArray
 {
     private readonly string[] _names;
@@ -17,28 +17,19 @@ public sealed class Result : IDictionaryObject, IArray
         _database = database;
     }
 
-    public int Count => _values.Length;
-
-    /// <summary>Names of the columns that have a value (a MISSING column has no key).</summary>
-    public ICollection<string> Keys => [.. _names.Where((_, i) => !IsMissing(i)).Distinct()];
-
-    public bool Contains(string key) => IndexOf(key) >= 0;
-
     private bool IsMissing(int index) => ReferenceEquals(_values[index], Values.Missing);
 
-    private int IndexOf(string key)
+    private object? Raw(string key)
     {
         for (var i = 0; i < _names.Length; i++)
         {
             if (_names[i] == key && !IsMissing(i))
             {
-                return i;
+                return _values[i];
             }
         }
-        return -1;
+        return null;
     }
-
-    private object? Raw(string key) => IndexOf(key) is var i and >= 0 ? _values[i] : null;
 
     private object? Raw(int index) => index >= 0 && index < _values.Length && !IsMissing(index) ? _values[index] : null;
 
@@ -66,34 +57,16 @@ public sealed class Result : IDictionaryObject, IArray
 
     public object? GetValue(int index) => Values.ToPublic(Raw(index), _database);
 
-    public string? GetString(int index) => Raw(index) as string;
-
     public int GetInt(int index) => (int)Values.AsLong(Raw(index));
-
-    public long GetLong(int index) => Values.AsLong(Raw(index));
-
-    public double GetDouble(int index) => Values.AsDouble(Raw(index));
-
-    public bool GetBoolean(int index) => Values.AsBoolean(Raw(index));
-
-    public ArrayObject? GetArray(int index) => GetValue(index) as ArrayObject;
-
-    public DictionaryObject? GetDictionary(int index) => GetValue(index) as DictionaryObject;
-
-    public Dictionary<string, object?> ToDictionary()
-    {
-        var dictionary = new Dictionary<string, object?>();
-        foreach (var key in Keys)
-        {
-            dictionary[key] = Values.ToPlain(Raw(key), _database);
-        }
-        return dictionary;
-    }
 
     public List<object?> ToList() => [.. _values.Select(v => Values.ToPlain(v, _database))];
 
     IEnumerator<KeyValuePair<string, object?>> IEnumerable<KeyValuePair<string, object?>>.GetEnumerator() =>
-        Keys.Select(key => new KeyValuePair<string, object?>(key, GetValue(key))).GetEnumerator();
+        _names.Select((name, i) => (name, i))
+            .Where(c => !IsMissing(c.i))
+            .DistinctBy(c => c.name)
+            .Select(c => new KeyValuePair<string, object?>(c.name, Values.ToPublic(_values[c.i], _database)))
+            .GetEnumerator();
 
     IEnumerator<object?> IEnumerable<object?>.GetEnumerator() =>
         Enumerable.Range(0, _values.Length).Select(GetValue).GetEnumerator();
@@ -104,7 +77,7 @@ public sealed class Result : IDictionaryObject, IArray
         "{" + string.Join(", ", _names.Select((n, i) => $"{n}: {(IsMissing(i) ? "MISSING" : Values.ToJson(_values[i]))}")) + "}";
 }
 
-public interface IResultSet : IEnumerable<Result>, IDisposable
+public interface IResultSet : IDisposable
 {
     /// <summary>All rows, as a new list on every call.</summary>
     List<Result> AllResults();
@@ -113,10 +86,6 @@ public interface IResultSet : IEnumerable<Result>, IDisposable
 internal sealed class ResultSet(List<Result> results) : IResultSet
 {
     public List<Result> AllResults() => [.. results];
-
-    public IEnumerator<Result> GetEnumerator() => results.GetEnumerator();
-
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
     public void Dispose()
     {

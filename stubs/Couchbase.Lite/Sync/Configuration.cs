@@ -20,7 +20,7 @@ public sealed class URLEndpoint : IEndpoint
         Url = url;
     }
 
-    public Uri Url { get; }
+    internal Uri Url { get; }
 
     public override string ToString() => Url.ToString();
 }
@@ -38,9 +38,9 @@ public sealed class BasicAuthenticator : Authenticator
         Password = password;
     }
 
-    public string Username { get; }
+    internal string Username { get; }
 
-    public string Password { get; }
+    internal string Password { get; }
 
     internal override void Apply(HttpRequestMessage request) =>
         request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue(
@@ -73,7 +73,7 @@ public sealed class ReplicatorConfiguration
         Target = target;
     }
 
-    public IEndpoint Target { get; }
+    internal IEndpoint Target { get; }
 
     public ReplicatorType ReplicatorType { get; set; } = ReplicatorType.PushAndPull;
 

@@ -60,7 +60,12 @@ public sealed class Replicator : IDisposable
     {
         lock (_sync)
         {
-            _cancellation?.Cancel();
+            // A replicator that is not running is already Stopped and announces nothing.
+            if (_cancellation is null)
+            {
+                return;
+            }
+            _cancellation.Cancel();
             _cancellation = null;
             var run = ++_run;
             SetStatus(run, ReplicatorActivityLevel.Stopped, null);
