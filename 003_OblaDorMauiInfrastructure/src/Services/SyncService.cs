@@ -108,8 +108,7 @@ namespace OblaDor.Maui.Infrastructure.Services
                 {
                     if (_buyerRegistrationsOneShotSyncStatusByProfileId.TryGetValue(profileId, out var buyerRegistrationstatus))
                     {
-                        status.Total += buyerRegistrationstatus.Total;
-                        status.Completed += buyerRegistrationstatus.Completed;
+                        status = new Application.Models.SyncStatus(status.Status, status.Completed + buyerRegistrationstatus.Completed, status.Total + buyerRegistrationstatus.Total, status.Error, status.SyncChannelConfiguration, status.IsCancelled);
                     }
 
                     updateProgressAction(status);
@@ -119,8 +118,7 @@ namespace OblaDor.Maui.Infrastructure.Services
                 {
                     if (_marketsOneShotSyncStatus != null)
                     {
-                        status.Total += _marketsOneShotSyncStatus.Total;
-                        status.Completed += _marketsOneShotSyncStatus.Completed;
+                        status = new Application.Models.SyncStatus(status.Status, status.Completed + _marketsOneShotSyncStatus.Completed, status.Total + _marketsOneShotSyncStatus.Total, status.Error, status.SyncChannelConfiguration, status.IsCancelled);
                     }
 
                     updateProgressAction(status);
@@ -163,8 +161,7 @@ namespace OblaDor.Maui.Infrastructure.Services
                 {
                     if (_publicMarketDetailsOneShotSyncStatusByMarketId.TryGetValue(marketId, out var publicMarketDetailsStatus))
                     {
-                        status.Total += publicMarketDetailsStatus.Total;
-                        status.Completed += publicMarketDetailsStatus.Completed;
+                        status = new Application.Models.SyncStatus(status.Status, status.Completed + publicMarketDetailsStatus.Completed, status.Total + publicMarketDetailsStatus.Total, status.Error, status.SyncChannelConfiguration, status.IsCancelled);
                     }
                     updateProgressAction(status);
                 }),
@@ -173,8 +170,7 @@ namespace OblaDor.Maui.Infrastructure.Services
                 {
                     if (_buyerMarketOneShotSyncStatusByProfileId.TryGetValue(profileAndMarketId, out var syncStatus))
                     {
-                        status.Total += syncStatus.Total;
-                        status.Completed += syncStatus.Completed;
+                        status = new Application.Models.SyncStatus(status.Status, status.Completed + syncStatus.Completed, status.Total + syncStatus.Total, status.Error, status.SyncChannelConfiguration, status.IsCancelled);
                     }
                     updateProgressAction(status);
                 }),
