@@ -59,6 +59,23 @@ namespace OblaDor.Maui
             return new Window(appShell);
         }
 
+        /// <summary>
+        /// App links (the oblador scheme) go to the app's navigation, which opens or keeps them pending.
+        /// </summary>
+        protected override async void OnAppLinkRequestReceived(Uri uri)
+        {
+            base.OnAppLinkRequestReceived(uri);
+
+            try
+            {
+                await _serviceProvider.GetRequiredService<Interfaces.IAppNavigation>().OpenUriAsync(uri.ToString());
+            }
+            catch (Exception e)
+            {
+                _logger.LogError(e, "Could not open the app link {Uri}", uri);
+            }
+        }
+
         protected override void OnSleep()
         {
             _logger.LogInformation("Application pausing");

@@ -1,3 +1,4 @@
+using OblaDor.Maui.Application.Constants;
 using OblaDor.Maui.Application.Interfaces.Repositories;
 using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Application.Models;
@@ -150,10 +151,11 @@ namespace OblaDor.Maui.Application.Services
                     // Each dynamic filter record can contribute up to four groups in this fixed
                     // order; several records each add their own groups, so same-named groups can
                     // repeat.
-                    TryAddFilterData(dynamicFilterModel.Filter.styles, ref filtersData);
-                    TryAddFilterData(dynamicFilterModel.Filter.pricePoints, ref filtersData);
-                    TryAddFilterData(dynamicFilterModel.Filter.exhibitorBuyingPreferences, ref filtersData);
-                    TryAddFilterData(dynamicFilterModel.Filter.specialProductServiceOfferings, ref filtersData);
+                    // Each group is named for the exhibitor field it filters, the name BrandRepository matches.
+                    TryAddFilterData(FilterNames.Style, dynamicFilterModel.Filter.styles, ref filtersData);
+                    TryAddFilterData(FilterNames.PricePoint, dynamicFilterModel.Filter.pricePoints, ref filtersData);
+                    TryAddFilterData(FilterNames.ShowroomDetails, dynamicFilterModel.Filter.exhibitorBuyingPreferences, ref filtersData);
+                    TryAddFilterData(FilterNames.ProductAttributes, dynamicFilterModel.Filter.specialProductServiceOfferings, ref filtersData);
                 }
             }
 
@@ -164,7 +166,7 @@ namespace OblaDor.Maui.Application.Services
         /// The list is only appended to, never reassigned, so ref has no effect beyond passing the
         /// list.
         /// </summary>
-        private static void TryAddFilterData(NamedItemCollection itemCollection, ref List<FilterData> filterCollection)
+        private static void TryAddFilterData(string filterName, NamedItemCollection itemCollection, ref List<FilterData> filterCollection)
         {
             // A collection needs both a display name and at least one non-empty item to become a
             // filter group.
@@ -172,7 +174,7 @@ namespace OblaDor.Maui.Application.Services
             {
                 if (itemCollection.items is string[] items && items.Length > 0)
                 {
-                    var filterData = new FilterData(itemCollection.displayName, FilterType.FirstTwo);
+                    var filterData = new FilterData(filterName, FilterType.FirstTwo);
 
                     foreach (var item in itemCollection.items)
                     {

@@ -3,6 +3,8 @@ using CommunityToolkit.Maui;
 
 namespace OblaDor.Maui.Converters;
 
+using Application = Microsoft.Maui.Controls.Application;
+
 public class AnyFilterSelectedToColorConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

@@ -2,6 +2,8 @@ using System.Globalization;
 
 namespace OblaDor.Maui.Converters;
 
+using Application = Microsoft.Maui.Controls.Application;
+
 public class FilterCountToTextColorConverter : IValueConverter
 {
     private const string FilterButtonParameter = "IsFilterButton";

@@ -19,11 +19,11 @@ public class OneShotSyncStatusToProgressTextConverter : IValueConverter
                     text = "Connecting";
                     break;
 
-                case SyncReplicatorStatus.Connected:
+                case SyncReplicatorStatus.Idle:
                     text = string.Empty; // Bis die Synchronisation tatsächlich beginnt, muss der Text leer sein
                     break;
 
-                case SyncReplicatorStatus.Synchronizing:
+                case SyncReplicatorStatus.Busy:
                     text = "Synchronizing";
                     break;
 

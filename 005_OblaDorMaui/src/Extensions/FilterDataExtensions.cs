@@ -59,9 +59,9 @@ namespace OblaDor.Maui.Extensions
                     // have their children inspected.
                     if (subFilterModelL1.IsSelected != false && subFilterModelL1.SubFilterValues != null && subFilterModelL1.SubFilterValues.Any())
                     {
-                        // For checkbox filters, a parent whose children are all ticked is also
+                        // For LastTwo filters (categories), a parent whose children are all ticked is also
                         // added on its own, alongside each child added below.
-                        if (filterModel.FilterType == FilterType.CheckBox && subFilterModelL1.AreAllChildrenSelected())
+                        if (filterModel.FilterType == FilterType.LastTwo && subFilterModelL1.AreAllChildrenSelected())
                             AddFilterData(ref filterDataDictionary, filterModel.FilterName, filterModel.FilterType, new(subFilterModelL1.SubFilterName!, null, null));
 
                         foreach (var subFilterModelL2 in subFilterModelL1.SubFilterValues)
@@ -143,7 +143,7 @@ namespace OblaDor.Maui.Extensions
         private static void AddFilterData(ref Dictionary<string, FilterData> filterDataDictionary, string filterName, FilterType filterType, Tuple<string, string?, string?>? filterValue = null)
         {
             // Only boolean switches may arrive without a value tuple.
-            if (filterValue == null && filterType != FilterType.BooleanSwitch)
+            if (filterValue == null && filterType != FilterType.SingleBoolean)
             {
                 throw new NavigationException("Unexpected null filter value for non-boolean filter.");
             }

@@ -1,3 +1,4 @@
+#if ANDROID
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Microsoft.Maui;
@@ -36,3 +37,4 @@ namespace OblaDor.Maui.Extensions
             }));
     }
 }
+#endif

@@ -36,6 +36,7 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<IAppStateManager, AppStateManager>();
         services.AddSingleton<IAppSettings, AppSettings>();
         services.AddSingleton<IMapService, MapService>();
+        services.AddSingleton<Application.Performance.IUiPerformanceTracker, Application.Performance.UiPerformanceTracker>();
 
         services.AddMediatR(cfg =>
         {
@@ -60,7 +61,8 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<IAlertService, AlertService>();
         services.AddSingleton<INavigationRouteManager, NavigationRouteManager>();
         services.AddSingleton<IPopupService, PopupService>();
-        services.AddSingleton<IUserPreferencesService, UserPreferencesService>();
+        // 003's interface: LandingPageModel and 003's RaygunLoggingService both take it.
+        services.AddSingleton<Infrastructure.Services.IUserPreferencesService, Infrastructure.Services.UserPreferencesService>();
         services.AddSingleton<IMediaService, MediaService>();
         services.AddSingleton<ICustomTabHandler, CustomTabHandler>();
 

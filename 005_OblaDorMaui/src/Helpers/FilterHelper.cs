@@ -45,7 +45,7 @@ public static class FilterHelper
             subSubFilterModelMap.Clear();
             subSubSubFilterModelList.Clear();
 
-            if (filterData.FilterType == FilterType.Boolean)
+            if (filterData.FilterType == FilterType.SingleBoolean)
             {
                 // A boolean filter counts as selected when its name is a key in the selections.
                 // Its values are not looked at.
@@ -108,8 +108,8 @@ public static class FilterHelper
                     }
                     else
                     {
-                        // A one-part value is a leaf at the top level. For non-Menu types this
-                        // state is cleared to null further down.
+                        // A one-part value is a leaf at the top level. It keeps this state
+                        // unless children are found for it further down.
                         subFilterModel.IsSelected = IsSelected(selections, filterData.Name, value);
                     }
                 }
@@ -132,10 +132,9 @@ public static class FilterHelper
             foreach (SubFilterModel subFilterModel in subFilterModelMap.Values)
             {
                 subFilterModel.SubFilterValues = [.. subSubFilterModelMap.Values.Where(sfm => sfm.ParentFilterName == subFilterModel.SubFilterName)];
-                // Only Menu filters roll their children's states up to the top level. For every
-                // other non-boolean type the top-level item is left as null, whatever its own
-                // value says.
-                if (filterData.FilterType == FilterType.Menu)
+                // The value filters (FirstTwo, LastTwo) roll their children's states up to the
+                // top level; any other type leaves the top-level item as null.
+                if (filterData.FilterType is FilterType.FirstTwo or FilterType.LastTwo)
                 {
                     subFilterModel.IsSelected = !subFilterModel.SubFilterValues.Any() ? subFilterModel.IsSelected
                         : subFilterModel.SubFilterValues.Any(s => s.IsSelected is null) ? null
@@ -211,7 +210,7 @@ public static class FilterHelper
                 // After this guard we can always trust our queryParameters have valid keys for the filtersForMarket
                 if (selections[queryKey] is string queryParameterValue)
                 {
-                    if (queryKeyFilterData.FilterType == FilterType.Boolean)
+                    if (queryKeyFilterData.FilterType == FilterType.SingleBoolean)
                     {
                         // Only add booleans that are `true`
                         if (queryParameterValue.ToLower() == bool.TrueString.ToLower() && !selectedFilterDataMap.ContainsKey(queryKeyFilterData.Name))
@@ -364,7 +363,7 @@ public static class FilterHelper
     /// A leaf counts as selected only when it is true, and null is treated as false. An inner item
     /// counts as selected only when every leaf below it does, and its own flag is ignored.
     /// </summary>
-    public static bool AreAllChildrenSelected(SubFilterModel model)
+    public static bool AreAllChildrenSelected(this SubFilterModel model)
     {
         if (model.SubFilterValues is null || model.SubFilterValues.Count == 0)
         {

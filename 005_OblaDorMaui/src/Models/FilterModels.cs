@@ -12,7 +12,7 @@ namespace OblaDor.Maui.Models
         public string FilterDescription { get; set; } = string.Empty;
         public FilterType FilterType { get; set; }
 
-        public bool IsBoolean => this.FilterType == FilterType.Boolean;
+        public bool IsBoolean => this.FilterType == FilterType.SingleBoolean;
 
         [ObservableProperty]
         private bool _isSelected;
@@ -90,15 +90,13 @@ namespace OblaDor.Maui.Models
 
         /// <summary>
         /// A parent becomes true or false when all its children agree, and null when they differ. A
-        /// parent with no children is left unchanged. Top-level parents of a MultiSelectDropDown
-        /// filter keep whatever value the user set.
+        /// parent with no children is left unchanged.
         /// </summary>
         private void UpdateParentSelection(SubFilterModel? parent)
         {
             if (parent is null
                 || parent.SubFilterValues is null
-                || parent.SubFilterValues.Count == 0
-                || (parent.Parent is null && FilterType == FilterType.MultiSelectDropDown))
+                || parent.SubFilterValues.Count == 0)
             {
                 return;
             }

@@ -72,7 +72,7 @@ namespace OblaDor.Maui.Models
             this.MarketId = dataModel.MarketContentBlock?.marketId;
             // A missing or unparsed area stays Undefined. TryParse here is case-sensitive, and it
             // also accepts numeric strings even when no member has that value.
-            this.Area = MarketContentBlockArea.Undefined;
+            this.Area = MarketContentBlockArea.Unknown;
 
             if (dataModel.MarketContentBlock?.area != null)
             {
@@ -85,7 +85,7 @@ namespace OblaDor.Maui.Models
             this.SortOrder = dataModel.MarketContentBlock?.sortOrder;
             // Type falls back to Undefined when parsing fails. TypeString still keeps the raw text
             // in that case.
-            this.Type = MarketContentBlockType.Undefined;
+            this.Type = MarketContentBlockType.Unknown;
 
             if (dataModel.MarketContentBlock?.blockType != null)
             {
@@ -144,9 +144,9 @@ namespace OblaDor.Maui.Models
             {
                 _marketPlanItems = _liveService.CreateLiveCollection
                 <IMarketPlanItemDataModel, MarketPlanItemModel>(
-                    dataSource: _marketPlanService.GetMarketPlanItemDataModels(_profileId, _marketId, exhibitorIds),
+                    results: _marketPlanService.GetMarketPlanItemDataModels(_profileId, _marketId, exhibitorIds),
                     logger: _logger,
-                    transform: ToMarketPlanItemModel,
+                    parser: ToMarketPlanItemModel,
                     errorHandler: _errorHandler
                 );
 

@@ -17,7 +17,7 @@ public class ScanAndGoPopupModel
     public string? ChannelName { get; set; }
     public string? Season { get; set; }
     public bool IsUserRegistered { get; set; }
-    public int? BadgeId { get; set; }
+    public string? BadgeId { get; set; }
     public string? AccountName { get; set; }
     public string? AccountLocation { get; set; }
     public string? RegistrationLink { get; set; }

@@ -32,7 +32,7 @@ public class MarketContentBlockTemplateSelector : DataTemplateSelector
         // falling back to the default.
         switch (marketContentBlockModel.Type)
         {
-            case MarketContentBlockType.List:
+            case MarketContentBlockType.MarketPlan:
                 if (MarketPlansTemplate == null)
                 {
                     throw new ArgumentException("MarketPlansTemplate is not set.");
@@ -40,7 +40,7 @@ public class MarketContentBlockTemplateSelector : DataTemplateSelector
 
                 return MarketPlansTemplate;
 
-            case MarketContentBlockType.Icons:
+            case MarketContentBlockType.IconPresets:
                 if (IconPresetsTemplate == null)
                 {
                     throw new ArgumentException("IconPresetsTemplate is not set.");

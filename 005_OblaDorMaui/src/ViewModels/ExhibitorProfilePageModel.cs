@@ -7,6 +7,7 @@ using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Exceptions;
 using OblaDor.Maui.Extensions;
+using OblaDor.Maui.Infrastructure.Logging;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Models;
 using CommunityToolkit.Mvvm.ComponentModel;

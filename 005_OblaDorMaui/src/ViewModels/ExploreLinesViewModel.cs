@@ -128,8 +128,8 @@ public partial class ExploreLinesViewModel : BaseMarketPageModel, ITransientView
                 if (this.appStateManager.AppState.NavigationRoute.SelectedMarketId is not null)
                 {
                     this.Brands = this._liveService.CreateLiveCollection<IBrandDetailDataModel, BrandCard>(
-                        dataSource: this._brandService.GetBrandsForExhibitor(
-                            userId: this.appStateManager.AppState.User.Id, 
+                        results: this._brandService.GetBrandsForExhibitor(
+                            profileId: this.appStateManager.AppState.User.Id, 
                             exhibitorId: this.ExhibitorId), 
                         this.Logger, 
                         this.ToBrandCard,

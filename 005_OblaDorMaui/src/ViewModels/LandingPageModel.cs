@@ -109,6 +109,17 @@ public partial class LandingPageModel : BasePageModel
         }
     }
 
+    /// <summary>
+    /// A deep link that needs a signed-in user stays pending in AppNavigation; signing in opens it
+    /// (ChangeUser), so the user is asked to sign in.
+    /// </summary>
+    private void AppNavigation_OnDeepLinkArrivedRequiringAuthentication(DeepLinkArrivedRequiringAuthenticationEventArgs args)
+    {
+        Logger.LogInformation("Sign-in required to open {NavigationRoute}", args.PendingNavigationRoute);
+        alertService.ShowConfirmation("Sign In", "Please sign in to open this link.",
+            accepted => { if (accepted) LogInAsUserCommand.Execute(null); }, "Sign In", "Cancel");
+    }
+
     private async Task AuthenticateAsync(CancellationToken cancellationToken)
     {
         try

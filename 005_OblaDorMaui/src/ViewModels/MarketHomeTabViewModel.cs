@@ -23,7 +23,7 @@ public partial class MarketHomeTabViewModel : BaseMarketContentBlocksTabViewMode
     [ObservableProperty]
     private SyncStatus? _oneShotSyncStatus = null;
 
-    protected override MarketContentBlockArea Area => MarketContentBlockArea.Home;
+    protected override MarketContentBlockArea Area => MarketContentBlockArea.HomeTab;
 
     public MarketHomeTabViewModel(ILogger<MarketHomeTabViewModel> logger, IDataSourceManager dataSourceManager,
         IAlertService alertService, IAppStateManager appStateManager, IAppNavigation appNavigation,

@@ -20,7 +20,7 @@ namespace OblaDor.Maui.ViewModels
         /// <summary>
         /// Selects which content blocks the base view model queries.
         /// </summary>
-        protected override MarketContentBlockArea Area => MarketContentBlockArea.More;
+        protected override MarketContentBlockArea Area => MarketContentBlockArea.MoreTab;
 
         #endregion
 

@@ -3,6 +3,7 @@ using OblaDor.Maui.Application.Interfaces.Data;
 using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Extensions;
+using OblaDor.Maui.Infrastructure.Logging;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Models;
 using CommunityToolkit.Mvvm.ComponentModel;

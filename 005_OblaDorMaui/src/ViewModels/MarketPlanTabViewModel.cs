@@ -6,6 +6,7 @@ using OblaDor.Maui.Application.Interfaces.Data;
 using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Core.Services;
 using OblaDor.Maui.Extensions;
+using OblaDor.Maui.Infrastructure.Logging;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -165,12 +166,12 @@ public partial class MarketPlanTabViewModel : BaseMarketTabViewModel
         if (IsSubTabAllVisible || bothCollections)
         {
             DisposeViewAllCollectionItems();
-            // Alphabetical and building-and-floor sorts use grouped collections; every other sort
+            // The two building-and-floor sorts use grouped collections; every other sort
             // uses a flat list.
             switch (AllPlansSortType)
             {
-                case MarketPlanSortType.Alphabetically:
-                case MarketPlanSortType.BuildingAndFloor:
+                case MarketPlanSortType.BuildingAscendingFloorAscending:
+                case MarketPlanSortType.BuildingDescendingFloorDescending:
                     RefreshAllMarketPlanItemGroups();
                     break;
                 default:
@@ -186,8 +187,8 @@ public partial class MarketPlanTabViewModel : BaseMarketTabViewModel
             DisposeMyScheduleCollectionItems();
             switch (MySchedulePlansSortType)
             {
-                case MarketPlanSortType.Alphabetically:
-                case MarketPlanSortType.BuildingAndFloor:
+                case MarketPlanSortType.BuildingAscendingFloorAscending:
+                case MarketPlanSortType.BuildingDescendingFloorDescending:
                     RefreshMyScheduleMarketPlanItemGroups(dateTimeOffset.Value);
                     break;
                 default:

@@ -12,6 +12,7 @@ using Microsoft.Maui.Controls.Shapes;
 using ViewModels;
 using static Microsoft.Maui.Controls.Grid;
 using TextAlignment = Microsoft.Maui.TextAlignment;
+using Application = Microsoft.Maui.Controls.Application;
 
 /// <summary>
 /// Base for bottom-sheet pages. It dims the page behind, slides its content up from the bottom and

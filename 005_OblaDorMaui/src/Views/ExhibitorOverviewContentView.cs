@@ -16,7 +16,7 @@ public class ExhibitorOverviewContentView : ContentView
 	}
 
 	/// <summary>
-	/// Each tag template binds "Value", so list items need a Value property.
+	/// Each tag template binds the item itself, since the lists hold strings.
 	/// </summary>
 	private void InitializeComponent()
 	{
@@ -87,7 +87,7 @@ public class ExhibitorOverviewContentView : ContentView
 				FontSize = 10
 			};
 
-			label.SetBinding(Label.TextProperty, "Value");
+			label.SetBinding(Label.TextProperty, ".");
 
 			border.Content = label;
 
@@ -140,7 +140,7 @@ public class ExhibitorOverviewContentView : ContentView
 				FontSize = 10
 			};
 
-			label.SetBinding(Label.TextProperty, "Value");
+			label.SetBinding(Label.TextProperty, ".");
 
 			border.Content = label;
 
@@ -193,7 +193,7 @@ public class ExhibitorOverviewContentView : ContentView
 				FontSize = 10
 			};
 
-			label.SetBinding(Label.TextProperty, "Value");
+			label.SetBinding(Label.TextProperty, ".");
 
 			border.Content = label;
 
@@ -246,7 +246,7 @@ public class ExhibitorOverviewContentView : ContentView
 				FontSize = 10
 			};
 
-			label.SetBinding(Label.TextProperty, "Value");
+			label.SetBinding(Label.TextProperty, ".");
 
 			border.Content = label;
 
@@ -299,7 +299,7 @@ public class ExhibitorOverviewContentView : ContentView
 				FontSize = 10
 			};
 
-			label.SetBinding(Label.TextProperty, "Value");
+			label.SetBinding(Label.TextProperty, ".");
 
 			border.Content = label;
 
