@@ -29,3 +29,17 @@ public sealed class HeadlessViewHandler : ElementHandler<IView, object>, IViewHa
 
     public void PlatformArrange(Rect frame) { }
 }
+
+/// <summary>Named font sizes, in device-independent units as on a phone.</summary>
+internal sealed class FontNamedSizes : Microsoft.Maui.Controls.Internals.IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10,
+        NamedSize.Small or NamedSize.Caption => 12,
+        NamedSize.Medium or NamedSize.Body or NamedSize.Subtitle => 16,
+        NamedSize.Large => 20,
+        NamedSize.Title => 24,
+        _ => 14,
+    };
+}

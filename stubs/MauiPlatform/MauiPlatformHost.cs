@@ -75,6 +75,8 @@ public static class MauiPlatformHost
             Set("Microsoft.Maui.Devices.HapticFeedback", new HeadlessHaptics());
             Set("Microsoft.Maui.Networking.Connectivity", Connectivity);
             Set("Microsoft.Maui.Media.MediaPicker", MediaPicker);
+            // Named font sizes ("Small", "Micro" ...) come from the platform.
+            DependencyService.Register<Microsoft.Maui.Controls.Internals.IFontNamedSizeService, FontNamedSizes>();
         }
     }
 

@@ -84,14 +84,14 @@ public class CbLiteCollection<TDataModelDeserializable> : IEnumerable<TDataModel
 				_lazyResult = new Lazy<IEnumerable<TDataModelDeserializable>>(() => newResults);
 
 				// The handler is scheduled on the synchronization context captured at this point
-				// in the callback; a faulted task is logged and routed to errorHandler, not
-				// thrown.
+				// in the callback, or on the default scheduler where the callback has none; a
+				// faulted task is logged and routed to errorHandler, not thrown.
 				Task.Factory.StartNew(() =>
 					{
 						eventHandlerToRunInBackgroundThread(this,
 							new QueryResultChangedEventArgs<TDataModelDeserializable>(newResults, _queryName,
 								(exc) => errorHandler(this, exc)));
-					}, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext())
+					}, CancellationToken.None, TaskCreationOptions.None, SynchronizationContext.Current is null ? TaskScheduler.Default : TaskScheduler.FromCurrentSynchronizationContext())
 					.SafeFireAndForgetWithTypeLogging<Task>(nameof(SubscribeForNotifications), _logger, exc => errorHandler(this, exc));
 			}
 			catch (Exception ex)
