@@ -1,0 +1,68 @@
+using MauiPlatform;
+using MediatR;
+using Microsoft.Extensions.DependencyInjection;
+using OblaDor.Maui.Application.Notifications;
+using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Tests.Data;
+
+namespace OblaDor.Maui.Tests.App;
+
+/// <summary>
+/// Starts the app for each test as examples/Host does (a fresh install: new databases), with its settings pointed at
+/// the stand-in server, and stops it afterwards. Work on pages and view models runs on the UI loop.
+/// </summary>
+[Collection(StandInServerCollection.Name)]
+public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
+{
+    protected static readonly User TestUser = new("test-user-1", "Test", "User", "test@example.com", "");
+
+    private readonly string _directory = Directory.CreateTempSubdirectory("oblador-app-").FullName;
+
+    protected IServiceProvider Services => MauiPlatformHost.MauiApp!.Services;
+
+    public async Task InitializeAsync()
+    {
+        MauiPlatformHost.Install();
+        Recorded.Clear();
+        OneSignalSDK.DotNet.OneSignal.Reset();
+        Environment.SetEnvironmentVariable("CBL_STUB_DIR", Directory.CreateDirectory(Path.Combine(_directory, "couchbase")).FullName);
+        var settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"));
+        File.WriteAllText(Path.Combine(_directory, "appsettings.json"), settings.Replace("127.0.0.1:4984", new Uri(server.BaseUrl).Authority));
+        MauiPlatformHost.FileSystem.PackageDirectory = _directory;
+        await MauiPlatformHost.StartAsync(MauiProgram.CreateMauiApp);
+    }
+
+    public async Task DisposeAsync()
+    {
+        await MauiPlatformHost.StopAsync();
+        Directory.Delete(_directory, true);
+        Assert.Empty(Recorded.LoopExceptions);
+    }
+
+    protected static Task<T> OnLoop<T>(Func<T> work) => MauiPlatformHost.Invoke(work);
+
+    protected static Task OnLoop(Func<Task> work) => MauiPlatformHost.InvokeAsync(work);
+
+    /// <summary>Stands in for the sign-in service, as the host's signin command does.</summary>
+    protected Task SignInAsync(User? user = null) =>
+        OnLoop(() => Services.GetRequiredService<IMediator>().Publish(new UserChangedNotification(user ?? TestUser, "stand-in-id-token")));
+
+    /// <summary>Waits until the shell shows a page of that type, and returns it.</summary>
+    protected static Task<TPage> PageAsync<TPage>() where TPage : Page =>
+        UntilAsync(() => Shell.Current?.CurrentPage as TPage);
+
+    /// <summary>Polls on the UI loop until the value is there (not null, or true), for at most 20 seconds.</summary>
+    protected static async Task<T> UntilAsync<T>(Func<T?> value)
+    {
+        for (var waited = 0; ; waited += 50)
+        {
+            var current = await OnLoop(value);
+            if (current is not null && current is not false)
+            {
+                return current;
+            }
+            Assert.True(waited < 20_000, $"Timed out waiting for a {typeof(T).Name}.");
+            await Task.Delay(50);
+        }
+    }
+}
