@@ -19,9 +19,9 @@ public class PushNotificationHandler : BaseNotificationHandler<PushNotification>
 
     protected override async Task HandleOrThrow(PushNotification? notification, CancellationToken cancellationToken)
     {
-        // A "WebUrl" entry in the additional data wins over the launch URL; a non-string value
-        // falls through to it.
-        if (notification!.AdditionalData.TryGetValue("WebUrl", out var webUrlValue))
+        // A "WebUrl" entry in the additional data (null when the push has none) wins over the
+        // launch URL; a non-string value falls through to it.
+        if (notification!.AdditionalData?.TryGetValue("WebUrl", out var webUrlValue) == true)
         {
             if (webUrlValue is string webUrl)
             {
