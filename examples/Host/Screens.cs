@@ -142,7 +142,8 @@ internal static class Screens
     /// <summary>
     /// "tap Command [arg]": runs the command of the page's binding context (else of the page, else of another binding
     /// context on screen). The argument becomes the command's parameter: a string or number or enum when the command
-    /// takes one, otherwise an index into the page's main list. Async commands are awaited (at most 30 s).
+    /// takes one, otherwise an index into the page's main list ("i", or "i.j" for the j-th entry of item i's inner list;
+    /// an item that is not of the parameter's type gives its property of that type). Async commands are awaited (at most 30 s).
     /// </summary>
     public static async Task<string?> TapAsync(string args)
     {
@@ -182,8 +183,18 @@ internal static class Screens
         var converter = TypeDescriptor.GetConverter(type);
         if (converter.CanConvertFrom(typeof(string))) return converter.ConvertFromInvariantString(arg);
         var list = MainList(page) ?? throw new InvalidOperationException($"the parameter is a {type.Name}: give an index, but the page has no list");
-        if (!int.TryParse(arg, out var index) || index < 0 || index >= list.Count)
-            throw new ArgumentException($"the parameter is a {type.Name}: give an index into the page's list (0..{list.Count - 1})");
-        return list[index];
+        // "i" is an item of the main list; "i.j" the j-th item of that item's inner list (a card's tiles)
+        object? item = null;
+        foreach (var step in arg.Split('.'))
+        {
+            if (!int.TryParse(step, out var index) || index < 0 || index >= list.Count)
+                throw new ArgumentException($"the parameter is a {type.Name}: give an index into the list (0..{list.Count - 1}), or i.j into an item's inner list");
+            item = list[index];
+            list = item?.GetType().GetProperties().Select(p => p.GetValue(item)).OfType<IEnumerable>().Where(e => e is not string)
+                .Select(e => e.Cast<object>().ToList()).FirstOrDefault(l => l.Any(type.IsInstanceOfType)) ?? [];
+        }
+        // an item that is not the parameter itself hands on its property of that type (a card's link)
+        return type.IsInstanceOfType(item) ? item
+            : item?.GetType().GetProperties().FirstOrDefault(p => type.IsAssignableFrom(p.PropertyType))?.GetValue(item) ?? item;
     }
 }
