@@ -1,8 +1,10 @@
+using System.Reflection;
 using MauiPlatform;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Notifications;
 using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Services;
 using OblaDor.Maui.Tests.Data;
 
 namespace OblaDor.Maui.Tests.App;
@@ -29,6 +31,12 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
         var settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"));
         File.WriteAllText(Path.Combine(_directory, "appsettings.json"), settings.Replace("127.0.0.1:4984", new Uri(server.BaseUrl).Authority));
         MauiPlatformHost.FileSystem.PackageDirectory = _directory;
+        // A phone registers the routes once per process; each test's app registers them anew.
+        foreach (var name in new[] { "ViewModelToViewMappings", "ViewTypeToRouteMappings", "ShellNavigationRoutes" })
+        {
+            var table = typeof(NavigationRouteManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+            table.GetType().GetMethod("Clear")!.Invoke(table, null);
+        }
         await MauiPlatformHost.StartAsync(MauiProgram.CreateMauiApp);
     }
 
