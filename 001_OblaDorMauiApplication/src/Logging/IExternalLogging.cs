@@ -8,7 +8,7 @@ namespace OblaDor.Maui.Application.Logging;
 public interface IExternalLogging
 {
     string GetUser();
-    void SetUser(User user);
+    void SetUser(User? user);
     void RecordBreadcrumb(string crumb);
     void RecordHandledException(Exception ex);
 }

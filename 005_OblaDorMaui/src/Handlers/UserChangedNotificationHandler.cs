@@ -1,5 +1,6 @@
 using OblaDor.Maui.Application.Handlers;
 using OblaDor.Maui.Application.Interfaces.Services;
+using OblaDor.Maui.Application.Logging;
 using OblaDor.Maui.Application.Notifications;
 using OblaDor.Maui.Interfaces;
 using Microsoft.Extensions.Logging;
@@ -12,21 +13,27 @@ public class UserChangedNotificationHandler : BaseNotificationHandler<UserChange
     private readonly IAppNavigation _appNavigation;
     private readonly IUpgradeRequirementService _upgradeRequirementService;
     private readonly IAppEnvironment _appEnvironment;
+    private readonly IExternalLogging _externalLogging;
 
     public UserChangedNotificationHandler(
         ILogger<UserChangedNotification> logger,
         IAppNavigation appNavigation,
         IUpgradeRequirementService upgradeRequirementService,
-        IAppEnvironment appEnvironment)
+        IAppEnvironment appEnvironment,
+        IExternalLogging externalLogging)
         : base(logger)
     {
         _appNavigation = appNavigation;
         _upgradeRequirementService = upgradeRequirementService;
         _appEnvironment = appEnvironment;
+        _externalLogging = externalLogging;
     }
 
     protected override Task HandleOrThrow(UserChangedNotification? notification, CancellationToken cancellationToken)
     {
+        // Crash reports name the signed-in user, or an anonymous one after sign-out.
+        _externalLogging.SetUser(notification!.User);
+
         // The upgrade check runs first; while an upgrade is required, navigation and push
         // registration are both skipped for this user change.
         var upgradeRequirementResult =
