@@ -2,6 +2,7 @@ using OblaDor.Maui.Application.Extensions;
 using OblaDor.Maui.Application.Handlers;
 using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Application.Notifications;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 
 namespace OblaDor.Maui.Handlers;
@@ -9,13 +10,16 @@ namespace OblaDor.Maui.Handlers;
 public class DataSourceUserChangedNotificationHandler : BaseNotificationHandler<UserChangedNotification>
 {
     private readonly ISyncService _syncService;
+    private readonly IServiceProvider _serviceProvider;
 
     public DataSourceUserChangedNotificationHandler(
         ILogger<UserChangedNotification> logger,
-        ISyncService syncService)
+        ISyncService syncService,
+        IServiceProvider serviceProvider)
         : base(logger)
     {
         _syncService = syncService;
+        _serviceProvider = serviceProvider;
     }
 
     protected override async Task HandleOrThrow(UserChangedNotification? notification,
@@ -32,6 +36,9 @@ public class DataSourceUserChangedNotificationHandler : BaseNotificationHandler<
             _syncService.LogIn(notification.IdToken);
 
             Logger.LogUserAuthenticatedToDataSource(notification.User);
+
+            // The photo service starts the blob-photo replication, which needs the token, when it is created.
+            _serviceProvider.GetRequiredService<IPhotoService>();
         }
         else
         {

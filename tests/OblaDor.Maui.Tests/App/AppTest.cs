@@ -1,8 +1,10 @@
+using System.Reflection;
 using MauiPlatform;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Notifications;
 using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Services;
 using OblaDor.Maui.Tests.Data;
 
 namespace OblaDor.Maui.Tests.App;
@@ -29,6 +31,13 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
         var settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"));
         File.WriteAllText(Path.Combine(_directory, "appsettings.json"), settings.Replace("127.0.0.1:4984", new Uri(server.BaseUrl).Authority));
         MauiPlatformHost.FileSystem.PackageDirectory = _directory;
+        // A phone registers the routes once per process; each test's app registers them again.
+        foreach (var table in new[] { "ViewModelToViewMappings", "ViewTypeToRouteMappings", "ShellNavigationRoutes" })
+        {
+            var value = typeof(NavigationRouteManager).GetField(table, BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+            (value as System.Collections.IDictionary)?.Clear();
+            (value as System.Collections.IList)?.Clear();
+        }
         await MauiPlatformHost.StartAsync(MauiProgram.CreateMauiApp);
     }
 

@@ -1,0 +1,83 @@
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
+using Extensions.CouchbaseLite.Services;
+using MauiPlatform;
+using Microsoft.Extensions.DependencyInjection;
+using OblaDor.Maui.Application.Interfaces.Services;
+using OblaDor.Maui.Infrastructure.Data.Entities;
+using OblaDor.Maui.ViewModels;
+using OblaDor.Maui.Views;
+using OblaDor.Maui.Tests.Data;
+
+namespace OblaDor.Maui.Tests.App;
+
+public class BackgroundTests(StandInServerFixture server) : AppTest(server)
+{
+    private HttpClient Server(string scheme, string parameter) =>
+        new() { BaseAddress = new Uri(server.BaseUrl), DefaultRequestHeaders = { Authorization = new(scheme, parameter) } };
+
+    private async Task EnterMarket101Async()
+    {
+        await SignInAsync();
+        var markets = await PageAsync<AllMarketsPage>();
+        var card = await UntilAsync(() => ((AllMarketsPageModel)markets.BindingContext).MarketCards?.FirstOrDefault(c => c.MarketId == 101));
+        await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).GoToMarketCommand.Execute(card); return true; });
+        var home = (MarketHomeTabViewModel)(await PageAsync<MarketHomeTabPage>()).BindingContext;
+        await UntilAsync(() => home is { IsBusy: false, MarketContentBlocks.Count: > 0 });
+    }
+
+    [Fact]
+    public async Task Sleep_stops_the_continuous_replication_and_resume_starts_it_again()
+    {
+        var configuration = Services.GetRequiredService<IConfigurationService>();
+        await PageAsync<LandingPage>();
+        var seed = await UntilAsync(() => configuration.GetConfigurationValue("upgrade.message"));
+        using var http = Server("Basic", Convert.ToBase64String("sync:sync"u8.ToArray()));
+        try
+        {
+            await MauiPlatformHost.SleepAsync();
+            await http.PutAsJsonAsync("/oblador.global.configurationItems/upgrade.message", new { value = "while asleep" });
+            await Task.Delay(1500);
+            Assert.Equal(seed, await OnLoop(() => configuration.GetConfigurationValue("upgrade.message")));
+
+            await MauiPlatformHost.ResumeAsync();
+            await UntilAsync(() => configuration.GetConfigurationValue("upgrade.message") == "while asleep");
+        }
+        finally
+        {
+            await http.PutAsJsonAsync("/oblador.global.configurationItems/upgrade.message", new { value = seed });
+        }
+    }
+
+    [Fact]
+    public async Task A_saved_photo_replicates_and_its_blob_is_purged_once_uploaded()
+    {
+        await EnterMarket101Async();
+        var photos = Services.GetRequiredService<IPhotoService>();
+        var photoId = await OnLoop(() => photos.SavePhoto(TestUser.Id, [1, 2, 3], 101, "exh-101-3", "local-1"));
+        using var http = Server("Bearer", "stand-in-id-token");
+
+        // The back end: once the blob has arrived, the photo gets its URL and the blob's id.
+        var blobs = await UntilAsync(() => http.GetFromJsonAsync<JsonObject>("/oblador.buyer.blobPhotos/_changes?include_docs=true").Result!["results"]!.AsArray()
+            .Where(r => r!["doc"]!["photo_id"]?.ToString() == photoId).Select(r => r!["id"]!.ToString()).ToList() is [_] found ? found : null);
+        var photo = (await http.GetFromJsonAsync<JsonObject>($"/oblador.buyer.photos/{photoId}"))!;
+        photo["url"] = $"{server.BaseUrl}/images/product-front.png";
+        photo["blobPhoto_id"] = blobs[0];
+        (await http.PutAsJsonAsync($"/oblador.buyer.photos/{photoId}", photo)).EnsureSuccessStatusCode();
+
+        var store = Services.GetRequiredKeyedService<IDataSource>("CouchbaseLiteDatabase");
+        await UntilAsync(() => store.Get<BlobPhotoEntity>(blobs[0]) is null
+            && store.Get<PhotoEntity>(photoId) is { url: not null, blobPhoto_id: null });
+    }
+
+    [Fact]
+    public async Task A_navigation_is_tracked_once()
+    {
+        await EnterMarket101Async();
+        await Task.Delay(500);
+
+        var tracked = Segment.Analytics.Analytics.Instances[^1].Calls
+            .Where(c => c is { Kind: "Track", Name: "Navigated" } && c.Properties!["Uri"]!.ToString()!.StartsWith("//market/home"));
+        Assert.Single(tracked);
+    }
+}
