@@ -78,6 +78,7 @@ public class ProductScanningTests(StandInServerFixture server) : AppTest(server)
         var badge = await UntilAsync(() => page.GetVisualTreeDescendants().OfType<Camera.MAUI.BarcodeImage>().SingleOrDefault() is { ImageBytes: not null } b ? b : null);
         Assert.Contains("100234", badge.Barcode);
         Assert.Equal(((ScanAndGoViewModel)page.BindingContext).ScanAndGoModel.QrCodeContent, badge.Barcode);
+        await Task.Delay(800); // the drawer's opening animation (650 ms) ends before the app stops
     }
 
     private static List<JsonElement> Changes(HttpClient http, string collection) =>
