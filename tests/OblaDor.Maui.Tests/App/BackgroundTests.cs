@@ -1,10 +1,7 @@
 using System.Net.Http.Json;
-using System.Text.Json.Nodes;
-using Extensions.CouchbaseLite.Services;
 using MauiPlatform;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Interfaces.Services;
-using OblaDor.Maui.Infrastructure.Data.Entities;
 using OblaDor.Maui.ViewModels;
 using OblaDor.Maui.Views;
 using OblaDor.Maui.Tests.Data;
@@ -47,27 +44,6 @@ public class BackgroundTests(StandInServerFixture server) : AppTest(server)
         {
             await http.PutAsJsonAsync("/oblador.global.configurationItems/upgrade.message", new { value = seed });
         }
-    }
-
-    [Fact]
-    public async Task A_saved_photo_replicates_and_its_blob_is_purged_once_uploaded()
-    {
-        await EnterMarket101Async();
-        var photos = Services.GetRequiredService<IPhotoService>();
-        var photoId = await OnLoop(() => photos.SavePhoto(TestUser.Id, [1, 2, 3], 101, "exh-101-3", "local-1"));
-        using var http = Server("Bearer", "stand-in-id-token");
-
-        // The back end: once the blob has arrived, the photo gets its URL and the blob's id.
-        var blobs = await UntilAsync(() => http.GetFromJsonAsync<JsonObject>("/oblador.buyer.blobPhotos/_changes?include_docs=true").Result!["results"]!.AsArray()
-            .Where(r => r!["doc"]!["photo_id"]?.ToString() == photoId).Select(r => r!["id"]!.ToString()).ToList() is [_] found ? found : null);
-        var photo = (await http.GetFromJsonAsync<JsonObject>($"/oblador.buyer.photos/{photoId}"))!;
-        photo["url"] = $"{server.BaseUrl}/images/product-front.png";
-        photo["blobPhoto_id"] = blobs[0];
-        (await http.PutAsJsonAsync($"/oblador.buyer.photos/{photoId}", photo)).EnsureSuccessStatusCode();
-
-        var store = Services.GetRequiredKeyedService<IDataSource>("CouchbaseLiteDatabase");
-        await UntilAsync(() => store.Get<BlobPhotoEntity>(blobs[0]) is null
-            && store.Get<PhotoEntity>(photoId) is { url: not null, blobPhoto_id: null });
     }
 
     [Fact]

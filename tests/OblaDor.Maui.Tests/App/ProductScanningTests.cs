@@ -2,6 +2,7 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using BarcodeScanning;
 using MauiPlatform;
+using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.ViewModels;
 using OblaDor.Maui.Views;
 using OblaDor.Maui.Tests.Data;
@@ -10,9 +11,12 @@ namespace OblaDor.Maui.Tests.App;
 
 public class ProductScanningTests(StandInServerFixture server) : AppTest(server)
 {
+    /// <summary>A user of its own, so what the test saves stays out of test-user-1's seed channel.</summary>
+    private static readonly User Scanner = new("test-user-16", "Scan", "Ner", "scanner@example.com", "");
+
     private async Task<ProductScanningPageViewModel> ScanningPageOfExhibitorAsync()
     {
-        await SignInAsync();
+        await SignInAsync(Scanner);
         var markets = await PageAsync<AllMarketsPage>();
         var card = await UntilAsync(() => ((AllMarketsPageModel)markets.BindingContext).MarketCards?.FirstOrDefault(c => c.MarketId == 101));
         await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).GoToMarketCommand.Execute(card); return true; });
@@ -78,10 +82,10 @@ public class ProductScanningTests(StandInServerFixture server) : AppTest(server)
         var badge = await UntilAsync(() => page.GetVisualTreeDescendants().OfType<Camera.MAUI.BarcodeImage>().SingleOrDefault() is { ImageBytes: not null } b ? b : null);
         Assert.Contains("100234", badge.Barcode);
         Assert.Equal(((ScanAndGoViewModel)page.BindingContext).ScanAndGoModel.QrCodeContent, badge.Barcode);
-        await Task.Delay(800); // the drawer's opening animation (650 ms) ends before the app stops
+        await Task.Delay(1500); // the drawer's opening animations (650 ms on a phone) end before the app stops
     }
 
     private static List<JsonElement> Changes(HttpClient http, string collection) =>
-        http.GetFromJsonAsync<JsonElement>($"/oblador.buyer.{collection}/_changes?include_docs=true&channels=test-user-1-101").Result
+        http.GetFromJsonAsync<JsonElement>($"/oblador.buyer.{collection}/_changes?include_docs=true&channels=test-user-16-101").Result
             .GetProperty("results").EnumerateArray().Select(r => r.GetProperty("doc")).ToList();
 }

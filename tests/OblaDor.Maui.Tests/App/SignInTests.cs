@@ -55,6 +55,7 @@ public class SignInTests(StandInServerFixture server) : AppTest(server)
         var markets = await PageAsync<AllMarketsPage>();
         await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).ShowProfileCommand.Execute(null); return true; });
         var profile = await PageAsync<ProfilePage>();
+        await Task.Delay(1500); // the drawer's opening animations end before the app stops (else they throw into the next test)
 
         await OnLoop(() => ((ProfileViewModel)profile.BindingContext).SignOutCommand.ExecuteAsync(null));
 
