@@ -453,8 +453,16 @@ public partial class MarketPlanTabViewModel : BaseMarketTabViewModel
     [RelayCommand]
     private void MarkAsVisited(MarketPlanItemCard card)
     {
-        HapticFeedback.Default.Perform(HapticFeedbackType.Click);
-        _marketPlanService.SetMarketPlanItemAsVisited(card.MarketPlanItemId);
+        try
+        {
+            HapticFeedback.Default.Perform(HapticFeedbackType.Click);
+            _marketPlanService.SetMarketPlanItemAsVisited(card.MarketPlanItemId);
+        }
+        catch (Exception ex)
+        {
+            Logger.LogException(ex);
+            Alert(ex);
+        }
     }
 
     [RelayCommand]
