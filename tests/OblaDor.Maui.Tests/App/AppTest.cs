@@ -3,6 +3,8 @@ using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Notifications;
 using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Services;
+using System.Reflection;
 using OblaDor.Maui.Tests.Data;
 
 namespace OblaDor.Maui.Tests.App;
@@ -29,6 +31,7 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
         var settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"));
         File.WriteAllText(Path.Combine(_directory, "appsettings.json"), settings.Replace("127.0.0.1:4984", new Uri(server.BaseUrl).Authority));
         MauiPlatformHost.FileSystem.PackageDirectory = _directory;
+        ForgetPageRegistrations();
         await MauiPlatformHost.StartAsync(MauiProgram.CreateMauiApp);
     }
 
@@ -37,6 +40,20 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
         await MauiPlatformHost.StopAsync();
         Directory.Delete(_directory, true);
         Assert.Empty(Recorded.LoopExceptions);
+    }
+
+    /// <summary>
+    /// NavigationRouteManager keeps the page registrations in static tables, filled once per process (a second
+    /// registration throws); each test's app starts as in a new process.
+    /// </summary>
+    private static void ForgetPageRegistrations()
+    {
+        foreach (var name in (string[])["ViewModelToViewMappings", "ViewTypeToRouteMappings", "ShellNavigationRoutes"])
+        {
+            var table = typeof(NavigationRouteManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null);
+            (table as System.Collections.IList)?.Clear();
+            (table as System.Collections.IDictionary)?.Clear();
+        }
     }
 
     protected static Task<T> OnLoop<T>(Func<T> work) => MauiPlatformHost.Invoke(work);
