@@ -179,9 +179,10 @@ namespace OblaDor.Maui.ViewModels
                     var needSetup = !_isMapConfigured || _configuredShortChannelName != _shortChannelName || _lastProcessedExhibitorSession != _exhibitorId;
                     Logger.LogInformation("[MarketMapsTabVM] OnAppearing: isShowLocationDetailsAction, needSetup={NeedSetup}, configured={Configured}, configuredShort={ConfiguredShort}, lastProcessed={LastProcessed}",
                         needSetup, _isMapConfigured, _configuredShortChannelName, _lastProcessedExhibitorSession);
-                    if (needSetup && !_refreshInProgress)
+                    if (needSetup)
                     {
                         _refreshInProgress = true;
+                        await SetUpMap(meridianSettings);
                     }
                 }
 
@@ -208,6 +209,9 @@ namespace OblaDor.Maui.ViewModels
             {
                 var meridianSettings = _appSettings.GetMeridianSettings(shortChannelName);
                 this.AndroidMapRequestCreated?.Invoke(_shortChannelName);
+                // SetUpMap catches and alerts its own errors; the simulated-location prompt it may
+                // await is not waited for here.
+                _ = SetUpMap(meridianSettings);
             }
 
             base.OnShortChannelNameChanged(shortChannelName);
