@@ -118,6 +118,11 @@ public static class Program
                 return read ? null : throw new InvalidOperationException("the camera is off, paused or has no detection command");
             case "sleep": await MauiPlatformHost.SleepAsync(); return null;
             case "resume": await MauiPlatformHost.ResumeAsync(); return null;
+            case "answer":
+                // The user's answer to the alerts that follow (a confirmation's Yes or No); the phone starts with No.
+                var yes = Need(rest, "answer yes|no") == "yes";
+                MauiPlatformHost.AlertAnswer = _ => yes;
+                return null;
             case "signin":
                 // Stands in for the sign-in service: MSAL's web view exists only on the phone. IdentityService publishes
                 // this notification after MSAL returns; the stand-in server accepts any non-empty Bearer token.
