@@ -119,6 +119,7 @@ public static class Program
                 return read ? null : throw new InvalidOperationException("the camera is off, paused or has no detection command");
             case "sleep": await MauiPlatformHost.SleepAsync(); return null;
             case "resume": await MauiPlatformHost.ResumeAsync(); return null;
+            case "check": await MauiPlatformHost.Invoke(() => Screens.Check(Need(rest, "check <value>"))); return null;
             case "answer":
                 // The user's answer to the alerts that follow (a confirmation's Yes or No); the phone starts with No.
                 var yes = Need(rest, "answer yes|no") == "yes";

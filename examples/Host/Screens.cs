@@ -56,6 +56,7 @@ internal static class Screens
         {
             Label l => l.FormattedText is { } f ? string.Concat(f.Spans.Select(s => s.Text)) : l.Text,
             Button b => string.IsNullOrWhiteSpace(b.Text) ? null : $"[{b.Text}]",
+            WebView w => w.Source is UrlWebViewSource u ? $"(web page {u.Url})" : null,
             InputView i => !string.IsNullOrEmpty(i.Text) ? $"<{i.Text}>" : i.Placeholder is { Length: > 0 } p ? $"<({p})>" : "<>",
             _ => null,
         };
@@ -77,7 +78,7 @@ internal static class Screens
             if (e is ItemsView items && items.ItemsSource is not null)
             {
                 if (items is StructuredItemsView s) Extra(s.Header, s.HeaderTemplate, s, d);
-                var list = items.ItemsSource.Cast<object>().ToList();
+                var list = Shown(items);
                 if (list.Count == 0) Extra(items.EmptyView, items.EmptyViewTemplate, items, d);
                 for (var i = 0; i < list.Count; i++)
                 {
@@ -106,6 +107,11 @@ internal static class Screens
         }
         Go(root, depth);
     }
+
+    /// <summary>The items a list shows: those of each group, one after the other, when it is grouped.</summary>
+    private static List<object> Shown(ItemsView view) =>
+        view.ItemsSource.Cast<object>()
+            .SelectMany(i => view is GroupableItemsView { IsGrouped: true } && i is IEnumerable group ? group.Cast<object>() : [i]).ToList();
 
     /// <summary>What the platform does for a shown item: the template's content (a selector picks the template) bound to the item.</summary>
     private static Element? Make(DataTemplate? template, object? item, Element owner)
@@ -140,7 +146,7 @@ internal static class Screens
         IEnumerable? first = null, source = null;
         Walk(page, 0, (_, e) =>
         {
-            if ((e is ItemsView i ? i.ItemsSource : BindableLayout.GetItemsSource(e)) is not { } items) return;
+            if ((e is ItemsView { ItemsSource: not null } i ? Shown(i) : BindableLayout.GetItemsSource(e)) is not { } items) return;
             first ??= items;
             if (itemType is not null && items.Cast<object>().FirstOrDefault() is { } item && itemType.IsInstanceOfType(item)) source ??= items;
         }, null);
@@ -196,9 +202,24 @@ internal static class Screens
         if (type is null || type == typeof(object) || type == typeof(string)) return arg;
         var converter = TypeDescriptor.GetConverter(type);
         if (converter.CanConvertFrom(typeof(string))) return converter.ConvertFromInvariantString(arg);
+        if (arg.Contains('=') && Activator.CreateInstance(type) is { } args)
+        {
+            // Event arguments a control hands its command (a map's placemark tap): Name=value;Name=value.
+            foreach (var pair in arg.Split(';').Select(p => p.Split('=', 2)))
+                type.GetProperty(pair[0])!.SetValue(args, pair[1]);
+            return args;
+        }
         var list = MainList(page, type) ?? throw new InvalidOperationException($"the parameter is a {type.Name}: give an index, but the page has no list");
         if (!int.TryParse(arg, out var index) || index < 0 || index >= list.Count)
             throw new ArgumentException($"the parameter is a {type.Name}: give an index into the page's list (0..{list.Count - 1})");
         return list[index];
+    }
+
+    /// <summary>"check value": a touch on the radio button whose value (or text) that is.</summary>
+    public static void Check(string value)
+    {
+        RadioButton? radio = null;
+        Walk(CurrentPage(), 0, (_, e) => radio ??= e is RadioButton r && (r.Value?.ToString() == value || r.Content as string == value) ? r : null, null);
+        (radio ?? throw new InvalidOperationException($"no radio button '{value}' on the current page")).IsChecked = true;
     }
 }
