@@ -23,7 +23,7 @@ public static class Program
 {
     private const string Help =
         "commands: dump | tap <Command> [arg] | type <text> | go <route> | back | link <uri> | push <url> | scan <code>\n" +
-        "          sleep | resume | signin <id> <first> <last> <email> | wait [ms] | help | quit";
+        "          check <value> | answer yes|no | sleep | resume | signin <id> <first> <last> <email> | wait [ms] | help | quit";
 
     private static readonly TextWriter Screen = TextWriter.Synchronized(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
     private static readonly Dictionary<IList, int> Shown = new();
