@@ -2,6 +2,7 @@ using MauiPlatform;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Enums;
 using OblaDor.Maui.Application.Models;
+using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Interfaces;
 using OblaDor.Maui.Selectors;
 using OblaDor.Maui.Tests.Data;
@@ -12,10 +13,13 @@ namespace OblaDor.Maui.Tests.App;
 
 public class MarketContentBlockTests(StandInServerFixture server) : AppTest(server)
 {
+    /// <summary>A user of its own, so the exhibitor it adds stays out of test-user-1's seed plan.</summary>
+    private static readonly User Planner = new("test-user-11", "Plan", "Ner", "planner@example.com", "");
+
     [Fact]
     public async Task Home_lists_the_markets_home_blocks_in_sort_order_with_their_templates_and_adds_a_featured_exhibitor_to_the_plan()
     {
-        await SignInAsync();
+        await SignInAsync(Planner);
         var markets = await PageAsync<AllMarketsPage>();
         await UntilAsync(() => ((AllMarketsPageModel)markets.BindingContext).MarketCards is { Count: 2 });
         await MauiPlatformHost.Invoke(() => Services.GetRequiredService<IAppNavigation>().EnterMarket(101, TabType.Home));
