@@ -44,5 +44,6 @@ public class MarketMapsTests(StandInServerFixture server) : AppTest(server)
 
         Assert.True(details.HasMarketPlan);
         Assert.NotNull(Services.GetRequiredService<IMarketPlanRepository>().GetMarketPlanItem(TestUser.Id, 101, "exh-101-2"));
+        await Task.Delay(1500); // the drawer's opening animations end before the app stops (else they throw into the next test)
     }
 }
