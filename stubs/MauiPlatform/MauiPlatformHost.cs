@@ -212,6 +212,12 @@ public static class MauiPlatformHost
         var app = MauiApp;
         await Invoke(() =>
         {
+            // The process of a closed app ends on a phone; here animations still running must not tick on.
+            if (Window?.Handler?.MauiContext?.Services.GetService<Microsoft.Maui.Animations.IAnimationManager>() is { } animations)
+            {
+                animations.AutoStartTicker = false;
+                animations.Ticker.Stop();
+            }
             if (Window is IWindow w) w.Destroying();
             Microsoft.Maui.Controls.Application.Current = null;
             Window = null;
