@@ -22,8 +22,8 @@ namespace OblaDor.Maui.Host;
 public static class Program
 {
     private const string Help =
-        "commands: dump | tap <Command> [arg] | go <route> | back | link <uri> | push <url> | scan <code> | sleep | resume\n" +
-        "          signin <id> <first> <last> <email> | wait [ms] | help | quit";
+        "commands: dump | tap <Command> [arg] | type <text> | go <route> | back | link <uri> | push <url> | scan <code>\n" +
+        "          sleep | resume | signin <id> <first> <last> <email> | wait [ms] | help | quit";
 
     private static readonly TextWriter Screen = TextWriter.Synchronized(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
     private static readonly Dictionary<IList, int> Shown = new();
@@ -106,6 +106,7 @@ public static class Program
             case "help": Say(Help); return null;
             case "dump": Say(await MauiPlatformHost.Invoke(Screens.Dump)); return null;
             case "tap": return await Screens.TapAsync(rest);
+            case "type": await MauiPlatformHost.Invoke(() => Screens.Type(rest)); return null;
             case "go": await MauiPlatformHost.InvokeAsync(() => Shell.Current.GoToAsync(Need(rest, "go <route>"))); return null;
             case "back": return await MauiPlatformHost.BackButtonAsync() ? null : "nothing handled it: Android would close the app";
             case "link": await MauiPlatformHost.SendAppLinkAsync(new Uri(Need(rest, "link <uri>"))); return null;

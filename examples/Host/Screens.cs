@@ -131,12 +131,20 @@ internal static class Screens
         return list;
     }
 
-    /// <summary>The page's main list: the items of the first view (in screen order) with an ItemsSource.</summary>
-    private static IList? MainList(Page page)
+    /// <summary>
+    /// The page's main list: the items of the first view (in screen order) with an ItemsSource, or, for a parameter
+    /// of another type, of the first such view whose items are of that type (a list shown inside a list item).
+    /// </summary>
+    private static IList? MainList(Page page, Type? itemType = null)
     {
-        IEnumerable? source = null;
-        Walk(page, 0, (_, e) => source ??= e is ItemsView i ? i.ItemsSource : BindableLayout.GetItemsSource(e), null);
-        return source?.Cast<object>().ToList();
+        IEnumerable? first = null, source = null;
+        Walk(page, 0, (_, e) =>
+        {
+            if ((e is ItemsView i ? i.ItemsSource : BindableLayout.GetItemsSource(e)) is not { } items) return;
+            first ??= items;
+            if (itemType is not null && items.Cast<object>().FirstOrDefault() is { } item && itemType.IsInstanceOfType(item)) source ??= items;
+        }, null);
+        return (source ?? first)?.Cast<object>().ToList();
     }
 
     /// <summary>
@@ -170,6 +178,13 @@ internal static class Screens
         return null;
     }
 
+    /// <summary>"type text": the keyboard types into the page's first entry, search bar or editor (empty text clears it).</summary>
+    public static void Type(string text)
+    {
+        var input = Find<InputView>(CurrentPage()) ?? throw new InvalidOperationException("no entry, search bar or editor on the current page");
+        input.Text = text;
+    }
+
     private static ICommand? Command(object owner, string name) =>
         (owner.GetType().GetProperty(name) ?? owner.GetType().GetProperty(name + "Command"))?.GetValue(owner) as ICommand;
 
@@ -181,7 +196,7 @@ internal static class Screens
         if (type is null || type == typeof(object) || type == typeof(string)) return arg;
         var converter = TypeDescriptor.GetConverter(type);
         if (converter.CanConvertFrom(typeof(string))) return converter.ConvertFromInvariantString(arg);
-        var list = MainList(page) ?? throw new InvalidOperationException($"the parameter is a {type.Name}: give an index, but the page has no list");
+        var list = MainList(page, type) ?? throw new InvalidOperationException($"the parameter is a {type.Name}: give an index, but the page has no list");
         if (!int.TryParse(arg, out var index) || index < 0 || index >= list.Count)
             throw new ArgumentException($"the parameter is a {type.Name}: give an index into the page's list (0..{list.Count - 1})");
         return list[index];
