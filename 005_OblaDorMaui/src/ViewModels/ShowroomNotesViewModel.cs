@@ -26,7 +26,6 @@ public partial class ShowroomNotesViewModel(
     private string exhibitorId = string.Empty;
 
     [ObservableProperty]
-    [NotifyCanExecuteChangedFor(nameof(AddNoteCommand))]
     private string? note;
 
     public void ApplyQueryAttributes(IDictionary<string, object> query)
@@ -46,9 +45,7 @@ public partial class ShowroomNotesViewModel(
         }
     }
 
-    private bool CanAddNote() => !string.IsNullOrEmpty(Note);
-
-    [RelayCommand(CanExecute = nameof(CanAddNote))]
+    [RelayCommand]
     private void AddNote()
     {
         try
