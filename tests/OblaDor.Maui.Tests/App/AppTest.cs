@@ -1,8 +1,10 @@
+using System.Reflection;
 using MauiPlatform;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Notifications;
 using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Services;
 using OblaDor.Maui.Tests.Data;
 
 namespace OblaDor.Maui.Tests.App;
@@ -29,6 +31,13 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
         var settings = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "appsettings.json"));
         File.WriteAllText(Path.Combine(_directory, "appsettings.json"), settings.Replace("127.0.0.1:4984", new Uri(server.BaseUrl).Authority));
         MauiPlatformHost.FileSystem.PackageDirectory = _directory;
+        // A phone runs CreateMauiApp once per process; here each test runs it again, so the route tables it fills
+        // (static in NavigationRouteManager, where a second registration throws) start empty, as in a new process.
+        foreach (var table in new[] { "ViewModelToViewMappings", "ViewTypeToRouteMappings", "ShellNavigationRoutes" })
+        {
+            var field = typeof(NavigationRouteManager).GetField(table, BindingFlags.NonPublic | BindingFlags.Static)!;
+            field.FieldType.GetMethod("Clear")!.Invoke(field.GetValue(null), null);
+        }
         await MauiPlatformHost.StartAsync(MauiProgram.CreateMauiApp);
     }
 
