@@ -1,0 +1,90 @@
+using MauiPlatform;
+using Microsoft.Extensions.DependencyInjection;
+using OblaDor.Maui.Application.Interfaces.Repositories;
+using OblaDor.Maui.Application.Interfaces.Services;
+using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Tests.Data;
+using OblaDor.Maui.ViewModels;
+using OblaDor.Maui.Views;
+
+namespace OblaDor.Maui.Tests.App;
+
+/// <summary>Issue 13: the exhibitor profile and what it opens, on exhibitors of market 101 of the seed.</summary>
+public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server)
+{
+    private static Task Do(Action action) => OnLoop(() => { action(); return true; });
+
+    private async Task<MarketHomeTabViewModel> HomeAsync()
+    {
+        await SignInAsync();
+        var markets = (AllMarketsPageModel)(await PageAsync<AllMarketsPage>()).BindingContext;
+        var card = await UntilAsync(() => markets.MarketCards?.FirstOrDefault(c => c.MarketId == 101));
+        await Do(() => markets.GoToMarketCommand.Execute(card));
+        var home = (MarketHomeTabViewModel)(await PageAsync<MarketHomeTabPage>()).BindingContext;
+        // The featured tiles show once the market's data is synced (the brand names are read then too).
+        await UntilAsync(() => home.MarketContentBlocks?.Any(b => b.FeaturedTiles.Count > 0));
+        return home;
+    }
+
+    [Fact]
+    public async Task An_exhibitor_opened_from_home_shows_its_brand_summary_adds_a_line_and_is_checked_in_once()
+    {
+        var home = await HomeAsync();
+        var tile = await OnLoop(() => home.MarketContentBlocks!.SelectMany(b => b.FeaturedTiles).First(t => t.ExhibitorId == "exh-101-1"));
+        await Do(() => home.GoToFeaturedContentCommand.Execute(tile));
+        var profile = (await PageAsync<ExhibitorProfilePage>()).ViewModel;
+
+        // exh-101-1 shows two lines besides its own brand; the seed plan item holds the line brand-101-2.
+        await UntilAsync(() => profile.BrandCount > 0);
+        Assert.Equal(("Aurora Home Furnishings", "A-110", 2, 1, true), (profile.ExhibitorName, profile.Location, profile.BrandCount, profile.BrandsOnMarketPlanCount, profile.IsExhibitorOnMarketPlan));
+
+        await Do(() => profile.ShowroomLinesTappedCommand.Execute(null));
+        var lines = (await PageAsync<ExploreLinesPage>()).ViewModel;
+        var sisters = await UntilAsync(() => lines.Brands?.FirstOrDefault(b => b.BrandName == "3 Sisters Home"));
+        await Do(() => lines.AddBrandToPlanCommand.Execute(sisters));
+        await Do(() => lines.NavigateBackCommand.Execute(null));
+        await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.BrandsOnMarketPlanCount == 2);
+
+        await Do(() => profile.MarkAsVisitedCommand.Execute(null));
+        await Do(() => profile.MarkAsVisitedCommand.Execute(null));
+
+        // A second check-in would have been refused by ActivityService with an alert.
+        Assert.True(profile.IsVisited);
+        Assert.Empty(Recorded.Alerts);
+        var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(TestUser.Id, 101, "exh-101-1")!.MarketPlanItem;
+        Assert.NotNull(Services.GetRequiredService<IActivityRepository>().GetActivity(TestUser.Id, 101, item.MetaId, ActivityType.ManualCheckin));
+    }
+
+    [Fact]
+    public async Task A_linked_profile_names_its_brand_refuses_an_empty_note_saves_one_and_opens_its_contacts_and_map()
+    {
+        await HomeAsync();
+        await MauiPlatformHost.SendAppLinkAsync(new Uri("oblador://app/market/home/exhibitorprofile?MarketId=101&ExhibitorId=exh-101-2&BrandId=brand-101-5"));
+        var profile = (await PageAsync<ExhibitorProfilePage>()).ViewModel;
+        Assert.Equal(("Bloom Candle Works", false), (profile.BrandName, profile.IsBrandOnMarketPlan));
+
+        await Do(() => profile.OpenShowroomNotesCommand.Execute(null));
+        var notes = (await PageAsync<ShowroomNotesPopup>()).ViewModel;
+        await Do(() => notes.AddNoteCommand.Execute(null));
+        Assert.Contains(Recorded.Alerts, a => a.Contains("Note is required"));
+        Recorded.Alerts.Clear();
+        await Do(() => { notes.Note = "Ask about lead times"; notes.AddNoteCommand.Execute(null); });
+        await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.HasShowroomNotes);
+        var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(TestUser.Id, 101, "exh-101-2")!.MarketPlanItem;
+        Assert.Equal("Ask about lead times", item.notes.Single().value);
+
+        await OnLoop(async () =>
+        {
+            await profile.TapEmailAddressCommand.ExecuteAsync(null);
+            await profile.TapPhoneCommand.ExecuteAsync(null);
+            await profile.TapWebsiteCommand.ExecuteAsync(null);
+        });
+        Assert.Equal(["sales@birchbloomgifts.example"], Recorded.Emails.Single().To);
+        Assert.Equal(["+1 555 0100"], Recorded.Dialed);
+        await UntilAsync(() => Recorded.Launched.SingleOrDefault(u => u.Host == "birchbloomgifts.example"));
+
+        await Do(() => profile.NavigateToExhibitorLocationCommand.Execute(null));
+        await PageAsync<MarketMapsTabPage>();
+        Assert.Empty(Recorded.Alerts);
+    }
+}
