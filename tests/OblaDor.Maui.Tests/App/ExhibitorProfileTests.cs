@@ -1,3 +1,4 @@
+using System.Reflection;
 using MauiPlatform;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Interfaces.Repositories;
@@ -27,7 +28,7 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
     }
 
     [Fact]
-    public async Task An_exhibitor_opened_from_home_shows_its_brand_summary_adds_a_line_and_is_checked_in_once()
+    public async Task An_exhibitor_opened_from_home_shows_its_brand_summary_is_checked_in_once_and_shows_three_saved_products()
     {
         var home = await HomeAsync();
         var tile = await OnLoop(() => home.MarketContentBlocks!.SelectMany(b => b.FeaturedTiles).First(t => t.ExhibitorId == "exh-101-1"));
@@ -38,13 +39,6 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         await UntilAsync(() => profile.BrandCount > 0);
         Assert.Equal(("Aurora Home Furnishings", "A-110", 2, 1, true), (profile.ExhibitorName, profile.Location, profile.BrandCount, profile.BrandsOnMarketPlanCount, profile.IsExhibitorOnMarketPlan));
 
-        await Do(() => profile.ShowroomLinesTappedCommand.Execute(null));
-        var lines = (await PageAsync<ExploreLinesPage>()).ViewModel;
-        var sisters = await UntilAsync(() => lines.Brands?.FirstOrDefault(b => b.BrandName == "3 Sisters Home"));
-        await Do(() => lines.AddBrandToPlanCommand.Execute(sisters));
-        await Do(() => lines.NavigateBackCommand.Execute(null));
-        await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.BrandsOnMarketPlanCount == 2);
-
         await Do(() => profile.MarkAsVisitedCommand.Execute(null));
         await Do(() => profile.MarkAsVisitedCommand.Execute(null));
 
@@ -53,6 +47,19 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         Assert.Empty(Recorded.Alerts);
         var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(TestUser.Id, 101, "exh-101-1")!.MarketPlanItem;
         Assert.NotNull(Services.GetRequiredService<IActivityRepository>().GetActivity(TestUser.Id, 101, item.MetaId, ActivityType.ManualCheckin));
+
+        // Four products saved meanwhile, and a line added on Explore Lines: the profile shows both on return.
+        foreach (var sku in new[] { "S1", "S2", "S3", "S4" })
+        {
+            await OnLoop(() => Services.GetRequiredService<IProductScanService>().SaveProductScan(101, TestUser.Id, "exh-101-1", new Product { sku = sku, name = sku }));
+        }
+        await Do(() => profile.ShowroomLinesTappedCommand.Execute(null));
+        var lines = (await PageAsync<ExploreLinesPage>()).ViewModel;
+        var sisters = await UntilAsync(() => lines.Brands?.FirstOrDefault(b => b.BrandName == "3 Sisters Home"));
+        await Do(() => lines.AddBrandToPlanCommand.Execute(sisters));
+        await Do(() => lines.NavigateBackCommand.Execute(null));
+        await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.BrandsOnMarketPlanCount == 2);
+        Assert.Equal((4, 3, true), (profile.ProductCount, profile.Products.Count, profile.IsSavedProductsSectionVisible));
     }
 
     [Fact]
@@ -64,7 +71,11 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         Assert.Equal(("Bloom Candle Works", false), (profile.BrandName, profile.IsBrandOnMarketPlan));
 
         await Do(() => profile.OpenShowroomNotesCommand.Execute(null));
-        var notes = (await PageAsync<ShowroomNotesPopup>()).ViewModel;
+        var popup = await PageAsync<ShowroomNotesPopup>();
+        var notes = popup.ViewModel;
+        // The user taps once the drawer has slid up (Drawer.Open animates its panel to 0).
+        var panel = (Border)typeof(Drawer<ShowroomNotesViewModel>).GetField("drawerContent", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(popup)!;
+        await UntilAsync(() => panel.TranslationY == 0 && panel.HeightRequest > 0);
         await Do(() => notes.AddNoteCommand.Execute(null));
         Assert.Contains(Recorded.Alerts, a => a.Contains("Note is required"));
         Recorded.Alerts.Clear();
