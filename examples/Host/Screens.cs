@@ -133,7 +133,8 @@ internal static class Screens
 
     /// <summary>
     /// The page's main list: the items of the first view (in screen order) with an ItemsSource, or, for a parameter
-    /// of another type, of the first such view whose items are of that type (a list shown inside a list item).
+    /// of another type, of the first such view whose items (or the items of its groups) are of that type (a list
+    /// shown inside a list item, a grouped list).
     /// </summary>
     private static IList? MainList(Page page, Type? itemType = null)
     {
@@ -142,7 +143,11 @@ internal static class Screens
         {
             if ((e is ItemsView i ? i.ItemsSource : BindableLayout.GetItemsSource(e)) is not { } items) return;
             first ??= items;
-            if (itemType is not null && items.Cast<object>().FirstOrDefault() is { } item && itemType.IsInstanceOfType(item)) source ??= items;
+            if (itemType is null || source is not null) return;
+            var list = items.Cast<object>().ToList();
+            if (list.FirstOrDefault() is IEnumerable group and not string && !itemType.IsInstanceOfType(group))
+                list = list.Cast<IEnumerable>().SelectMany(g => g.Cast<object>()).ToList();   // a grouped list: its groups' items
+            if (list.FirstOrDefault() is { } item && itemType.IsInstanceOfType(item)) source = list;
         }, null);
         return (source ?? first)?.Cast<object>().ToList();
     }
