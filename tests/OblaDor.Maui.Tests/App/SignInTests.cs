@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Security.Claims;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
@@ -55,6 +56,9 @@ public class SignInTests(StandInServerFixture server) : AppTest(server)
         var markets = await PageAsync<AllMarketsPage>();
         await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).ShowProfileCommand.Execute(null); return true; });
         var profile = await PageAsync<ProfilePage>();
+        // The user taps once the drawer has slid up; its opening animation would otherwise outlive this app.
+        var panel = (Border)typeof(Drawer<ProfileViewModel>).GetField("drawerContent", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(profile)!;
+        await UntilAsync(() => panel.TranslationY == 0 && panel.HeightRequest > 0);
 
         await OnLoop(() => ((ProfileViewModel)profile.BindingContext).SignOutCommand.ExecuteAsync(null));
 
