@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Security.Claims;
 using MediatR;
 using Microsoft.Extensions.DependencyInjection;
@@ -56,9 +55,7 @@ public class SignInTests(StandInServerFixture server) : AppTest(server)
         var markets = await PageAsync<AllMarketsPage>();
         await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).ShowProfileCommand.Execute(null); return true; });
         var profile = await PageAsync<ProfilePage>();
-        // The user taps once the drawer has slid up; its opening animation would otherwise outlive this app.
-        var panel = (Border)typeof(Drawer<ProfileViewModel>).GetField("drawerContent", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(profile)!;
-        await UntilAsync(() => panel.TranslationY == 0 && panel.HeightRequest > 0);
+        await Task.Delay(1500); // the drawer's opening animations end before the app stops (else they throw into the next test)
 
         await OnLoop(() => ((ProfileViewModel)profile.BindingContext).SignOutCommand.ExecuteAsync(null));
 
