@@ -37,6 +37,11 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
+        // A drawer slides open for 650 ms once loaded (Drawer.Open); on a phone that ends with the process, here it
+        // would run on after the app stops and throw into the next test. So a test ends with its drawer open.
+        await UntilAsync(() => Shell.Current?.CurrentPage is not { } page
+            || page.GetType().BaseType?.GetField("drawerContent", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(page) is not Border panel
+            || panel is { TranslationY: 0, HeightRequest: > 0 });
         await MauiPlatformHost.StopAsync();
         Directory.Delete(_directory, true);
         Assert.Empty(Recorded.LoopExceptions);
