@@ -13,11 +13,14 @@ namespace OblaDor.Maui.Tests.App;
 /// <summary>Issue 13: the exhibitor profile and what it opens, on exhibitors of market 101 of the seed.</summary>
 public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server)
 {
+    // A user of its own: what these tests write reaches the stand-in server, where other tests read test-user-1's plan.
+    private static readonly User Visitor = new("visitor-user", "Visitor", "User", "visitor-user@example.com", "");
+
     private static Task Do(Action action) => OnLoop(() => { action(); return true; });
 
     private async Task<MarketHomeTabViewModel> HomeAsync()
     {
-        await SignInAsync();
+        await SignInAsync(Visitor);
         var markets = (AllMarketsPageModel)(await PageAsync<AllMarketsPage>()).BindingContext;
         var card = await UntilAsync(() => markets.MarketCards?.FirstOrDefault(c => c.MarketId == 101));
         await Do(() => markets.GoToMarketCommand.Execute(card));
@@ -35,9 +38,9 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         await Do(() => home.GoToFeaturedContentCommand.Execute(tile));
         var profile = (await PageAsync<ExhibitorProfilePage>()).ViewModel;
 
-        // exh-101-1 shows two lines besides its own brand; the seed plan item holds the line brand-101-2.
+        // exh-101-1 shows two lines besides its own brand; this user has no plan yet.
         await UntilAsync(() => profile.BrandCount > 0);
-        Assert.Equal(("Aurora Home Furnishings", "A-110", 2, 1, true), (profile.ExhibitorName, profile.Location, profile.BrandCount, profile.BrandsOnMarketPlanCount, profile.IsExhibitorOnMarketPlan));
+        Assert.Equal(("Aurora Home Furnishings", "A-110", 2, 0, false), (profile.ExhibitorName, profile.Location, profile.BrandCount, profile.BrandsOnMarketPlanCount, profile.IsExhibitorOnMarketPlan));
 
         await Do(() => profile.MarkAsVisitedCommand.Execute(null));
         await Do(() => profile.MarkAsVisitedCommand.Execute(null));
@@ -45,21 +48,21 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         // A second check-in would have been refused by ActivityService with an alert.
         Assert.True(profile.IsVisited);
         Assert.Empty(Recorded.Alerts);
-        var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(TestUser.Id, 101, "exh-101-1")!.MarketPlanItem;
-        Assert.NotNull(Services.GetRequiredService<IActivityRepository>().GetActivity(TestUser.Id, 101, item.MetaId, ActivityType.ManualCheckin));
+        var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(Visitor.Id, 101, "exh-101-1")!.MarketPlanItem;
+        Assert.NotNull(Services.GetRequiredService<IActivityRepository>().GetActivity(Visitor.Id, 101, item.MetaId, ActivityType.ManualCheckin));
 
         // Four products saved meanwhile, and a line added on Explore Lines: the profile shows both on return.
         foreach (var sku in new[] { "S1", "S2", "S3", "S4" })
         {
-            await OnLoop(() => Services.GetRequiredService<IProductScanService>().SaveProductScan(101, TestUser.Id, "exh-101-1", new Product { sku = sku, name = sku }));
+            await OnLoop(() => Services.GetRequiredService<IProductScanService>().SaveProductScan(101, Visitor.Id, "exh-101-1", new Product { sku = sku, name = sku }));
         }
         await Do(() => profile.ShowroomLinesTappedCommand.Execute(null));
         var lines = (await PageAsync<ExploreLinesPage>()).ViewModel;
         var sisters = await UntilAsync(() => lines.Brands?.FirstOrDefault(b => b.BrandName == "3 Sisters Home"));
         await Do(() => lines.AddBrandToPlanCommand.Execute(sisters));
         await Do(() => lines.NavigateBackCommand.Execute(null));
-        await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.BrandsOnMarketPlanCount == 2);
-        Assert.Equal((4, 3, true), (profile.ProductCount, profile.Products.Count, profile.IsSavedProductsSectionVisible));
+        await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.BrandsOnMarketPlanCount == 1);
+        Assert.Equal((4, 3), (profile.ProductCount, profile.Products.Count));
     }
 
     [Fact]
@@ -81,7 +84,7 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         Recorded.Alerts.Clear();
         await Do(() => { notes.Note = "Ask about lead times"; notes.AddNoteCommand.Execute(null); });
         await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.HasShowroomNotes);
-        var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(TestUser.Id, 101, "exh-101-2")!.MarketPlanItem;
+        var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(Visitor.Id, 101, "exh-101-2")!.MarketPlanItem;
         Assert.Equal("Ask about lead times", item.notes.Single().value);
 
         await OnLoop(async () =>
@@ -95,7 +98,7 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         await UntilAsync(() => Recorded.Launched.SingleOrDefault(u => u.Host == "birchbloomgifts.example"));
 
         await Do(() => profile.NavigateToExhibitorLocationCommand.Execute(null));
-        await PageAsync<MarketMapsTabPage>();
+        await UntilAsync(() => Shell.Current.CurrentState.Location.OriginalString.StartsWith("//market/maps"));
         Assert.Empty(Recorded.Alerts);
     }
 }

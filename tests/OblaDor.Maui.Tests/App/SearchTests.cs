@@ -1,5 +1,6 @@
 using MauiPlatform;
 using OblaDor.Maui.Application.Enums;
+using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Models;
 using OblaDor.Maui.Tests.Data;
 using OblaDor.Maui.ViewModels;
@@ -13,6 +14,9 @@ public class SearchTests(StandInServerFixture server) : AppTest(server)
     private static readonly string[] AllBrands =
         ["Aurora Home Furnishings", "Aurora Studio", "Birch & Bloom Gifts", "Bloom Candle Works", "Cedar Outdoor Living", "Cedar Teak", "Dune Tabletop", "3 Sisters Home"];
 
+    // A user of its own: what these tests put on the plan reaches the stand-in server, where other tests read test-user-1's plan.
+    private static readonly User Searcher = new("search-user", "Search", "User", "search-user@example.com", "");
+
     private static Task Do(Action action) => OnLoop(() => { action(); return true; });
 
     private static Task<string[]> BrandsAsync(MarketSearchTabViewModel tab, params string[] expected) =>
@@ -20,7 +24,7 @@ public class SearchTests(StandInServerFixture server) : AppTest(server)
 
     private async Task<MarketSearchTabViewModel> SearchTabAsync()
     {
-        await SignInAsync();
+        await SignInAsync(Searcher);
         var markets = (AllMarketsPageModel)(await PageAsync<AllMarketsPage>()).BindingContext;
         var card = await UntilAsync(() => markets.MarketCards?.FirstOrDefault(c => c.MarketId == 101));
         await Do(() => markets.GoToMarketCommand.Execute(card));
