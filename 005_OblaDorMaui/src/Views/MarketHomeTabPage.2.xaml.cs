@@ -3,7 +3,6 @@ using OblaDor.Maui.Application.Models;
 using OblaDor.Maui.Converters;
 using OblaDor.Maui.Selectors;
 using OblaDor.Maui.ViewModels;
-using OblaDor.Maui.ViewModels.ViewHolder;
 using OblaDor.Maui.ViewsPartial;
 using CommunityToolkit.Maui.Converters;
 using Microsoft.Maui;
@@ -20,11 +19,6 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
 {
     private MarketHomeTabPage ThisMarketHomeTabPage;
     private SfPullToRefresh PullToRefresh;
-
-    public MarketHomeTabPage()
-    {
-        InitializeComponent();
-    }
 
     /// <summary>
     /// Builds the page in code: templates and converters go into Resources first, so later
