@@ -11,6 +11,10 @@ namespace OblaDor.Maui.Infrastructure.Data.Entities;
 
 public class BlobPhotoEntity : BlobPhoto, CouchbaseLiteModels.IDataEntityReadWrite, IDataEntityReadWrite
 {
+	public BlobPhotoEntity() { }
+
+	public BlobPhotoEntity(BlobPhoto blobPhoto) : base(blobPhoto) { }
+
 	#region IDataDeserializable
 
 	/// <summary>

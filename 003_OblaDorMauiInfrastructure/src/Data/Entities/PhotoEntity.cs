@@ -11,6 +11,10 @@ namespace OblaDor.Maui.Infrastructure.Data.Entities;
 /// </summary>
 public class PhotoEntity : Photo, IDataEntityReadWrite, Application.Interfaces.Data.IDataEntityReadWrite
 {
+    public PhotoEntity() { }
+
+    public PhotoEntity(Photo photo) : base(photo) { }
+
     public IDataDeserializable? Deserialize(IEnumerable<KeyValuePair<string, object>>? row)
     {
         // A null row returns null with no audit fields applied; a non-null row always produces an

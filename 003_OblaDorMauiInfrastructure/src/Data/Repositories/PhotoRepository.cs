@@ -82,8 +82,7 @@ public class PhotoRepository : IPhotoRepository
     {
         ArgumentNullException.ThrowIfNull(blobPhoto, nameof(blobPhoto));
 
-        // EnsureType converts the core model to the entity type the data manager expects before
-        // deleting.
+        // EnsureType only casts: the argument must already be the entity type the data manager expects.
         _dataSource.DataManager.Delete<BlobPhotoEntity>(blobPhoto.EnsureType<BlobPhotoEntity>());
     }
 
@@ -99,7 +98,8 @@ public class PhotoRepository : IPhotoRepository
     {
         ArgumentNullException.ThrowIfNull(photo, nameof(photo));
 
-        return _dataSource.DataManager.Save<PhotoEntity>(photo.EnsureType<PhotoEntity>());
+        // A core model is copied into the entity the data manager expects; an entity is saved as is.
+        return _dataSource.DataManager.Save<PhotoEntity>(photo as PhotoEntity ?? new PhotoEntity(photo));
     }
 
     public string SaveBlobPhoto<TBlobPhoto>(TBlobPhoto blobPhoto)
@@ -107,12 +107,12 @@ public class PhotoRepository : IPhotoRepository
     {
         ArgumentNullException.ThrowIfNull(blobPhoto, nameof(blobPhoto));
 
-        return _dataSource.DataManager.Save<BlobPhotoEntity>(blobPhoto.EnsureType<BlobPhotoEntity>());
+        return _dataSource.DataManager.Save<BlobPhotoEntity>(blobPhoto as BlobPhotoEntity ?? new BlobPhotoEntity(blobPhoto));
     }
 
     /// <summary>
-    /// Reloads each photo from the store by meta id and re-saves those found in one batch; ids with
-    /// no stored document are skipped.
+    /// Saves the given photos whose documents are still stored in one batch; ids with no stored
+    /// document are skipped.
     /// </summary>
     public void SavePhotos(IEnumerable<Core.Models.Photo> photos)
     {
@@ -124,7 +124,7 @@ public class PhotoRepository : IPhotoRepository
 
             if (document is not null)
             {
-                documents.Add(document);
+                documents.Add(new PhotoEntity(photo));
             }
         }
 
