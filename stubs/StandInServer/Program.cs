@@ -184,6 +184,18 @@ app.MapPut("/{keyspace}/{docid}", async (HttpContext ctx, string keyspace, strin
     }
     var stored = store.Put(keyspace, docid, body);
     ctx.Items["note"] = $"rev={stored.Rev} seq={stored.Seq} channels=[{string.Join(',', stored.Channels)}]";
+    // The server's photo processing: once a photo and the blob photo that names it (photo_id) are both here, the
+    // photo gets the blob's id and a url (the blob, served under /images/) as a new revision for its buyer channel.
+    var (photos, blobs) = ($"{options.Database}.buyer.photos", $"{options.Database}.buyer.blobPhotos");
+    var photoId = keyspace == blobs ? body["photo_id"]?.ToString() : keyspace == photos ? docid : null;
+    if (photoId is not null && store.Get(photos, photoId) is { Deleted: false } photo && string.IsNullOrEmpty(photo.Body["url"]?.ToString())
+        && store.Changes(blobs, 0, [], 0).Results.LastOrDefault(b => b.Body["photo_id"]?.ToString() == photoId) is { } blob)
+    {
+        var processed = (JsonObject)photo.Body.DeepClone();
+        processed["blobPhoto_id"] = blob.Id;
+        processed["url"] = $"{ctx.Request.Scheme}://{ctx.Request.Host}/images/{blob.Id}.jpg";
+        ctx.Items["note"] += $"; photo {photoId} processed: rev={store.Put(photos, photoId, processed).Rev}";
+    }
     return Results.Json(new { ok = true, id = stored.Id, rev = stored.Rev, seq = stored.Seq }, statusCode: 201);
 });
 
@@ -264,6 +276,11 @@ app.MapPost("/api/RetrieveProductData", async (HttpContext ctx) =>
 app.MapMethods("/images/{name}", ["GET", "HEAD"], (string name) =>
 {
     var path = Path.Combine(options.DataFolder, "images", name);
+    // A processed photo's url names its blob photo: "{blob id}.jpg" serves the bytes pushed in its "blob".
+    if (name.EndsWith(".jpg") && store.Get($"{options.Database}.buyer.blobPhotos", name[..^4])?.Body["blob"]?["data"]?.ToString() is { } data)
+    {
+        return Results.Bytes(Convert.FromBase64String(data), "image/jpeg");
+    }
     if (Path.GetFileName(name) != name || !File.Exists(path))
     {
         return Results.NotFound();
