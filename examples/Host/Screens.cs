@@ -139,7 +139,8 @@ internal static class Screens
 
     /// <summary>
     /// The page's main list: the items of the first view (in screen order) with an ItemsSource, or, for a parameter
-    /// of another type, of the first such view whose items are of that type (a list shown inside a list item).
+    /// of another type, of the first such view whose items (or the items of its groups) are of that type (a list
+    /// shown inside a list item, a grouped list).
     /// </summary>
     private static IList? MainList(Page page, Type? itemType = null)
     {
@@ -148,7 +149,11 @@ internal static class Screens
         {
             if ((e is ItemsView { ItemsSource: not null } i ? Shown(i) : BindableLayout.GetItemsSource(e)) is not { } items) return;
             first ??= items;
-            if (itemType is not null && items.Cast<object>().FirstOrDefault() is { } item && itemType.IsInstanceOfType(item)) source ??= items;
+            if (itemType is null || source is not null) return;
+            var list = items.Cast<object>().ToList();
+            if (list.FirstOrDefault() is IEnumerable group and not string && !itemType.IsInstanceOfType(group))
+                list = list.Cast<IEnumerable>().SelectMany(g => g.Cast<object>()).ToList();   // a grouped list: its groups' items
+            if (list.FirstOrDefault() is { } item && itemType.IsInstanceOfType(item)) source = list;
         }, null);
         return (source ?? first)?.Cast<object>().ToList();
     }
@@ -212,7 +217,9 @@ internal static class Screens
         var list = MainList(page, type) ?? throw new InvalidOperationException($"the parameter is a {type.Name}: give an index, but the page has no list");
         if (!int.TryParse(arg, out var index) || index < 0 || index >= list.Count)
             throw new ArgumentException($"the parameter is a {type.Name}: give an index into the page's list (0..{list.Count - 1})");
-        return list[index];
+        // an item of another type hands on its property of the command's type (a content block's link)
+        return type.IsInstanceOfType(list[index]) ? list[index]
+            : list[index].GetType().GetProperties().FirstOrDefault(p => type.IsAssignableFrom(p.PropertyType))?.GetValue(list[index]) ?? list[index];
     }
 
     /// <summary>"check value": a touch on the radio button whose value (or text) that is.</summary>
