@@ -55,6 +55,7 @@ public class SignInTests(StandInServerFixture server) : AppTest(server)
         var markets = await PageAsync<AllMarketsPage>();
         await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).ShowProfileCommand.Execute(null); return true; });
         var profile = await PageAsync<ProfilePage>();
+        await Task.Delay(1000); // the drawer slides open (650 ms) before the tap
 
         await OnLoop(() => ((ProfileViewModel)profile.BindingContext).SignOutCommand.ExecuteAsync(null));
 
