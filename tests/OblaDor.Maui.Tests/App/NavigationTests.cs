@@ -40,7 +40,8 @@ public class NavigationTests(StandInServerFixture server) : AppTest(server)
         var navigation = Services.GetRequiredService<IAppNavigation>();
         await OnLoop(() => { navigation.EnterMarket(101, TabType.Home); return true; });
         await PageAsync<MarketHomeTabPage>();
-        await UntilAsync(() => Services.GetRequiredService<IBrandService>().GetExhibitor("exh-101-1"));
+        // The home tab has synced the market and read its brand names.
+        await UntilAsync(() => Services.GetRequiredService<IBrandService>().BrandNames.ContainsKey("brand-101-2"));
 
         await MauiPlatformHost.SendAppLinkAsync(new Uri("oblador://app/market/home/exhibitorprofile?MarketId=101&ExhibitorId=exh-101-1&BrandId=brand-101-2"));
         var profile = (ExhibitorProfilePageModel)(await PageAsync<ExhibitorProfilePage>()).BindingContext;
