@@ -37,6 +37,11 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
+        // A drawer shown last slides open (650 ms) on this app's services; it ends before they are disposed.
+        if (await OnLoop(() => Shell.Current?.CurrentPage?.GetType().BaseType is { IsGenericType: true } b && b.GetGenericTypeDefinition() == typeof(Views.Drawer<>)))
+        {
+            await Task.Delay(1000);
+        }
         await MauiPlatformHost.StopAsync();
         Directory.Delete(_directory, true);
         Assert.Empty(Recorded.LoopExceptions);

@@ -35,7 +35,8 @@ public class NavigationTests(StandInServerFixture server) : AppTest(server)
     [Fact]
     public async Task Pushed_pages_receive_their_parameters_through_the_query_and_through_the_app_state()
     {
-        await SignInAsync();
+        // A user of its own: the pages write the user's activities, which the data tests would count.
+        await SignInAsync(new("navigation-user", "Nav", "User", "nav@example.com", ""));
         await PageAsync<AllMarketsPage>();
         var navigation = Services.GetRequiredService<IAppNavigation>();
         await OnLoop(() => { navigation.EnterMarket(101, TabType.Home); return true; });

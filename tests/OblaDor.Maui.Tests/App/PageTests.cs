@@ -36,6 +36,8 @@ public class PageTests(StandInServerFixture server) : AppTest(server)
             var page = await OnLoop(() => (Page)Services.GetRequiredService(pageType));
             Assert.IsType(BasePageType(pageType)!.GetGenericArguments()[0], page.BindingContext, exactMatch: false);
         }
+
+        await Task.Delay(1500); // the drawers' opening animations end before the app stops (else they throw into the next test)
     }
 
     private static Type? BasePageType(Type? type)
