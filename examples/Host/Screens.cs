@@ -212,7 +212,9 @@ internal static class Screens
         var list = MainList(page, type) ?? throw new InvalidOperationException($"the parameter is a {type.Name}: give an index, but the page has no list");
         if (!int.TryParse(arg, out var index) || index < 0 || index >= list.Count)
             throw new ArgumentException($"the parameter is a {type.Name}: give an index into the page's list (0..{list.Count - 1})");
-        return list[index];
+        // an item of another type hands on its property of the command's type (a content block's link)
+        return type.IsInstanceOfType(list[index]) ? list[index]
+            : list[index].GetType().GetProperties().FirstOrDefault(p => type.IsAssignableFrom(p.PropertyType))?.GetValue(list[index]) ?? list[index];
     }
 
     /// <summary>"check value": a touch on the radio button whose value (or text) that is.</summary>
