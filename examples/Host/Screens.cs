@@ -181,7 +181,8 @@ internal static class Screens
             var parameter = Parameter(command, arg, page);
             if (!command.CanExecute(parameter)) throw new InvalidOperationException($"{name} cannot run now (CanExecute is false)");
             if (command is IAsyncRelayCommand async) running = async.ExecuteAsync(parameter);
-            else command.Execute(parameter);
+            // A touch runs as its own event on the UI loop: what its command throws is unhandled there (a crash).
+            else MauiPlatform.MauiPlatformHost.Loop.Dispatch(() => command.Execute(parameter));
         });
         if (running is null) return null;
         if (await Task.WhenAny(running, Task.Delay(30_000)) != running) return "still running after 30 s";

@@ -73,6 +73,9 @@ public sealed class LoopDispatcher : IDispatcher, IDispatcherProvider
     /// <summary>Stops taking work; queued work still runs.</summary>
     public void Stop() => _queue.CompleteAdding();
 
+    private static readonly System.Reflection.MethodInfo? RaiseUnhandled =
+        typeof(AppContext).GetMethod("OnUnhandledException", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+
     private void Run()
     {
         SynchronizationContext.SetSynchronizationContext(new LoopSynchronizationContext(this));
@@ -81,6 +84,9 @@ public sealed class LoopDispatcher : IDispatcher, IDispatcherProvider
             try { action(); }
             catch (Exception ex)
             {
+                // On a phone this ends the app, and the runtime first hands the exception to the process's
+                // unhandled-exception subscribers (crash reporters); here the loop goes on.
+                RaiseUnhandled?.Invoke(null, [ex]);
                 Recorded.Add(Recorded.LoopExceptions, ex);
                 if (UnhandledException is null) Console.Error.WriteLine($"[MauiPlatform] unhandled on UI loop: {ex}");
                 else UnhandledException(ex);

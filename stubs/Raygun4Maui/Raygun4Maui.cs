@@ -39,6 +39,8 @@ namespace Raygun4Maui
             Options = options;
             _userProvider = userProvider;
             Current = this;
+            // Like the package, an exception nothing handled (an app crash) is reported.
+            AppDomain.CurrentDomain.UnhandledException += (_, e) => SendInBackground((Exception)e.ExceptionObject);
         }
 
         /// <summary>The client created last.</summary>

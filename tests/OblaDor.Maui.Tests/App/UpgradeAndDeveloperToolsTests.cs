@@ -63,4 +63,19 @@ public class UpgradeAndDeveloperToolsTests(StandInServerFixture server) : AppTes
         Assert.Contains("upgrade.minVersion", ids);
         Assert.Contains("product_sku_scanning::enabled_profile_ids", ids);
     }
+
+    [Fact]
+    public async Task The_crash_test_reaches_the_crash_reporter()
+    {
+        var landing = await PageAsync<LandingPage>();
+        await OnLoop(() => { ((LandingPageModel)landing.BindingContext).ShowDeveloperToolsCommand.Execute(null); return true; });
+        var tools = (DeveloperToolsPageModel)(await PageAsync<DeveloperToolsPage>()).BindingContext;
+
+        // A touch: the command runs as its own event on the UI loop, where the exception it throws is unhandled.
+        MauiPlatformHost.Loop.Dispatch(() => tools.CrashApplicationCommand.Execute(null));
+
+        var reporter = Services.GetRequiredService<Raygun4Maui.RaygunMauiClient>();
+        await UntilAsync(() => reporter.Reports.Any(r => r.Exception is OblaDor.Maui.Exceptions.CrashReportingTestException));
+        Recorded.LoopExceptions.RemoveAll(e => e is OblaDor.Maui.Exceptions.CrashReportingTestException);
+    }
 }
