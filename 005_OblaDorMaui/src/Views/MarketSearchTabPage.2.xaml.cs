@@ -10,13 +10,20 @@ namespace OblaDor.Maui.Views;
 public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearchTabViewModel> {
     #region Construction Methods
 
-    public MarketSearchTabPage() {
-        InitializeComponent();
-
+    /// <summary>
+    /// Keeps the search bar and the view model in step: typing applies the query, leaving the
+    /// search bar re-applies the view model's text, the cancel button runs CancelSearchCommand, and
+    /// the search bar takes the applied query and focus when a search starts.
+    /// </summary>
+    private void WireSearchBarHandlers() {
         BindingContextChanged += HandleBindingContextChanged;
-        SearchBarTextChanged  += HandleSearchBarTextChanged;
-        SearchBarUnfocused    += HandleSearchBarUnfocused;
-        SearchBarCancelled    += HandleSearchBarCancelled;
+        ExhibitorsSearchBar.TextChanged += HandleSearchBarTextChanged;
+        ExhibitorsSearchBar.Unfocused   += HandleSearchBarUnfocused;
+        CancelSearchButton.Clicked      += HandleSearchBarCancelled;
+
+        // The view model was set by the base constructor, before this subscription, so the
+        // handler runs once for it here.
+        HandleBindingContextChanged(this, EventArgs.Empty);
 
         return;
 
@@ -30,18 +37,6 @@ public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearch
             async void HandleViewModelPropertyChanged(object? sender, PropertyChangedEventArgs e) {
                 try {
                     switch (e.PropertyName) {
-                        case nameof(MarketSearchTabViewModel.Filters)
-                              or nameof(MarketSearchTabViewModel.FilterCount):
-                            // Force the binding re-evaluation by setting the Filters to null and back
-                            filterTabView.Filters = default;
-
-                            // The short delay lets the view take the null value before the same
-                            // Filters instance is assigned again, so the filter bar rebuilds even
-                            // when the reference has not changed.
-                            await Task.Delay(TimeSpan.FromMilliseconds(10));
-
-                            filterTabView.Filters = viewModel.Filters;
-                            break;
                         case nameof(MarketSearchTabViewModel.IsSearchFilterVisible):
                         case nameof(MarketSearchTabViewModel.SelectedTab):
                         case nameof(MarketSearchTabViewModel.Searching): {
@@ -50,10 +45,10 @@ public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearch
                             if (!viewModel.IsSearchFilterVisible &&
                                 (viewModel.Searching || viewModel.SelectedTab == TabType.Search)) {
                                 // Set the current SearchBar text to the applied search query
-                                searchBar.Text = viewModel.AppliedSearchQuery;
+                                ExhibitorsSearchBar.Text = viewModel.AppliedSearchQuery;
 
                                 // Show the keyboard
-                                searchBar.Focus();
+                                ExhibitorsSearchBar.Focus();
                             }
 
                             break;
@@ -72,16 +67,15 @@ public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearch
                 if (BindingContext is not MarketSearchTabViewModel viewModel) return;
 
                 // Hide the keyboard
-                searchBar.Unfocus();
+                ExhibitorsSearchBar.Unfocus();
                 // Focus is moved to the grid so it does not stay on the search bar.
                 mainGrid.Focus();
 
                 // Force the binding re-evaluation by setting the Text to null and back
-                searchBar.Text = default;
-                // The pause lets the null text take effect before the text is set again, for the
-                // same re-evaluation reason as the filters.
+                ExhibitorsSearchBar.Text = default;
+                // The pause lets the null text take effect before the text is set again.
                 await Task.Delay(TimeSpan.FromMilliseconds(10));
-                searchBar.Text = viewModel.SearchBarText;
+                ExhibitorsSearchBar.Text = viewModel.SearchBarText;
 
                 viewModel.ApplySearchQueryCommand.Execute(null);
             } catch (Exception ex) {
@@ -105,7 +99,7 @@ public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearch
 
         async void HandleSearchBarCancelled(object? sender, EventArgs e) {
             try {
-                // Execute the CancelSearchCommand when a SearchBar is cancelled (i.e. Cancel or X is pressed)
+                // Execute the CancelSearchCommand when a search is cancelled (the Cancel button is pressed)
                 if ((BindingContext is MarketSearchTabViewModel viewModel) &&
                     (viewModel.CancelSearchCommand.CanExecute(null))) viewModel.CancelSearchCommand.Execute(null);
             } catch (Exception ex) {
