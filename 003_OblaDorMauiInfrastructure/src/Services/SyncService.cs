@@ -27,6 +27,7 @@ namespace OblaDor.Maui.Infrastructure.Services
         private readonly Dictionary<string, Application.Models.SyncStatus> _buyerRegistrationsOneShotSyncStatusByProfileId = [];
         private TaskCompletionSource<Application.Models.SyncStatus>? _syncMarketsTaskCompletionSource;
         private Application.Models.SyncStatus? _marketsOneShotSyncStatus;
+        private TaskCompletionSource<Application.Models.SyncStatus>? _syncConfigurationItemsTaskCompletionSource;
         private readonly Dictionary<int, TaskCompletionSource<Application.Models.SyncStatus>> _syncPublicMarketDetailsTaskCompletionSourceByMarketId = [];
         private readonly Dictionary<int, Application.Models.SyncStatus> _publicMarketDetailsOneShotSyncStatusByMarketId = [];
         private readonly Dictionary<Tuple<string, int>, TaskCompletionSource<Application.Models.SyncStatus>> _syncBuyerMarketTaskCompletionSourceByProfileAndMarketId = [];
@@ -44,6 +45,7 @@ namespace OblaDor.Maui.Infrastructure.Services
         /// block once its run ends.
         /// </summary>
         public bool IsOneShotReplicationActive => _syncMarketsTaskCompletionSource != null
+            || _syncConfigurationItemsTaskCompletionSource != null
             || _syncBuyerRegistrationsTaskCompletionSourceByProfileId.Any()
             || _syncPublicMarketDetailsTaskCompletionSourceByMarketId.Any()
             || _syncBuyerMarketTaskCompletionSourceByProfileAndMarketId.Any();
@@ -92,6 +94,48 @@ namespace OblaDor.Maui.Infrastructure.Services
         {
             var configuration = SyncHelper.ContinuousConfigurationItemsConfiguration;
             await _dataSource.SyncManager.StartContinuousReplicationAsync(configuration);
+        }
+
+        //
+        // Configuration Items Data
+        //
+        public async Task SyncConfigurationItemsPageDataOneShotAsync(Action<Application.Models.SyncStatus> updateProgressAction)
+        {
+            if (_syncConfigurationItemsTaskCompletionSource != null)
+                throw new InvalidOperationException("This one-shot is already running.");
+
+            try
+            {
+                _syncConfigurationItemsTaskCompletionSource = new TaskCompletionSource<Application.Models.SyncStatus>();
+                // The sync manager refuses a one-shot of a collection and channel that a continuous
+                // replication already syncs, so the continuous one stops; the caller starts it again.
+                await _dataSource.SyncManager.StopContinuousReplicationAsync(SyncHelper.ContinuousConfigurationItemsConfiguration);
+
+                await StartOneShotAsync(SyncHelper.OneShotConfigurationItemsConfiguration, args =>
+                {
+                    var syncStatus = SyncHelper.ToSyncStatus(args.Status.ReplicatorStatus, SyncHelper.OneShotConfigurationItemsConfiguration, args.Status.IsCancelled);
+
+                    updateProgressAction(syncStatus);
+
+                    if (syncStatus?.IsStopped == true)
+                    {
+                        _logger.LogStoppingRefresh(syncStatus);
+                        _syncConfigurationItemsTaskCompletionSource?.SetResult(syncStatus);
+                    }
+                });
+
+                var result = await _syncConfigurationItemsTaskCompletionSource.Task.ConfigureAwait(false);
+                if (result.Error != null)
+                {
+                    if (result.Error is Couchbase.Lite.CouchbaseNetworkException cbEx && cbEx.Error == Couchbase.Lite.CouchbaseLiteError.UnknownHost)
+                        throw new SyncServiceInternetOutageException("No internet access on device during one-shot data sync.", result.Error);
+                    throw new SyncServiceException("An error occurred during data sync.", result.Error);
+                }
+            }
+            finally
+            {
+                _syncConfigurationItemsTaskCompletionSource = null;
+            }
         }
 
         //

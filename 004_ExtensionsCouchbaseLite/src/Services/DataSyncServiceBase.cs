@@ -294,13 +294,13 @@ internal abstract class DataSyncServiceBase : IDisposable
     private void OnReplicatorStatusChanged(object? sender, ReplicatorStatusChangedEventArgs args)
     {
         _logger?.LogReplicatorStatusChanged(_collectionProvider.DatabaseName, DataSyncConfiguration.Id, args.Status);
-        _onReplicationStatusChanged?.Invoke(new SyncServiceStatusChangedEventArgs(new SyncServiceStatus(args.Status, IsCancelling)));
-        // Subclasses get a hook for the Stopped activity after the logger and the status callback
-        // have run.
+        // Subclasses get a hook for the Stopped activity before the status callback runs, so that a
+        // stopped one-shot no longer holds its collections when its caller hears of it.
         if (args.Status.Activity == ReplicatorActivityLevel.Stopped)
         {
             OnReplicatorStopped();
         }
+        _onReplicationStatusChanged?.Invoke(new SyncServiceStatusChangedEventArgs(new SyncServiceStatus(args.Status, IsCancelling)));
     }
 
     internal virtual async Task StopAsync()

@@ -12,8 +12,8 @@ using Microsoft.Extensions.Logging;
 namespace OblaDor.Maui.ViewModels;
 
 /// <summary>
-/// Developer tool: the replicated configuration items. Refresh makes sure their continuous
-/// replication runs (starting it again does nothing while it runs) and re-runs the query.
+/// Developer tool: the replicated configuration items. Refresh syncs them once, showing its
+/// progress, starts their continuous replication again and re-runs the query.
 /// </summary>
 public partial class ConfigurationItemsPageModel : BasePageModel, ITransientViewModel
 {
@@ -29,10 +29,6 @@ public partial class ConfigurationItemsPageModel : BasePageModel, ITransientView
     [ObservableProperty]
     private bool _isRefreshing;
 
-    /// <summary>
-    /// The 001 ISyncService reports no progress for the configuration items, so this stays null
-    /// (the page's progress bar shows 0 while refreshing).
-    /// </summary>
     [ObservableProperty]
     private SyncStatus? _oneShotSyncStatus;
 
@@ -70,7 +66,15 @@ public partial class ConfigurationItemsPageModel : BasePageModel, ITransientView
         {
             IsRefreshing = true;
             ConfigurationItems?.Unsubscribe();
-            await _syncService.StartContinuousConfigurationItemsReplicationAsync();
+            try
+            {
+                await _syncService.SyncConfigurationItemsPageDataOneShotAsync(status => OneShotSyncStatus = status);
+            }
+            finally
+            {
+                // The one-shot stopped the continuous replication, also when it failed.
+                await _syncService.StartContinuousConfigurationItemsReplicationAsync();
+            }
         }
         catch (Exception e)
         {

@@ -5,17 +5,24 @@ using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.ViewModels;
 using OblaDor.Maui.Views;
 using OblaDor.Maui.Tests.Data;
+using Syncfusion.Maui.Toolkit.PullToRefresh;
 
 namespace OblaDor.Maui.Tests.App;
 
 public class UpgradeAndDeveloperToolsTests(StandInServerFixture server) : AppTest(server)
 {
-    /// <summary>Sets the server's upgrade.minVersion, waits until it has replicated, signs in, and puts the seed value back.</summary>
-    private async Task SignInWithMinimumVersionAsync(string minVersion)
+    /// <summary>Sets a configuration item's value on the stand-in server.</summary>
+    private async Task PutConfigurationItemAsync(string id, string value)
     {
         using var http = new HttpClient { BaseAddress = new Uri(server.BaseUrl) };
         http.DefaultRequestHeaders.Authorization = new("Basic", Convert.ToBase64String("sync:sync"u8.ToArray()));
-        Task Put(string value) => http.PutAsJsonAsync("/oblador.global.configurationItems/upgrade.minVersion", new { value });
+        await http.PutAsJsonAsync($"/oblador.global.configurationItems/{id}", new { value });
+    }
+
+    /// <summary>Sets the server's upgrade.minVersion, waits until it has replicated, signs in, and puts the seed value back.</summary>
+    private async Task SignInWithMinimumVersionAsync(string minVersion)
+    {
+        Task Put(string value) => PutConfigurationItemAsync("upgrade.minVersion", value);
         await Put(minVersion);
         try
         {
@@ -51,17 +58,36 @@ public class UpgradeAndDeveloperToolsTests(StandInServerFixture server) : AppTes
     }
 
     [Fact]
-    public async Task The_developer_tools_list_the_seed_configuration_items()
+    public async Task The_developer_tools_list_the_seed_configuration_items_and_refresh_them_with_a_one_shot()
     {
         var landing = await PageAsync<LandingPage>();
         await OnLoop(() => { ((LandingPageModel)landing.BindingContext).ShowDeveloperToolsCommand.Execute(null); return true; });
         var tools = await PageAsync<DeveloperToolsPage>();
         await OnLoop(() => { ((DeveloperToolsPageModel)tools.BindingContext).ShowConfigurationItemsCommand.Execute(null); return true; });
-        var items = (ConfigurationItemsPageModel)(await PageAsync<ConfigurationItemsPage>()).BindingContext;
+        var page = await PageAsync<ConfigurationItemsPage>();
+        var items = (ConfigurationItemsPageModel)page.BindingContext;
 
         var ids = await UntilAsync(() => items.ConfigurationItems is { Count: 7 } list ? list.Select(i => i.Id).ToList() : null);
         Assert.Contains("upgrade.minVersion", ids);
         Assert.Contains("product_sku_scanning::enabled_profile_ids", ids);
+
+        var seed = items.ConfigurationItems!.Single(i => i.Id == "upgrade.message").Value;
+        try
+        {
+            await PutConfigurationItemAsync("upgrade.message", "refreshed");
+            // A pull sets the view's IsRefreshing, which runs RefreshCommand.
+            await OnLoop(() => { ((SfPullToRefresh)page.Content).StartRefreshing(); return true; });
+            await UntilAsync(() => items is { IsRefreshing: false, OneShotSyncStatus.IsCompleted: true } ? items : null);
+            Assert.Contains(items.ConfigurationItems!, i => i is { Id: "upgrade.message", Value: "refreshed" });
+
+            // The continuous replication runs again after the one-shot.
+            await PutConfigurationItemAsync("upgrade.message", "replicated");
+            await UntilAsync(() => items.ConfigurationItems!.FirstOrDefault(i => i is { Id: "upgrade.message", Value: "replicated" }));
+        }
+        finally
+        {
+            await PutConfigurationItemAsync("upgrade.message", seed);
+        }
     }
 
     [Fact]

@@ -7,6 +7,7 @@ using Extensions.CouchbaseLite.Configuration;
 using Extensions.CouchbaseLite.Models;
 using OblaDor.Maui.Application.Exceptions;
 using OblaDor.Maui.Infrastructure.Data.Entities;
+using OblaDor.Maui.Infrastructure.Data.Helpers;
 
 namespace OblaDor.Maui.Tests.Data;
 
@@ -56,6 +57,24 @@ public class DataStoreTests(StandInServerFixture server)
         var ids = QueryBuilder.Select(SelectResult.Expression(data.QueryHelper.GetMetaIdExpression<ExhibitorEntity>()).As("id"))
             .From(data.QueryHelper.GetDataSource<ExhibitorEntity>()).Execute().AllResults().Select(r => r.GetString("id")).Order();
         Assert.Equal(["exh-102-1", "exh-102-2", "exh-102-3", "exh-102-4"], ids);
+    }
+
+    [Fact]
+    public async Task A_stopped_one_shot_no_longer_holds_its_collections_when_its_caller_hears_of_it()
+    {
+        using var app = new AppServices(server);
+        var data = app.DataSource;
+        await data.SyncManager.LogIn("stand-in-id-token");
+        var restart = new TaskCompletionSource<Task>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        // As the configuration items refresh does: the continuous replication starts again once the one-shot has stopped.
+        await data.SyncManager.StartOneShotReplicationAsync(SyncHelper.OneShotConfigurationItemsConfiguration, e =>
+        {
+            if (e.Status.ReplicatorStatus.Activity == ReplicatorActivityLevel.Stopped)
+                restart.TrySetResult(data.SyncManager.StartContinuousReplicationAsync(SyncHelper.ContinuousConfigurationItemsConfiguration));
+        });
+
+        await (await restart.Task.WaitAsync(Wait));
     }
 
     [Fact]

@@ -24,6 +24,11 @@ public interface ISyncService
     bool IsOneShotReplicationActive { get; }
 
     /// <summary>
+    /// The callback receives each status update while the one-shot sync runs.
+    /// </summary>
+    Task SyncConfigurationItemsPageDataOneShotAsync(Action<SyncStatus> updateProgressAction);
+
+    /// <summary>
     /// Reports progress through the callback; the result tells whether the sync succeeded.
     /// </summary>
     Task<bool> SyncAllMarketsPageDataOneShotAsync(

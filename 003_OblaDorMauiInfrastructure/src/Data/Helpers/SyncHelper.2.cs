@@ -36,6 +36,19 @@ public static class SyncHelper
         },
     };
 
+    private static string OneShotConfigurationItemsSyncServiceId => "sync-global-oneshot";
+
+    public static readonly SyncChannelConfiguration OneShotConfigurationItemsConfiguration = new()
+    {
+        SyncServiceId = OneShotConfigurationItemsSyncServiceId,
+        Scope = GlobalScopeName,
+        Channel = AllChannels,
+        CollectionNames =
+        {
+            ConfigurationItemsCollectionName,
+        },
+    };
+
     // Market
 
     private static string MarketScopeName => "market";
