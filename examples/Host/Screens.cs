@@ -180,6 +180,13 @@ internal static class Screens
                 ?? throw new InvalidOperationException($"no command '{name}' on {page.GetType().Name} or its binding context");
             var parameter = Parameter(command, arg, page);
             if (!command.CanExecute(parameter)) throw new InvalidOperationException($"{name} cannot run now (CanExecute is false)");
+            // The command of a pull-to-refresh view runs as a pull: the view turns refreshing, which runs it.
+            if (Find<RefreshView>(page) is { } pull && pull.Command == command)
+            {
+                pull.IsRefreshing = true;
+                running = (command as IAsyncRelayCommand)?.ExecutionTask;
+                return;
+            }
             if (command is IAsyncRelayCommand async) running = async.ExecuteAsync(parameter);
             // A touch runs as its own event on the UI loop: what its command throws is unhandled there (a crash).
             else MauiPlatform.MauiPlatformHost.Loop.Dispatch(() => command.Execute(parameter));
