@@ -3,6 +3,7 @@
 // list items are made from the ItemTemplate with the item as BindingContext, as the platform would when it shows them.
 using System.Collections;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Windows.Input;
 using CommunityToolkit.Mvvm.Input;
@@ -73,7 +74,7 @@ internal static class Screens
         var seen = new HashSet<Element>(ReferenceEqualityComparer.Instance);
         void Go(Element e, int d)
         {
-            if (!seen.Add(e) || e is VisualElement { IsVisible: false }) return;
+            if (!seen.Add(e) || e is VisualElement { IsVisible: false } or VisualElement { Opacity: <= 0 }) return;
             visit(d, e);
             if (e is ItemsView items && items.ItemsSource is not null)
             {
@@ -114,9 +115,16 @@ internal static class Screens
             .SelectMany(i => view is GroupableItemsView { IsGrouped: true } && i is IEnumerable group ? group.Cast<object>() : [i]).ToList();
 
     /// <summary>What the platform does for a shown item: the template's content (a selector picks the template) bound to the item.</summary>
+    /// <summary>Item views stay realized, per list and item, as on a phone: a view that loads its data when bound keeps it.</summary>
+    private static readonly ConditionalWeakTable<object, Realized> RealizedViews = new();
+
+    private sealed record Realized(Element Owner, DataTemplate Template, Element View);
+
     private static Element? Make(DataTemplate? template, object? item, Element owner)
     {
         while (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, owner);
+        var keep = item is not null && !item.GetType().IsValueType && item is not string;
+        if (keep && RealizedViews.TryGetValue(item!, out var realized) && realized.Owner == owner && realized.Template == template) return realized.View;
         if (template?.CreateContent() is not { } content) return null;
 #pragma warning disable CS0618 // ViewCell: ListView's item templates still make one
         var view = content is ViewCell cell ? cell.View : content as Element;
@@ -124,6 +132,7 @@ internal static class Screens
         if (view is null) return null;
         view.BindingContext = item;    // first: the parent's binding context must not reach the item's bindings
         view.Parent = owner;           // for RelativeSource/ancestor bindings and resources
+        if (keep) RealizedViews.AddOrUpdate(item!, new Realized(owner, template, view));
         return view;
     }
 
