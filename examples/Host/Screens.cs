@@ -114,12 +114,12 @@ internal static class Screens
         view.ItemsSource.Cast<object>()
             .SelectMany(i => view is GroupableItemsView { IsGrouped: true } && i is IEnumerable group ? group.Cast<object>() : [i]).ToList();
 
-    /// <summary>What the platform does for a shown item: the template's content (a selector picks the template) bound to the item.</summary>
     /// <summary>Item views stay realized, per list and item, as on a phone: a view that loads its data when bound keeps it.</summary>
     private static readonly ConditionalWeakTable<object, Realized> RealizedViews = new();
 
     private sealed record Realized(Element Owner, DataTemplate Template, Element View);
 
+    /// <summary>What the platform does for a shown item: the template's content (a selector picks the template) bound to the item.</summary>
     private static Element? Make(DataTemplate? template, object? item, Element owner)
     {
         while (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, owner);
