@@ -126,11 +126,7 @@ namespace OblaDor.Maui.Infrastructure.Services
 
                 var result = await _syncConfigurationItemsTaskCompletionSource.Task.ConfigureAwait(false);
                 if (result.Error != null)
-                {
-                    if (result.Error is Couchbase.Lite.CouchbaseNetworkException cbEx && cbEx.Error == Couchbase.Lite.CouchbaseLiteError.UnknownHost)
-                        throw new SyncServiceInternetOutageException("No internet access on device during one-shot data sync.", result.Error);
-                    throw new SyncServiceException("An error occurred during data sync.", result.Error);
-                }
+                    ThrowSyncError(result.Error);
             }
             finally
             {
@@ -173,11 +169,7 @@ namespace OblaDor.Maui.Infrastructure.Services
             var firstError = results.FirstOrDefault(status => status?.Error != null);
             if (firstError?.Error != null)
             {
-                // An unknown-host network error is treated as the device being offline and gets
-                // its own exception type.
-                if (firstError.Error is Couchbase.Lite.CouchbaseNetworkException cbEx && cbEx.Error == Couchbase.Lite.CouchbaseLiteError.UnknownHost)
-                    throw new SyncServiceInternetOutageException("No internet access on device during one-shot data sync.", firstError.Error);
-                throw new SyncServiceException("An error occurred during data sync.", firstError.Error);
+                ThrowSyncError(firstError.Error);
             }
 
             // True only when both one-shots finished as completed rather than stopped early.
@@ -223,9 +215,7 @@ namespace OblaDor.Maui.Infrastructure.Services
             var firstError = results.FirstOrDefault(status => status?.Error != null);
             if (firstError?.Error != null)
             {
-                if (firstError.Error is Couchbase.Lite.CouchbaseNetworkException cbEx && cbEx.Error == Couchbase.Lite.CouchbaseLiteError.UnknownHost)
-                    throw new SyncServiceInternetOutageException("No internet access on device during one-shot data sync.", firstError.Error);
-                throw new SyncServiceException("An error occurred during data sync.", firstError.Error);
+                ThrowSyncError(firstError.Error);
             }
 
             return results.All(syncStatus => syncStatus.IsCompleted);
@@ -439,6 +429,17 @@ namespace OblaDor.Maui.Infrastructure.Services
             if (!_buyerMarketOneShotSyncStatusByProfileId.TryGetValue(new Tuple<string, int>(profileId, marketId), out var status))
                 return false;
             return !status.IsCompleted;
+        }
+
+        /// <summary>
+        /// An unknown-host network error is treated as the device being offline and gets its own
+        /// exception type.
+        /// </summary>
+        private static void ThrowSyncError(Exception error)
+        {
+            if (error is Couchbase.Lite.CouchbaseNetworkException cbEx && cbEx.Error == Couchbase.Lite.CouchbaseLiteError.UnknownHost)
+                throw new SyncServiceInternetOutageException("No internet access on device during one-shot data sync.", error);
+            throw new SyncServiceException("An error occurred during data sync.", error);
         }
 
         /// <summary>
