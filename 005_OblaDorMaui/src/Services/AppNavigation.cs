@@ -1,5 +1,6 @@
 using OblaDor.Maui.Application.Common;
 using OblaDor.Maui.Application.Extensions;
+using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Application.Navigation;
 using OblaDor.Maui.Core.Extensions;
 using OblaDor.Maui.Core.Models;
@@ -30,6 +31,7 @@ public class AppNavigation : IAppNavigation
     private readonly IAppStateManager _appStateManager;
     private readonly IExceptionHandlerService _exceptionHandlerService;
     private readonly ILogger<AppNavigation> _logger;
+    private readonly ISyncService _syncService;
     private readonly SemaphoreSlim _navigationLock = new(1, 1);
 
     private readonly Dictionary<TabType, Stack<NavigationRoute>> _navigationStacksByTab = new();
@@ -59,12 +61,14 @@ public class AppNavigation : IAppNavigation
         INavigationRouteManager navigationRouteManager,
         IAppStateManager appStateManager,
         IExceptionHandlerService exceptionHandlerService,
-        ILogger<AppNavigation> logger)
+        ILogger<AppNavigation> logger,
+        ISyncService syncService)
     {
         _navigationRouteManager = navigationRouteManager;
         _appStateManager = appStateManager;
         _exceptionHandlerService = exceptionHandlerService;
         _logger = logger;
+        _syncService = syncService;
 
         // The shell starts on its first item, the startup page.
         _currentStack = StackFor(_navigationStacksByRootPage, RootPageType.Startup);
@@ -126,7 +130,7 @@ public class AppNavigation : IAppNavigation
         {
             _pendingNavigationRoute = null;
             _logger.LogNavigatingToPendingNavigationRoute(pendingNavigationRoute);
-            return NavigateToAsync(user, pendingNavigationRoute);
+            return NavigateToPendingAsync(user, pendingNavigationRoute);
         }
 
         if (user is not null && user.Equals(CurrentUser) && !IsOnRootPage(RootPageType.Startup) && !IsOnRootPage(RootPageType.Landing))
@@ -358,6 +362,38 @@ public class AppNavigation : IAppNavigation
 
         _appStateManager.Update(user!, navigationRoute);
         await GoToAsync(navigationRoute.Route, navigationRoute.RouteParameters);
+    }
+
+    /// <summary>
+    /// A pending deep link enters its market without All Markets having been shown: the one-shots of All
+    /// Markets and of the market run first when they have not completed (their errors are only logged, as
+    /// on those pages). A link that cannot be opened leaves the user on All Markets.
+    /// </summary>
+    private async Task NavigateToPendingAsync(User user, NavigationRoute navigationRoute)
+    {
+        try
+        {
+            if (navigationRoute.SelectedMarketId is { } marketId
+                && (_syncService.IsAllMarketsPageDataOneShotIncomplete(user.Id) || _syncService.IsMarketPageDataOneShotIncomplete(user.Id, marketId)))
+            {
+                try
+                {
+                    await _syncService.SyncAllMarketsPageDataOneShotAsync(user.Id, _ => { });
+                    await _syncService.SyncMarketPageDataOneShotAsync(user.Id, marketId, _ => { });
+                }
+                catch (Exception e)
+                {
+                    _logger.LogError(e, "Syncing market {MarketId} for {NavigationRoute} failed", marketId, navigationRoute);
+                }
+            }
+
+            await NavigateToAsync(user, navigationRoute);
+        }
+        catch (Exception e)
+        {
+            _logger.LogError(e, "Refused to open {NavigationRoute}", navigationRoute);
+            await NavigateToAsync(user, NewRoute(_navigationRouteManager.GetRouteForRootPageType(RootPageType.AllMarkets), null));
+        }
     }
 
     private async Task PushAsync(string relativeRoute, IDictionary<string, object>? parameters)

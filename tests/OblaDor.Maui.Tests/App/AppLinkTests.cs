@@ -40,6 +40,29 @@ public class AppLinkTests(StandInServerFixture server) : AppTest(server)
     }
 
     [Fact]
+    public async Task A_search_link_on_a_fresh_phone_shows_that_markets_brands_after_sign_in()
+    {
+        await PageAsync<LandingPage>();
+        await MauiPlatformHost.SendAppLinkAsync(new Uri("oblador://app/market/search?MarketId=102"));
+        await SignInAsync();
+
+        var search = (await PageAsync<MarketSearchTabPage>()).ViewModel;
+        await UntilAsync(() => search.BrandCards.Count > 0);
+        Assert.DoesNotContain(Recorded.Alerts, a => a.Contains("No market found"));
+    }
+
+    [Fact]
+    public async Task A_link_to_an_unknown_exhibitor_on_a_fresh_phone_leaves_the_user_on_all_markets_after_sign_in()
+    {
+        await PageAsync<LandingPage>();
+        await MauiPlatformHost.SendAppLinkAsync(new Uri("oblador://app/market/home/exhibitorprofile?MarketId=101&ExhibitorId=exh-101-99"));
+        await SignInAsync();
+
+        await PageAsync<AllMarketsPage>();
+        Assert.Equal(TestUser, Services.GetRequiredService<IAppStateManager>().AppState!.User);
+    }
+
+    [Fact]
     public async Task Pushed_web_links_open_outside_the_app_in_app_web_links_in_the_embedded_browser_and_unknown_routes_are_refused()
     {
         await SignInAsync();
