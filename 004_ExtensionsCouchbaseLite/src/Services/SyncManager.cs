@@ -380,7 +380,9 @@ namespace Extensions.CouchbaseLite.Services
           var collectionNamesString = syncChannelConfiguration.CollectionNames.ToDebugString();
           _logger?.LogAttemptingToRemoveChannelCollection(_databaseName, syncChannelConfiguration.SyncServiceId, syncChannelConfiguration.Channel, collectionNamesString);
           DataSyncServiceOneShot? dataSyncServiceOneShot;
-          if (_syncServiceOneShotById.TryGetValue(syncChannelConfiguration.SyncServiceId, out dataSyncServiceOneShot))
+          // A one-shot of the same service for another channel (another market's) is left alone.
+          if (_syncServiceOneShotById.TryGetValue(syncChannelConfiguration.SyncServiceId, out dataSyncServiceOneShot) &&
+              dataSyncServiceOneShot.HasChannelSubscriptions(syncChannelConfiguration.Scope, syncChannelConfiguration.Channel, syncChannelConfiguration.CollectionNames.ToArray()))
           {
             // The service is stopped here but its entry is not removed from
             // _syncServiceOneShotById in this method.

@@ -78,6 +78,18 @@ public class DataStoreTests(StandInServerFixture server)
     }
 
     [Fact]
+    public async Task Stopping_the_replication_of_the_market_left_leaves_the_one_shot_of_the_market_entered()
+    {
+        using var app = new AppServices(server);
+        var sync = app.SignedInSync();
+
+        var entered = sync.SyncMarketPageDataOneShotAsync("test-user-1", 102, _ => { });
+        await sync.StopAllMarketSpecificReplicationAsync("test-user-1", 101);
+
+        Assert.True(await entered.WaitAsync(Wait));
+    }
+
+    [Fact]
     public async Task A_continuous_replicator_pushes_a_local_change_to_the_server()
     {
         using var app = new AppServices(server);
