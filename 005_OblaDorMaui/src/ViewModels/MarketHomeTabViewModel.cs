@@ -103,6 +103,9 @@ public partial class MarketHomeTabViewModel : BaseMarketContentBlocksTabViewMode
                 MarketContentBlocks?.Unsubscribe();
 
                 UpdateMarketLogoUrl();
+                // The one-shot is refused while the continuous replication of the same channels runs; it
+                // starts again below.
+                await _syncService.StopContinuousBuyerMarketReplicationAsync(appStateManager.AppState.User.Id, selectedMarketId);
                 var result = await _syncService.SyncMarketPageDataOneShotAsync(appStateManager.AppState.User.Id, appStateManager.AppState.NavigationRoute.SelectedMarketId.Value, 
                     status => 
                     {
