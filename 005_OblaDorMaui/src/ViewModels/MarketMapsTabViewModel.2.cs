@@ -208,7 +208,6 @@ namespace OblaDor.Maui.ViewModels
             if (!_isMapConfigured || _configuredShortChannelName != _shortChannelName)
             {
                 var meridianSettings = _appSettings.GetMeridianSettings(shortChannelName);
-                this.AndroidMapRequestCreated?.Invoke(_shortChannelName);
                 // SetUpMap catches and alerts its own errors; the simulated-location prompt it may
                 // await is not waited for here.
                 _ = SetUpMap(meridianSettings);
@@ -271,6 +270,7 @@ namespace OblaDor.Maui.ViewModels
                         Logger.LogInformation("[MarketMapsTabVM] SetUpMap: Reconfigure maps for new shortChannel={ShortChannel}", _shortChannelName);
                         _mapService.ReconfigureMaps(meridianSettings.MeridianEditorToken, this.UseSimulatedLocation);
                         _configuredShortChannelName = _shortChannelName;
+                        this.AndroidMapRequestCreated?.Invoke(_shortChannelName);
                     }
                 }
                 else if (!_isMapConfigured)
@@ -281,6 +281,7 @@ namespace OblaDor.Maui.ViewModels
                     _mapService.ConfigureMaps(meridianSettings.MeridianEditorToken, this.UseSimulatedLocation);
                     _isMapConfigured = true;
                     _configuredShortChannelName = _shortChannelName;
+                    this.AndroidMapRequestCreated?.Invoke(_shortChannelName);
                 }
 
                 // Allow future explicit refreshes (pull to refresh or navigation) but

@@ -46,4 +46,23 @@ public class MarketMapsTests(StandInServerFixture server) : AppTest(server)
         Assert.NotNull(Services.GetRequiredService<IMarketPlanRepository>().GetMarketPlanItem(TestUser.Id, 101, "exh-101-2"));
         await Task.Delay(1500); // the drawer's opening animations end before the app stops (else they throw into the next test)
     }
+
+    [Fact]
+    public async Task The_maps_tab_first_reached_through_an_exhibitors_location_shows_its_channels_map()
+    {
+        await SignInAsync();
+        var markets = (AllMarketsPageModel)(await PageAsync<AllMarketsPage>()).BindingContext;
+        var market = await UntilAsync(() => markets.MarketCards?.FirstOrDefault(m => m.MarketId == 101));
+        await OnLoop(() => { markets.GoToMarketCommand.Execute(market); return true; });
+        await PageAsync<MarketHomeTabPage>();
+        await OnLoop(() => { Services.GetRequiredService<IAppNavigation>().Push<ExhibitorProfilePageModel>(new Dictionary<string, object> { { "MarketId", 101 }, { "ExhibitorId", "exh-101-1" } }); return true; });
+        var profile = (ExhibitorProfilePageModel)(await PageAsync<ExhibitorProfilePage>()).BindingContext;
+        await UntilAsync(() => profile.ExhibitorName);
+
+        await OnLoop(() => { profile.NavigateToExhibitorLocationCommand.Execute(null); return true; });
+        await PageAsync<MapExhibitorDetailsPage>();
+
+        var page = await OnLoop(() => (MarketMapsTabPage)((IShellContentController)Shell.Current.CurrentItem.CurrentItem.CurrentItem).Page);
+        await UntilAsync(() => page.FindByName<Grid>("mapContainerGrid").Children.OfType<WebView>().SingleOrDefault());
+    }
 }
