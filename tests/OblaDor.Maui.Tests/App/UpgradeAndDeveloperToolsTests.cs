@@ -19,8 +19,8 @@ public class UpgradeAndDeveloperToolsTests(StandInServerFixture server) : AppTes
         await http.PutAsJsonAsync($"/oblador.global.configurationItems/{id}", new { value });
     }
 
-    /// <summary>Sets the server's upgrade.minVersion, waits until it has replicated, signs in, and puts the seed value back.</summary>
-    private async Task SignInWithMinimumVersionAsync(string minVersion)
+    /// <summary>Sets the server's upgrade.minVersion, waits until it has replicated, signs in, runs <paramref name="then"/>, and puts the seed value back.</summary>
+    private async Task SignInWithMinimumVersionAsync(string minVersion, Func<Task>? then = null)
     {
         Task Put(string value) => PutConfigurationItemAsync("upgrade.minVersion", value);
         await Put(minVersion);
@@ -30,6 +30,7 @@ public class UpgradeAndDeveloperToolsTests(StandInServerFixture server) : AppTes
             await UntilAsync(() => configuration.GetConfigurationValue("upgrade.minVersion") == minVersion);
             await PageAsync<LandingPage>();
             await SignInAsync();
+            await (then?.Invoke() ?? Task.CompletedTask);
         }
         finally
         {
@@ -46,6 +47,23 @@ public class UpgradeAndDeveloperToolsTests(StandInServerFixture server) : AppTes
         Assert.Equal("2.0.0", upgrade.RequiredVersion);
         await OnLoop(() => upgrade.UpdateNowCommand.ExecuteAsync(null));
         Assert.Equal("https://play.example/store/apps/details?id=app.oblador", Assert.Single(Recorded.Launched).ToString());
+    }
+
+    [Fact]
+    public async Task A_required_upgrade_found_again_on_each_resume_keeps_one_upgrade_page()
+    {
+        await SignInWithMinimumVersionAsync("2.0.0", async () =>
+        {
+            await PageAsync<UpgradePage>();
+            for (var i = 0; i < 2; i++)
+            {
+                await MauiPlatformHost.SleepAsync();
+                await MauiPlatformHost.ResumeAsync();
+            }
+            await MauiPlatformHost.IdleAsync();
+        });
+
+        Assert.Equal("//landing/upgrade", await OnLoop(() => Shell.Current.CurrentState.Location.OriginalString));
     }
 
     [Fact]
