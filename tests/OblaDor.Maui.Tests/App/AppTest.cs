@@ -4,6 +4,8 @@ using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Notifications;
 using OblaDor.Maui.Core.Models;
 using OblaDor.Maui.Services;
+using OblaDor.Maui.ViewModels;
+using OblaDor.Maui.Views;
 using System.Reflection;
 using OblaDor.Maui.Tests.Data;
 
@@ -68,6 +70,18 @@ public abstract class AppTest(StandInServerFixture server) : IAsyncLifetime
     /// <summary>Stands in for the sign-in service, as the host's signin command does.</summary>
     protected Task SignInAsync(User? user = null) =>
         OnLoop(() => Services.GetRequiredService<IMediator>().Publish(new UserChangedNotification(user ?? TestUser, "stand-in-id-token")));
+
+    /// <summary>Signs in and enters market 101 from the market list; returns its Home tab once it has loaded.</summary>
+    protected async Task<MarketHomeTabViewModel> EnterMarket101Async()
+    {
+        await SignInAsync();
+        var markets = await PageAsync<AllMarketsPage>();
+        var card = await UntilAsync(() => ((AllMarketsPageModel)markets.BindingContext).MarketCards?.FirstOrDefault(c => c.MarketId == 101));
+        await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).GoToMarketCommand.Execute(card); return true; });
+        var home = (MarketHomeTabViewModel)(await PageAsync<MarketHomeTabPage>()).BindingContext;
+        await UntilAsync(() => home is { IsBusy: false, MarketContentBlocks.Count: > 0 });
+        return home;
+    }
 
     /// <summary>Waits until the shell shows a page of that type, and returns it.</summary>
     protected static Task<TPage> PageAsync<TPage>() where TPage : Page =>

@@ -2,7 +2,6 @@ using System.Net.Http.Json;
 using MauiPlatform;
 using Microsoft.Extensions.DependencyInjection;
 using OblaDor.Maui.Application.Interfaces.Services;
-using OblaDor.Maui.ViewModels;
 using OblaDor.Maui.Views;
 using OblaDor.Maui.Tests.Data;
 
@@ -12,16 +11,6 @@ public class BackgroundTests(StandInServerFixture server) : AppTest(server)
 {
     private HttpClient Server(string scheme, string parameter) =>
         new() { BaseAddress = new Uri(server.BaseUrl), DefaultRequestHeaders = { Authorization = new(scheme, parameter) } };
-
-    private async Task EnterMarket101Async()
-    {
-        await SignInAsync();
-        var markets = await PageAsync<AllMarketsPage>();
-        var card = await UntilAsync(() => ((AllMarketsPageModel)markets.BindingContext).MarketCards?.FirstOrDefault(c => c.MarketId == 101));
-        await OnLoop(() => { ((AllMarketsPageModel)markets.BindingContext).GoToMarketCommand.Execute(card); return true; });
-        var home = (MarketHomeTabViewModel)(await PageAsync<MarketHomeTabPage>()).BindingContext;
-        await UntilAsync(() => home is { IsBusy: false, MarketContentBlocks.Count: > 0 });
-    }
 
     [Fact]
     public async Task Sleep_stops_the_continuous_replication_and_resume_starts_it_again()

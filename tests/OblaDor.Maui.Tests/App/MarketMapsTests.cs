@@ -50,11 +50,7 @@ public class MarketMapsTests(StandInServerFixture server) : AppTest(server)
     [Fact]
     public async Task The_maps_tab_first_reached_through_an_exhibitors_location_shows_its_channels_map()
     {
-        await SignInAsync();
-        var markets = (AllMarketsPageModel)(await PageAsync<AllMarketsPage>()).BindingContext;
-        var market = await UntilAsync(() => markets.MarketCards?.FirstOrDefault(m => m.MarketId == 101));
-        await OnLoop(() => { markets.GoToMarketCommand.Execute(market); return true; });
-        await PageAsync<MarketHomeTabPage>();
+        await EnterMarket101Async();
         await OnLoop(() => { Services.GetRequiredService<IAppNavigation>().Push<ExhibitorProfilePageModel>(new Dictionary<string, object> { { "MarketId", 101 }, { "ExhibitorId", "exh-101-1" } }); return true; });
         var profile = (ExhibitorProfilePageModel)(await PageAsync<ExhibitorProfilePage>()).BindingContext;
         await UntilAsync(() => profile.ExhibitorName);

@@ -46,11 +46,7 @@ public class MarketTests(StandInServerFixture server) : AppTest(server)
     [Fact]
     public async Task A_pull_on_home_after_entering_the_market_runs_its_one_shot_again()
     {
-        await SignInAsync();
-        var list = (AllMarketsPageModel)(await PageAsync<AllMarketsPage>()).BindingContext;
-        var card = await UntilAsync(() => list.MarketCards?.FirstOrDefault(c => c.MarketId == 101));
-        await OnLoop(() => { list.GoToMarketCommand.Execute(card); return true; });
-        var home = (MarketHomeTabViewModel)(await PageAsync<MarketHomeTabPage>()).BindingContext;
+        var home = await EnterMarket101Async();
         // Entering ran the one-shot and then started the continuous replication.
         var entered = await UntilAsync(() => home is { IsRefreshing: false, OneShotSyncStatus.IsCompleted: true } ? home.OneShotSyncStatus : null);
 
