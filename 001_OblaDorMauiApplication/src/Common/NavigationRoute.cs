@@ -106,7 +106,7 @@ public class NavigationRoute
         return RouteParameters.Count == otherRouteParameters.Count && !RouteParameters.Except(otherRouteParameters).Any();
     }
 
-    public override int GetHashCode() => Route.GetHashCode() + RouteParameters.GetHashCode();
+    public override int GetHashCode() => Route.GetHashCode() + RouteParameters.Count;
 
     public override string ToString() => $"Route: {Route} RouteParameters: {RouteParameters.ToDebugString()}";
 
