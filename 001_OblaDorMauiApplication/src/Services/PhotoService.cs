@@ -75,7 +75,7 @@ public partial class PhotoService : IPhotoService
                                                      profileId = profileId,
                                                      localId = localPhotoId,
                                                      marketPlanItem_id = marketPlanItemId,
-                                                     note = "test!"
+                                                     note = string.Empty
                                                  });
 
         if (string.IsNullOrEmpty(photoId))

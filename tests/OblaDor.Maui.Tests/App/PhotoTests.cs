@@ -32,5 +32,6 @@ public class PhotoTests(StandInServerFixture server) : AppTest(server)
             ? model.Photo : null);
         using var http = new HttpClient();
         Assert.Equal(bytes, await http.GetByteArrayAsync(purged.url));
+        Assert.Equal("", purged.note);
     }
 }
