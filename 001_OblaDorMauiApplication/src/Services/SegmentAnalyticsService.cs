@@ -73,7 +73,7 @@ public class SegmentAnalyticsService : IAnalyticsService
     public void TrackScreen(string screenName,
                             Dictionary<string, object> props)
     {
-        var json = new Segment.Serialization.JsonObject();
+        var json = ConvertToSegmentJson(props);
         json.Add("screenName", screenName);
         // Round-trip ("O") format keeps the UTC offset and sub-second precision.
         json.Add("timestamp", DateTime.UtcNow.ToString("O"));
