@@ -132,7 +132,7 @@ public class CbLiteObservableCollection<TDataModelDeserializable, TModel> : Bett
 	{
 		foreach (var item in Items)
 		{
-			if (item is IDisposable disposable)
+			if (!ReferenceEquals(item, _itemToAppend) && item is IDisposable disposable)
 			{
 				disposable.Dispose();
 			}
