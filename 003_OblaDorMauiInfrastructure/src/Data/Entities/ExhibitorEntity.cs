@@ -57,8 +57,7 @@ public class ExhibitorEntity : Exhibitor, IDataEntityReadOnly, Application.Inter
         return ((IDataEntityReadOnly)entity).DeserializeAuditableProperties(row);
     }
     /// <summary>
-    /// Application-layer twin; unlike the method above it does not read heroImageUrl, newToMarket
-    /// or defaultFloorNumber, so those stay at their defaults on this path.
+    /// Application-layer twin; it reads the same fields as the method above.
     /// </summary>
     Application.Interfaces.Data.IDataDeserializable? Application.Interfaces.Data.IDataDeserializable.Deserialize(IEnumerable<KeyValuePair<string,object>>? row)
     {
@@ -79,6 +78,9 @@ public class ExhibitorEntity : Exhibitor, IDataEntityReadOnly, Application.Inter
             styles = row.ParseStringArray(nameof(styles)),
             defaultBuildingId = row.GetDataEntityString(nameof(defaultBuildingId)),
             logo = row.GetDataEntityString(nameof(logo)),
+            heroImageUrl = row.GetDataEntityString(nameof(heroImageUrl)),
+            newToMarket = row.GetDataEntityBoolean(nameof(newToMarket)),
+            defaultFloorNumber = row.GetDataEntityInt(nameof(defaultFloorNumber)),
             hasBrands = row.GetDataEntityBoolean(nameof(hasBrands))
         };
         // The application-layer audit helper fills that layer's audit and metadata fields.
