@@ -85,8 +85,10 @@ namespace OblaDor.Maui.Infrastructure.Data.Repositories
                                        .Join(Join.LeftOuterJoin(DataSource.Collection(registrationCollection).As(registrationCollectionMetadata.Name))
                                                  .On(Expression.Property("eventCode").From(registrationCollectionMetadata.Name)
                                                                .EqualTo(Expression.Property("eventCode").From(marketCollectionMetadata.Name))
-                                                               .And(Function.Upper(Expression.Property("profileId").From(registrationCollectionMetadata.Name)).EqualTo(Expression.String(user.Id.ToUpper())))))
-                                       .Where(Expression.Property("marketId").From(marketCollectionMetadata.Name).EqualTo(Expression.Int(marketId)));
+                                                               .And(Function.Upper(Expression.Property("profileId").From(registrationCollectionMetadata.Name)).EqualTo(Expression.String(user.Id.ToUpper())))
+                                                               .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<RegistrationEntity>())))
+                                       .Where(Expression.Property("marketId").From(marketCollectionMetadata.Name).EqualTo(Expression.Int(marketId))
+                                                         .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<MarketEntity>()));
 
             _logger.LogUserQuerying(nameof(GetScanAndGoItem), user.Id, query.Explain());
 
@@ -129,8 +131,10 @@ namespace OblaDor.Maui.Infrastructure.Data.Repositories
                                        .Join(Join.LeftOuterJoin(DataSource.Collection(registrationCollection).As(registrationCollectionMetadata.Name))
                                                  .On(Expression.Property("eventCode").From(registrationCollectionMetadata.Name)
                                                                .EqualTo(Expression.Property("eventCode").From(marketCollectionMetadata.Name))
-                                                               .And(Function.Upper(Expression.Property("profileId").From(registrationCollectionMetadata.Name)).EqualTo(Expression.String(user.Id.ToUpper())))))
-                                       .Where(Expression.Property("marketId").From(marketCollectionMetadata.Name).EqualTo(Expression.Int(marketId)));
+                                                               .And(Function.Upper(Expression.Property("profileId").From(registrationCollectionMetadata.Name)).EqualTo(Expression.String(user.Id.ToUpper())))
+                                                               .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<RegistrationEntity>())))
+                                       .Where(Expression.Property("marketId").From(marketCollectionMetadata.Name).EqualTo(Expression.Int(marketId))
+                                                         .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<MarketEntity>()));
 
             _logger.LogUserQuerying(nameof(GetProfileItem), user.Id, query.Explain());
 
