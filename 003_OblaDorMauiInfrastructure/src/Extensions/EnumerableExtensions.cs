@@ -33,7 +33,7 @@ public static class EnumerableExtensions
     {
         ArgumentException.ThrowIfNullOrEmpty(key);
 
-        var dictionaryObject = keyValuePairs.EnsureType<DictionaryObject>();
+        var dictionaryObject = keyValuePairs.EnsureType<IDictionaryObject>();
         var value = dictionaryObject.GetValue(key);
         return MyDateTimeOffsetParsingWorkaround(value);
     }
