@@ -453,7 +453,7 @@ namespace Extensions.CouchbaseLite.Services
 
             // An update must come back with the same id. A null MetaId means an insert, which may
             // return any id.
-            if (dataEntity.MetaId is not null && dataEntity.MetaId != metaId)
+            if (!string.IsNullOrEmpty(dataEntity.MetaId) && dataEntity.MetaId != metaId)
             {
                 throw new CbLiteException("Unexpected scenario: updating the data entity returned a different meta id.  Expected: " + dataEntity.MetaId + " Actual: " + metaId);
             }
@@ -773,7 +773,7 @@ namespace Extensions.CouchbaseLite.Services
             {
                 // Entities that were updated must get their own id back. The position check holds
                 // because SaveSingle never writes the new id into the entity.
-                if (dataEntities[i].MetaId is not null && dataEntities[i].MetaId != metaIds[i])
+                if (!string.IsNullOrEmpty(dataEntities[i].MetaId) && dataEntities[i].MetaId != metaIds[i])
                 {
                     throw new CbLiteException("Unexpected scenario: updating the data entity returned a different meta id.  Expected: " + dataEntities[i].MetaId + " Actual: " + metaIds[i]);
                 }

@@ -37,6 +37,9 @@ public class DataStoreTests(StandInServerFixture server)
         var (item, plan) = Assert.Single(await heard.Task.WaitAsync(Wait));
         Assert.Equal((itemId, "exh-101-2", planId, 101), (item?.MetaId, item?.exhibitor_id, plan?.MetaId, plan?.marketId));
         Assert.Equal(itemId, Assert.Single(query.Execute().AllResults()).GetString("marketPlanItemsId"));
+        // An empty meta id, as a null one, saves a new document under a generated id.
+        var emptyId = data.DataManager.Save(new MarketPlanEntity { MetaId = "", profileId = "test-user-1", marketId = 102 });
+        Assert.NotNull(data.DataManager.GetCollection<MarketPlanEntity>(out _).GetDocument(emptyId));
     }
 
     [Fact]
