@@ -335,9 +335,14 @@ internal abstract class DataSyncServiceBase : IDisposable
             if (args.Status.Activity == ReplicatorActivityLevel.Stopped)
             {
                 _logger?.LogReplicatorStopped(_collectionProvider.DatabaseName, DataSyncConfiguration.Id);
-                tcs.SetResult();
+                tcs.TrySetResult();
             }
         });
+        // A one-shot replicator may already have stopped before the listener was attached.
+        if (_replicator.Status.Activity == ReplicatorActivityLevel.Stopped)
+        {
+            tcs.TrySetResult();
+        }
 
         _logger?.LogReplicatorStopping(_collectionProvider.DatabaseName, DataSyncConfiguration.Id);
         _replicator.Stop();
