@@ -120,9 +120,9 @@ public static class FilterHelper
                 // The parent state is derived from its children: a tri-state that is true when all
                 // children are selected, false when none are, and null when only some are or any
                 // child is itself null. For example, two of three children selected gives null.
-                // Children are matched by name only, so two groups with the same Item2 under
-                // different Item1 values would share children.
-                subSubFilterModel.SubFilterValues = [.. subSubSubFilterModelList.Where(sfm => sfm.ParentFilterName == subSubFilterModel.SubFilterName)];
+                // Children are matched by their parent model, so two groups with the same Item2
+                // under different Item1 values keep their own children.
+                subSubFilterModel.SubFilterValues = [.. subSubSubFilterModelList.Where(sfm => ReferenceEquals(sfm.Parent, subSubFilterModel))];
                 subSubFilterModel.IsSelected = !subSubFilterModel.SubFilterValues.Any() ? subSubFilterModel.IsSelected
                     : subSubFilterModel.SubFilterValues.Any(s => s.IsSelected is null) ? null
                     : subSubFilterModel.SubFilterValues.All(s => s.IsSelected == true) ? true
