@@ -255,11 +255,31 @@ public static class UiPerf
             }
         };
 
+        // Polling pauses while the element is unloaded and resumes when it is loaded again.
+        bool paused = false, polling = true, done = false;
+        Func<bool>? tick = null;
+        ve.Unloaded += (_, _) => paused = true;
+        ve.Loaded += (_, _) =>
+        {
+            paused = false;
+            if (!polling && !done)
+            {
+                polling = true;
+                ve.Dispatcher.StartTimer(TimeSpan.FromMilliseconds(100), tick!);
+            }
+        };
+
         // This polls on the UI dispatcher every 100 ms, so reading Width, Height and IsVisible is
         // done on the UI thread. The elapsed time therefore includes the settle window plus up to
         // one poll tick.
-        ve.Dispatcher.StartTimer(TimeSpan.FromMilliseconds(100), () =>
+        tick = () =>
         {
+            if (paused)
+            {
+                polling = false;
+                return false;
+            }
+
             // Reject while invisible/zero-size: reset the settle timer and keep waiting
             if (!ve.IsVisible || ve.Width <= 0 || ve.Height <= 0)
             {
@@ -276,13 +296,15 @@ public static class UiPerf
                 sw.Stop();
                 TryLog(ve, mark, sw.Elapsed.TotalMilliseconds);
 
+                done = true;
                 // Unsubscribe to stop further updates
                 ve.SizeChanged -= Bump;
                 ve.MeasureInvalidated -= Bump;
                 return false;
             }
             return true;
-        });
+        };
+        ve.Dispatcher.StartTimer(TimeSpan.FromMilliseconds(100), tick);
     }
 
     // Adds an ItemsReady mode
@@ -306,6 +328,7 @@ public static class UiPerf
         // This blocks overlapping timers. While a cycle is running, item and source changes only
         // bump the settle time and do not restart the stopwatch.
         bool inCycle = false;
+        bool unloaded = false;
         INotifyCollectionChanged? currentIncc = null;
 
         void Detach()
@@ -322,7 +345,7 @@ public static class UiPerf
             // Unhooks the previous collection first, so replacing ItemsSource never leaves two
             // subscriptions.
             Detach();
-            if (cv.ItemsSource is INotifyCollectionChanged incc)
+            if (!unloaded && cv.ItemsSource is INotifyCollectionChanged incc)
             {
                 currentIncc = incc;
                 currentIncc.CollectionChanged += OnItemsChanged!;
@@ -343,7 +366,8 @@ public static class UiPerf
         }
 
         // Optional: mild settling on size/layout events
-        cv.Loaded += (_, _) => { Bump(); if (!inCycle) StartTiming(); };
+        cv.Loaded += (_, _) => { unloaded = false; AttachSource(); Bump(); if (!inCycle) StartTiming(); };
+        cv.Unloaded += (_, _) => { unloaded = true; Detach(); };
         cv.SizeChanged += Bump!;
         cv.MeasureInvalidated += Bump!;
         cv.PropertyChanged += (_, args) =>
@@ -400,8 +424,8 @@ public static class UiPerf
 
         void StartTiming()
         {
-            // Sample limit reached
-            if (samples >= sampleLimit)
+            // Sample limit reached, or the view is unloaded
+            if (samples >= sampleLimit || unloaded)
             {
                 return;
             }
@@ -414,6 +438,12 @@ public static class UiPerf
 
             cv.Dispatcher.StartTimer(TimeSpan.FromMilliseconds(120), () =>
             {
+                if (unloaded)
+                {
+                    inCycle = false;
+                    return false;
+                }
+
                 if (!ViewIsReady())
                 {
                     // The timer keeps running until every readiness check passes. An empty or null
