@@ -107,7 +107,7 @@ public class FilteringService : IFilteringService
         if (string.IsNullOrEmpty(query))
         {
             // FilterBrands reads SearchText and HasSearchText from the service, not this argument.
-            brands = HasFilters ? FilterBrands().ToList() : brands.ToList();
+            brands = HasFilters && !HasSearchText ? FilterBrands().ToList() : brands.ToList();
             return brands;
         }
 
@@ -183,7 +183,7 @@ public class FilteringService : IFilteringService
             foreach (var subFilter in filter.FilterValues)
             {
                 // An option with children contributes only its selected children. An option
-                // without children is matched by its own name.
+                // without children is matched by its own name when selected.
                 if (subFilter.SubFilterValues != null && subFilter.SubFilterValues.Count > 0)
                 {
                     foreach (var subSubFilter in subFilter.SubFilterValues.Where(x => x.IsSelected.Value))
@@ -191,7 +191,7 @@ public class FilteringService : IFilteringService
                         matchingBrandCards.Add(brands.Where(bc => bc.Exhibitor.categories != null && bc.Exhibitor.categories.Contains(subSubFilter.SubFilterName)).ToList());
                     }
                 }
-                else
+                else if (subFilter.IsSelected == true)
                 {
                     matchingBrandCards.Add(brands.Where(bc => bc.Exhibitor.categories != null && bc.Exhibitor.categories.Contains(subFilter.SubFilterName)).ToList());
                 }
@@ -216,7 +216,7 @@ public class FilteringService : IFilteringService
                         matchingBrandCards.Add(brands.Where(bc => bc.Exhibitor.showrooms != null && bc.Exhibitor.showrooms.Select(sr => sr.floor).Contains(subSubFilter.SubFilterName)).ToList());
                     }
                 }
-                else
+                else if (subFilter.IsSelected == true)
                 {
                     matchingBrandCards.Add(brands.Where(bc => bc.Exhibitor.showrooms != null && bc.Exhibitor.showrooms.Select(sr => sr.floor).Contains(subFilter.SubFilterName)).ToList());
                 }
