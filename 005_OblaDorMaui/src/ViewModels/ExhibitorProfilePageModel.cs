@@ -727,6 +727,10 @@ public partial class ExhibitorProfilePageModel(
             {
                 IsBrandOnMarketPlan = false;
                 IsExhibitorOnMarketPlan = false;
+                HasShowroomNotes = false;
+                IsVisited = false;
+                ProductCount = 0;
+                Products = new ObservableCollection<ProductModel>();
             }
         }
         catch (Exception e)

@@ -86,6 +86,10 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         await UntilAsync(() => Shell.Current.CurrentPage is ExhibitorProfilePage && profile.HasShowroomNotes);
         var item = Services.GetRequiredService<IMarketPlanService>().GetMarketPlanItemDataModel(Visitor.Id, 101, "exh-101-2")!.MarketPlanItem;
         Assert.Equal("Ask about lead times", item.notes.Single().value);
+        // Off the plan, the exhibitor's note goes with its plan item.
+        await Do(() => profile.ToggleExhibitorPlanCommand.Execute(null));
+        await UntilAsync(() => !profile.IsExhibitorOnMarketPlan);
+        Assert.False(profile.HasShowroomNotes);
 
         await OnLoop(async () =>
         {
