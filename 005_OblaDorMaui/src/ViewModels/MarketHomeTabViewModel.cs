@@ -106,7 +106,7 @@ public partial class MarketHomeTabViewModel : BaseMarketContentBlocksTabViewMode
                 // The one-shot is refused while the continuous replication of the same channels runs; it
                 // starts again below.
                 await _syncService.StopContinuousBuyerMarketReplicationAsync(appStateManager.AppState.User.Id, selectedMarketId);
-                var result = await _syncService.SyncMarketPageDataOneShotAsync(appStateManager.AppState.User.Id, appStateManager.AppState.NavigationRoute.SelectedMarketId.Value, 
+                var result = await _syncService.SyncMarketPageDataOneShotAsync(appStateManager.AppState.User.Id, selectedMarketId, 
                     status => 
                     {
                         // This callback can fire several times during the sync. Each call replaces
@@ -121,8 +121,12 @@ public partial class MarketHomeTabViewModel : BaseMarketContentBlocksTabViewMode
                     Logger.LogSyncMarketPageDataOneShotIncomplete();
                     return;
                 }
-                
-                await _syncService.StartContinuousBuyerMarketReplicationAsync(appStateManager.AppState.User.Id, appStateManager.AppState.NavigationRoute.SelectedMarketId.Value);
+
+                // Leaving the market meanwhile stopped its replication, which stays stopped.
+                if (appStateManager.AppState.NavigationRoute?.SelectedMarketId == selectedMarketId)
+                {
+                    await _syncService.StartContinuousBuyerMarketReplicationAsync(appStateManager.AppState.User.Id, selectedMarketId);
+                }
             }
             catch(Exception ex)
             {
@@ -133,7 +137,10 @@ public partial class MarketHomeTabViewModel : BaseMarketContentBlocksTabViewMode
                 // The re-query and brand name setup run even after a failed or incomplete sync.
                 // Sync errors are only logged, never alerted.
                 RefreshMarketContentBlocksQuery();
-                _brandService.InitializeBrandNames(appStateManager.AppState.NavigationRoute.SelectedMarketId.Value);
+                if (appStateManager.AppState.NavigationRoute?.SelectedMarketId is { } currentMarketId)
+                {
+                    _brandService.InitializeBrandNames(currentMarketId);
+                }
                 IsRefreshing = false;
                 IsBusy = false;
             }

@@ -56,6 +56,24 @@ public class MarketTests(StandInServerFixture server) : AppTest(server)
         Assert.True(home.OneShotSyncStatus!.IsCompleted);
     }
 
+    [Fact]
+    public async Task Leaving_the_market_during_a_pull_on_home_leaves_home_ready_and_the_market_not_replicating()
+    {
+        using var log = new LogLines();
+        var home = await EnterMarket101Async();
+        await UntilAsync(() => home is { IsRefreshing: false, OneShotSyncStatus.IsCompleted: true });
+
+        Task pull = Task.CompletedTask;
+        await OnLoop(() => { pull = home.RefreshCommand.ExecuteAsync(null); home.BackCommand.Execute(null); return true; });
+        await pull;
+        await PageAsync<AllMarketsPage>();
+
+        Assert.False(home.IsBusy || home.IsRefreshing);
+        var lines = log.Lines;
+        var removed = lines.FindLastIndex(l => l.Contains($"removed channel {TestUser.Id}-101 from sync-buyer-continuous"));
+        Assert.DoesNotContain(lines.Skip(removed + 1), l => l.Contains($"added channel {TestUser.Id}-101 to sync-buyer-continuous"));
+    }
+
     /// <summary>The app's log lines (Serilog's Debug sink writes through Trace).</summary>
     private sealed class LogLines : TraceListener
     {
@@ -66,6 +84,11 @@ public class MarketTests(StandInServerFixture server) : AppTest(server)
         public bool Contains(string text)
         {
             lock (_lines) return _lines.Any(l => l.Contains(text));
+        }
+
+        public List<string> Lines
+        {
+            get { lock (_lines) return [.. _lines]; }
         }
 
         public override void Write(string? message) => WriteLine(message);
