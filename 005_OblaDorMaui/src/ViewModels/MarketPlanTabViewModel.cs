@@ -387,7 +387,7 @@ public partial class MarketPlanTabViewModel : BaseMarketTabViewModel
 
         // When today is not an enabled day, the first tile is selected, so that callers can rely
         // on First(x => x.Selected).
-        if (scheduleDatesRange.All(x => !x.Selected))
+        if (scheduleDatesRange.Count > 0 && scheduleDatesRange.All(x => !x.Selected))
         {
             scheduleDatesRange[0].Selected = true;
         }
@@ -564,7 +564,12 @@ public partial class MarketPlanTabViewModel : BaseMarketTabViewModel
             {
                 _isMyScheduleSubtabInitialized = true;
                 ScheduleDays = CreateScheduleDatesRange(MarketViewModel.FromDate, MarketViewModel.ToDate);
-                var scheduleDay = ScheduleDays.First(msd => msd.Selected);
+                var scheduleDay = ScheduleDays.FirstOrDefault(msd => msd.Selected);
+                if (scheduleDay == null)
+                {
+                    ScheduleDays = null;
+                    return;
+                }
                 // Setting this runs the SelectedIndex handler only if the value actually changes.
                 SelectedIndex = ScheduleDays.IndexOf(scheduleDay);
                 _oldSelectedIndex = SelectedIndex;
