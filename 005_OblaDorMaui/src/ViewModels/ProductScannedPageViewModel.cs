@@ -45,9 +45,9 @@ public partial class ProductScannedPageViewModel : BaseMarketPageModel, ITransie
     exhibitorCoreBrandId = appStateManager.AppState.NavigationRoute.RouteParameters["ExhibitorCoreBrandId"] as string ?? string.Empty;
     sku = appStateManager.AppState.NavigationRoute.RouteParameters["Sku"] as string ?? string.Empty;
     var marketModel = _marketService.GetMarketPageItem(marketId);
-    // This takes the channel from the first market page item, so at least one item must exist for
-    // this market.
-    channelId = marketModel.FirstOrDefault().Market.channel.channelId;
+    // This takes the channel from the first market page item; if there is none, the channel id
+    // stays null.
+    channelId = marketModel?.FirstOrDefault()?.Market?.channel?.channelId;
     HasMultipleImages = false;
   }
 
