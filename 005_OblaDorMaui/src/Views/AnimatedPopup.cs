@@ -104,7 +104,7 @@ public abstract class AnimatedPopup : Popup
         switch (e.StatusType)
         {
             case GestureStatus.Running:
-                positionY += e.TotalY;
+                positionY = e.TotalY;
 
                 // Clamping at 0 stops the sheet from being dragged above its resting position.
                 if (positionY < InitialPosition)
