@@ -81,7 +81,7 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
     {
         if (Resources != null && Resources.TryGetValue(key, out var value))
             return value;
-        if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+        if (Microsoft.Maui.Controls.Application.Current?.Resources != null && Microsoft.Maui.Controls.Application.Current.Resources.TryGetValue(key, out value))
             return value;
         return null;
     }
