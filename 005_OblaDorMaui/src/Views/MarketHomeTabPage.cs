@@ -24,6 +24,8 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
 
    private ILogger<MarketHomeTabPage> _logger;
 
+   private bool _reloadRequested;
+
    public MarketHomeTabPage(MarketHomeTabViewModel viewModel, IMarketViewHeader marketViewHeader,
       ILogger<MarketHomeTabPage> logger) : base(viewModel, marketViewHeader)
    {
@@ -74,10 +76,15 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
 
             foreach (var markedCard in markedCards)
             {
-               // Single needs exactly one realized MarketPlanCardView bound to this card among the
-               // view's visual children.
+               // SingleOrDefault looks for the realized MarketPlanCardView bound to this card among
+               // the view's visual children; cards without a realized view are skipped.
                var gridContainer = CvMarketHomeTab.FindVisualChildren<MarketPlanCardView>()
-                  .Single(child => ( child is MarketPlanCardView view && view.BindingContext == markedCard ));
+                  .SingleOrDefault(child => ( child is MarketPlanCardView view && view.BindingContext == markedCard ));
+
+               if (gridContainer == null)
+               {
+                  continue;
+               }
 
                gridContainer.Stroke = new LinearGradientBrush(new GradientStopCollection
                {
@@ -97,7 +104,12 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
             foreach (var unmarkedCard in unmarkedCards)
             {
                var gridContainer = CvMarketHomeTab.FindVisualChildren<MarketPlanCardView>()
-                  .Single(child => ( child is MarketPlanCardView view && view.BindingContext == unmarkedCard ));
+                  .SingleOrDefault(child => ( child is MarketPlanCardView view && view.BindingContext == unmarkedCard ));
+
+               if (gridContainer == null)
+               {
+                  continue;
+               }
 
                // The unselected look comes from the WhiteCardRounded style's Border stroke, which
                // must be a LinearGradientBrush.
@@ -114,10 +126,9 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
          (_,
           message) =>
          {
-            // The filter is only kept when the message carries a map id that differs from the
-            // current one. Otherwise the filter is cleared, and either way the list is reset and
-            // reloaded.
-            if (message.MapId.HasValue && ViewModel.MapId != message.MapId)
+            // The filter is only kept when the message carries a map id. Otherwise the filter is
+            // cleared, and either way the list is reset and reloaded.
+            if (message.MapId.HasValue)
             {
                if (ViewModel.MapFilter != null)
                {
@@ -225,11 +236,17 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
          _logger.LogInformation($"{nameof(MarketHomeTabPage)} MapFilter: {JsonSerializer.Serialize(ViewModel.MapFilter)}");
       }
 
+      ViewModel.MarketFilterZoneIdList = ViewModel.MapFilter?.MarketZoneIds;
+      ViewModel.MarketPlanCategoryIdList = ViewModel.MapFilter?.MarketCategoryIds;
+      _reloadRequested = true;
+
       Initialize(ViewModel.MapId,
          ViewModel.TenancyName,
          ViewModel.LanguageId,
          ViewModel.MapFilter?.MarketZoneIds,
          ViewModel.MapFilter?.MarketCategoryIds);
+
+      _reloadRequested = false;
    }
 
    public override void Initialize(
@@ -261,9 +278,10 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
          return;
       }
 
-      // If cards already exist and no zone filter is set, the current list is kept and nothing is
-      // reloaded. A category-only filter also takes this path.
-      if (ViewModel.HasMarketPlanItemCards
+      // Unless a reload was requested, if cards already exist and no zone filter is set, the
+      // current list is kept and nothing is reloaded. A category-only filter also takes this path.
+      if (!_reloadRequested
+          && ViewModel.HasMarketPlanItemCards
           && (ViewModel.MapFilter == null || String.IsNullOrEmpty(ViewModel.MapFilter?.MarketZoneIds)))
       {
          _logger.LogInformation($"{nameof(MarketHomeTabPage)} MarketPlanItemCards loaded");
@@ -285,8 +303,8 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
          ViewModel.MarketPlanCategoryIdList = marketPlanCategoryIds;
       }
 
-      // Only one of these branches runs. After the first call, a reload needs a zone or category
-      // list, or an empty card list.
+      // Only one of these branches runs. After the first call, a reload needs a requested reload,
+      // a zone or category list, or an empty card list.
       if (_runOnce)
       {
          _logger.LogInformation($"{nameof(MarketHomeTabPage)} Loaded with no Filters");
@@ -295,7 +313,8 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
             .Execute(ViewModel);
          _runOnce = false;
       }
-      else if (String.IsNullOrEmpty(ViewModel.MarketFilterZoneIdList) == false
+      else if (_reloadRequested
+               || String.IsNullOrEmpty(ViewModel.MarketFilterZoneIdList) == false
                || String.IsNullOrEmpty(ViewModel.MarketPlanCategoryIdList) == false)
       {
          _logger
