@@ -18,7 +18,7 @@ public partial class MarketMoreTabPage : BaseMarketTabContentPage<MarketMoreTabV
 			// converter takes precedence.
 			if (!Resources.TryGetValue("InvertedBoolConverter", out invertedBoolConverter))
 			{
-				Application.Current?.Resources.TryGetValue("InvertedBoolConverter", out invertedBoolConverter);
+				global::Microsoft.Maui.Controls.Application.Current?.Resources.TryGetValue("InvertedBoolConverter", out invertedBoolConverter);
 			}
 
 			// Cards are hidden whenever plan item cards exist. If no InvertedBoolConverter is
