@@ -15,6 +15,7 @@ namespace OblaDor.Maui.Views
         /// </summary>
         public MarketPlanAllTabPage(MarketPlanAllTabViewModel viewModel) : base(viewModel)
         {
+            InitializeComponent();
             
         }
 
