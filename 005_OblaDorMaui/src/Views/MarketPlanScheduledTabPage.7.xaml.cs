@@ -33,7 +33,7 @@ public partial class MarketPlanScheduledTabPage : BaseMarketTabContentPage<Marke
             // Page resources are checked before application resources, so a page-level entry wins;
             // if neither has the key, the label keeps its default text color.
             if (Resources.TryGetValue(textColorKey, out var textColor)
-                || Application.Current?.Resources.TryGetValue(textColorKey, out textColor) == true)
+                || global::Microsoft.Maui.Controls.Application.Current?.Resources.TryGetValue(textColorKey, out textColor) == true)
             {
                 // Only an AppThemeColor is applied, via a binding, so the color follows theme
                 // switches; other resource types are ignored.
