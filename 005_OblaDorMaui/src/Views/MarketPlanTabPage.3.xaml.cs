@@ -82,7 +82,16 @@ public partial class MarketPlanTabPage : BaseMarketTabContentPage<MarketPlanTabV
         // Handle the event asynchronously, allowing for cancellation or timeout.
         // For more details, refer to:
         // https://learn.microsoft.com/en-us/dotnet/csharp/asynchronous-programming/cancel-async-tasks-after-a-period-of-time
-        await MarketListTap(tapEventArgs, cts.Token);
+        try
+        {
+            await MarketListTap(tapEventArgs, cts.Token);
+        }
+        catch (Exception ex)
+        {
+            // Log any unexpected errors
+            if (Debugger.IsAttached)
+                Debug.WriteLine($"Error handling market list tap: {ex.Message}");
+        }
     }
 
     /// <summary>
