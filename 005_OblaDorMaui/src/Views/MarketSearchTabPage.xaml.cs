@@ -156,7 +156,9 @@ public partial class MarketSearchTabPage : BaseMarketTabContentPage<MarketSearch
         QuickScrollGrid.RowDefinitions.Clear();
         QuickScrollGrid.Children.Clear();
 
-        double availableHeight = QuickScrollGrid.Height > 0 ? QuickScrollGrid.Height : Height;
+        // The parent's height is preferred because this grid may have been shrunk for a shorter list.
+        double parentHeight = (QuickScrollGrid.Parent as VisualElement)?.Height ?? 0;
+        double availableHeight = parentHeight > 0 ? parentHeight : QuickScrollGrid.Height > 0 ? QuickScrollGrid.Height : Height;
 
         // With no items or no measured height, the maximum row height is used. An empty list
         // leaves the grid without rows.
