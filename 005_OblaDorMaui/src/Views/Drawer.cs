@@ -319,7 +319,7 @@ public abstract class Drawer<TViewModel> : BaseContentPage<TViewModel>
         {
             case GestureStatus.Running:
 
-                positionY += e.TotalY;
+                positionY = e.TotalY;
 
                 // A drag above the open position is ignored and the offset is reset, so the panel
                 // never rises past where it rests.

@@ -79,6 +79,11 @@ public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server
         // The user taps once the drawer has slid up (Drawer.Open animates its panel to 0).
         var panel = (Border)typeof(Drawer<ShowroomNotesViewModel>).GetField("drawerContent", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(popup)!;
         await UntilAsync(() => panel.TranslationY == 0 && panel.HeightRequest > 0);
+        // A short drag down follows the finger (each update gives the total since the drag began) and, let go, the drawer stays.
+        var pan = (IPanGestureController)panel.GestureRecognizers.OfType<PanGestureRecognizer>().Single();
+        Assert.Equal(90, await OnLoop(() => { pan.SendPanStarted(panel, 1); pan.SendPan(panel, 0, 30, 1); pan.SendPan(panel, 0, 60, 1); pan.SendPan(panel, 0, 90, 1); return panel.TranslationY; }));
+        await OnLoop(() => { pan.SendPanCompleted(panel, 1); return true; });
+        await UntilAsync(() => panel.TranslationY == 0 && Shell.Current.CurrentPage == popup);
         await Do(() => notes.AddNoteCommand.Execute(null));
         Assert.Contains(Recorded.Alerts, a => a.Contains("Note is required"));
         Recorded.Alerts.Clear();
