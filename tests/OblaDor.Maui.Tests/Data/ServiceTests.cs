@@ -1,7 +1,9 @@
+using Couchbase.Lite;
 using OblaDor.Maui.Application.Interfaces.Repositories;
 using OblaDor.Maui.Application.Interfaces.Services;
 using OblaDor.Maui.Application.Models;
 using OblaDor.Maui.Core.Models;
+using OblaDor.Maui.Infrastructure.Data.Entities;
 
 namespace OblaDor.Maui.Tests.Data;
 
@@ -45,6 +47,13 @@ public class ServiceTests(StandInServerFixture server)
 
         // market-102 starts earlier, market-100 is past, and other-user-2's registration for 102 is not the user's.
         Assert.Equal([("market-101", "registration-test-user-1-101"), ("market-102", null)], markets);
+
+        // A registration deleted on the server leaves the user unregistered for Scan & Go and the profile too.
+        var deleted = new Dictionary<string, object?> { ["profileId"] = "test-user-1", ["marketId"] = 101, ["eventCode"] = "LVM-W27", ["deletedOn"] = "2026-12-01T00:00:00.0000000+00:00" };
+        app.DataSource.DataManager.GetCollection<RegistrationEntity>(out _).Save(new MutableDocument("registration-test-user-1-101", deleted), ConcurrencyControl.LastWriteWins);
+        var service = app.Get<IMarketService>();
+        Assert.Null(service.GetScanAndGoItem(TestUser, 101).Single().Registration);
+        Assert.Null(service.GetProfileItem(TestUser, 101).Single().Registration);
     }
 
     [Fact]

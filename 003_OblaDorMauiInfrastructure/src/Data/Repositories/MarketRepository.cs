@@ -66,8 +66,7 @@ public class MarketRepository : IMarketRepository
     }
 
     /// <summary>
-    /// Unlike the all-markets query, this one applies no deleted filter to either the market or the
-    /// registration, so deleted documents can be returned.
+    /// Like the all-markets query, deleted markets are left out and a deleted registration joins as none.
     /// </summary>
     public IEnumerable<IScanAndGoDataModel> GetScanAndGoItem(User user, int marketId)
     {
@@ -87,9 +86,11 @@ public class MarketRepository : IMarketRepository
                                           .On(Expression.Property(nameof(RegistrationEntity.eventCode)).From(registrationMetadata.Name)
                                                         .EqualTo(Expression.Property(nameof(RegistrationEntity.eventCode)).From(marketMetadata.Name))
                                                         .And(Function.Upper(Expression.Property(nameof(RegistrationEntity.profileId)).From(registrationMetadata.Name))
-                                                                     .EqualTo(Expression.String(user.Id.ToUpper())))))
+                                                                     .EqualTo(Expression.String(user.Id.ToUpper())))
+                                                        .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<RegistrationEntity>(false))))
                                 .Where(Expression.Property(nameof(MarketEntity.marketId)).From(marketMetadata.Name)
-                                                 .EqualTo(Expression.Int(marketId)));
+                                                 .EqualTo(Expression.Int(marketId))
+                                          .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<MarketEntity>(false)));
         _logger.LogUserQuerying(nameof(GetScanAndGoItem), user.Id, query.Explain());
 
         return new CbLiteDeserializingCollection<IScanAndGoDataModel>(_dataSource.DataManager.DatabaseName, nameof(GetScanAndGoItem), query, _dataModelDeserializer, _logger);
@@ -114,7 +115,7 @@ public class MarketRepository : IMarketRepository
     }
 
     /// <summary>
-    /// Built the same way as GetScanAndGoItem, with no deleted filters, but its rows deserialize
+    /// Built the same way as GetScanAndGoItem, with its deleted filters, but its rows deserialize
     /// into the profile data model instead.
     /// </summary>
     public IEnumerable<IProfileDataModel> GetProfileItem(User user, int marketId)
@@ -133,9 +134,11 @@ public class MarketRepository : IMarketRepository
                                           .On(Expression.Property(nameof(RegistrationEntity.eventCode)).From(registrationMetadata.Name)
                                                         .EqualTo(Expression.Property(nameof(RegistrationEntity.eventCode)).From(marketMetadata.Name))
                                                         .And(Function.Upper(Expression.Property(nameof(RegistrationEntity.profileId)).From(registrationMetadata.Name))
-                                                                     .EqualTo(Expression.String(user.Id.ToUpper())))))
+                                                                     .EqualTo(Expression.String(user.Id.ToUpper())))
+                                                        .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<RegistrationEntity>(false))))
                                 .Where(Expression.Property(nameof(MarketEntity.marketId)).From(marketMetadata.Name)
-                                                 .EqualTo(Expression.Int(marketId)));
+                                                 .EqualTo(Expression.Int(marketId))
+                                          .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<MarketEntity>(false)));
         _logger.LogUserQuerying(nameof(GetProfileItem), user.Id, query.Explain());
 
         return new CbLiteDeserializingCollection<IProfileDataModel>(_dataSource.DataManager.DatabaseName, nameof(GetProfileItem), query, _dataModelDeserializer, _logger);
