@@ -91,14 +91,11 @@ public static class IEnumerableExtensions
         return results.EnsureType<Result>();
     }
 
-    /// <summary>
-    /// Requires a concrete DictionaryObject, unlike the IDictionaryObject getters above.
-    /// </summary>
     public static DateTimeOffset? GetDataEntityDateTimeOffsetWorkaround(this IEnumerable<KeyValuePair<string, object?>> keyValuePairs, string key)
     {
         ArgumentException.ThrowIfNullOrEmpty(key);
 
-        return MyDateTimeOffsetParsingWorkaround(keyValuePairs.EnsureType<DictionaryObject>().GetValue(key));
+        return MyDateTimeOffsetParsingWorkaround(keyValuePairs.EnsureType<IDictionaryObject>().GetValue(key));
     }
 
     private static DateTimeOffset? MyDateTimeOffsetParsingWorkaround(object? value)

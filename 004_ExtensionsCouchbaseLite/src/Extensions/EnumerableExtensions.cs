@@ -53,9 +53,7 @@ public static class EnumerableExtensions
     {
         ArgumentException.ThrowIfNullOrEmpty(key);
 
-        // Requires a concrete DictionaryObject, stricter than the IDictionaryObject the other
-        // readers accept.
-        return MyDateTimeOffsetParsingWorkaround(keyValuePairs.EnsureType<Couchbase.Lite.DictionaryObject>().GetValue(key));
+        return MyDateTimeOffsetParsingWorkaround(keyValuePairs.EnsureType<Couchbase.Lite.IDictionaryObject>().GetValue(key));
     }
 
     /// <summary>
