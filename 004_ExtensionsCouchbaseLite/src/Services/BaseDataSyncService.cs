@@ -204,15 +204,19 @@ internal abstract class BaseDataSyncService : IDisposable
         var listenerToken = _replicator.AddChangeListener(
             (_, args) =>
             {
-                // Stop is asynchronous; only the Stopped status marks completion. SetResult throws
-                // if Stopped were reported twice before the listener is removed.
+                // Stop is asynchronous; only the Stopped status marks completion.
                 if (args.Status.Activity == ReplicatorActivityLevel.Stopped)
                 {
                     _logger?.LogReplicatorStopped(DataSyncConfiguration.Id, Guid.ToString());
-                    tcs.SetResult();
+                    tcs.TrySetResult();
                 }
             }
         );
+        // A one-shot replicator may already have stopped before the listener was attached.
+        if (_replicator.Status.Activity == ReplicatorActivityLevel.Stopped)
+        {
+            tcs.TrySetResult();
+        }
 
         _logger?.LogReplicatorStopping(DataSyncConfiguration.Id, Guid.ToString());
         _replicator.Stop();
