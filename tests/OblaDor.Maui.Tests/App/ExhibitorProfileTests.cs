@@ -10,7 +10,7 @@ using OblaDor.Maui.Views;
 
 namespace OblaDor.Maui.Tests.App;
 
-/// <summary>Issue 13: the exhibitor profile and what it opens, on exhibitors of market 101 of the seed.</summary>
+/// <summary>The exhibitor profile and what it opens, on exhibitors of market 101 of the seed.</summary>
 public class ExhibitorProfileTests(StandInServerFixture server) : AppTest(server)
 {
     // A user of its own: what these tests write reaches the stand-in server, where other tests read test-user-1's plan.

@@ -11,7 +11,7 @@ using OblaDor.Maui.Views;
 
 namespace OblaDor.Maui.Tests.App;
 
-/// <summary>Issue 15: the Maps tab of market 101 (channel "lvm") and its exhibitor details drawer.</summary>
+/// <summary>The Maps tab of market 101 (channel "lvm") and its exhibitor details drawer.</summary>
 public class MarketMapsTests(StandInServerFixture server) : AppTest(server)
 {
     [Fact]

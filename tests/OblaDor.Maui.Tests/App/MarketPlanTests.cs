@@ -10,7 +10,7 @@ using OblaDor.Maui.Views;
 
 namespace OblaDor.Maui.Tests.App;
 
-/// <summary>Issue 14: the Plan tab of market 101, whose seed plan holds Aurora Home Furnishings (A, floor 1).</summary>
+/// <summary>The Plan tab of market 101, whose seed plan holds Aurora Home Furnishings (A, floor 1).</summary>
 public class MarketPlanTests(StandInServerFixture server) : AppTest(server)
 {
     [Fact]

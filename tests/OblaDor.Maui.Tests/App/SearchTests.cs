@@ -8,7 +8,7 @@ using OblaDor.Maui.Views;
 
 namespace OblaDor.Maui.Tests.App;
 
-/// <summary>Issue 12: the Search tab, its filter pages and its add-to-plan toggle, in market 101 of the seed.</summary>
+/// <summary>The Search tab, its filter pages and its add-to-plan toggle, in market 101 of the seed.</summary>
 public class SearchTests(StandInServerFixture server) : AppTest(server)
 {
     private static readonly string[] AllBrands =

@@ -3,7 +3,7 @@ using OblaDor.Maui.Core.Models;
 
 namespace OblaDor.Maui.Tests.Data;
 
-/// <summary>Issue 15: the exhibitor behind a map placemark's "building|floor|showroom" id, with the user's plan state.</summary>
+/// <summary>The exhibitor behind a map placemark's "building|floor|showroom" id, with the user's plan state.</summary>
 [Collection(StandInServerCollection.Name)]
 public class ExhibitorFloorMapTests(StandInServerFixture server)
 {

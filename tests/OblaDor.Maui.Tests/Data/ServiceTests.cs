@@ -7,7 +7,7 @@ using OblaDor.Maui.Infrastructure.Data.Entities;
 
 namespace OblaDor.Maui.Tests.Data;
 
-/// <summary>Issue 4: the app's services over the real repositories, fed by the stand-in server.</summary>
+/// <summary>The app's services over the real repositories, fed by the stand-in server.</summary>
 [Collection(StandInServerCollection.Name)]
 public class ServiceTests(StandInServerFixture server)
 {
