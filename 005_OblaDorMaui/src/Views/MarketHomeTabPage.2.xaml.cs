@@ -41,12 +41,12 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
             return application != null && application.Resources.TryGetValue(key, out value) ? value : null;
         }
 
-        var unknownTemplate = new DataTemplate(new dc { root = this }.LoadDataTemplate);
-        var marketPlansTemplate = new DataTemplate(new dd { root = this }.LoadDataTemplate);
-        var iconPresetsTemplate = new DataTemplate(new de { root = this }.LoadDataTemplate);
-        var bigImageTemplate = new DataTemplate(new df { root = this }.LoadDataTemplate);
-        var featuredContentTemplate = new DataTemplate(new dg { root = this }.LoadDataTemplate);
-        var marketPlanCtaTemplate = new DataTemplate(new dh { root = this }.LoadDataTemplate);
+        var unknownTemplate = new DataTemplate(new UnknownBlockTemplateLoader { root = this }.LoadDataTemplate);
+        var marketPlansTemplate = new DataTemplate(new ContentBlockCardTemplateLoader { root = this }.LoadDataTemplate);
+        var iconPresetsTemplate = new DataTemplate(new IconPresetsTemplateLoader { root = this }.LoadDataTemplate);
+        var bigImageTemplate = new DataTemplate(new BigImageBlockTemplateLoader { root = this }.LoadDataTemplate);
+        var featuredContentTemplate = new DataTemplate(new FeaturedContentBlockTemplateLoader { root = this }.LoadDataTemplate);
+        var marketPlanCtaTemplate = new DataTemplate(new BigImageCardTemplateLoader { root = this }.LoadDataTemplate);
 
         var templateSelector = new MarketContentBlockTemplateSelector
         {
@@ -148,8 +148,8 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
         PullToRefresh.SetBinding(SfPullToRefresh.IsRefreshingProperty, new Binding("IsRefreshing"));
         PullToRefresh.SetBinding(SfPullToRefresh.RefreshCommandProperty, new Binding("RefreshCommand"));
         PullToRefresh.SetValue(BackgroundColorProperty, FindResource("SecondaryBackgroundLight"));
-        PullToRefresh.PullingViewTemplate = new DataTemplate(new di { root = this }.LoadDataTemplate);
-        PullToRefresh.RefreshingViewTemplate = new DataTemplate(new dj { root = this }.LoadDataTemplate);
+        PullToRefresh.PullingViewTemplate = new DataTemplate(new PullingViewTemplateLoader { root = this }.LoadDataTemplate);
+        PullToRefresh.RefreshingViewTemplate = new DataTemplate(new RefreshingViewTemplateLoader { root = this }.LoadDataTemplate);
 
         var contentBlocksView = new CollectionView
         {

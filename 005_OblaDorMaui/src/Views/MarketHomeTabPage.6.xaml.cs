@@ -32,7 +32,7 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
     private HSeparator MySetupHSeparator = new HSeparator { Color = ((Color)Application.Current!.Resources[Colors.BorderColor]).WithSaturation(1), Margin = new Thickness(0) };
     private DataTemplate IconPresetsCardViewDataTemplate;
 
-    object LoadDataTemplate()
+    object CreateIconPresetsCardView()
     {
         var iconPresetsCardView = new IconPresetsCardView
         {
@@ -56,7 +56,7 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
     {
         // The template must exist before InitializeComponent, since the XAML may reference
         // IconPresetsCardViewDataTemplate while it is built.
-        IconPresetsCardViewDataTemplate = new DataTemplate(LoadDataTemplate);
+        IconPresetsCardViewDataTemplate = new DataTemplate(CreateIconPresetsCardView);
 
         InitializeComponent();
 

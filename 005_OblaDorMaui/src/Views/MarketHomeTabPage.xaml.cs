@@ -36,56 +36,56 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
 
     // Template loaders used by InitializeComponent: each realizes one item of the template built
     // by the matching Create... method below (or in a kept piece of this class).
-    private sealed class dc
+    private sealed class UnknownBlockTemplateLoader
     {
         public MarketHomeTabPage root;
 
         public object LoadDataTemplate() => root.CreateUnknownBlockTemplate().CreateContent();
     }
 
-    private sealed class dd
+    private sealed class ContentBlockCardTemplateLoader
     {
         public MarketHomeTabPage root;
 
         public object LoadDataTemplate() => root.CreateContentBlockCardTemplate().CreateContent();
     }
 
-    private sealed class de
+    private sealed class IconPresetsTemplateLoader
     {
         public MarketHomeTabPage root;
 
-        public object LoadDataTemplate() => root.LoadDataTemplate();
+        public object LoadDataTemplate() => root.CreateIconPresetsCardView();
     }
 
-    private sealed class df
+    private sealed class BigImageBlockTemplateLoader
     {
         public MarketHomeTabPage root;
 
         public object LoadDataTemplate() => root.CreateBigImageBlockTemplate().CreateContent();
     }
 
-    private sealed class dg
+    private sealed class FeaturedContentBlockTemplateLoader
     {
         public MarketHomeTabPage root;
 
         public object LoadDataTemplate() => root.CreateFeaturedContentBlockTemplate().CreateContent();
     }
 
-    private sealed class dh
+    private sealed class BigImageCardTemplateLoader
     {
         public MarketHomeTabPage root;
 
         public object LoadDataTemplate() => root.CreateBigImageCardTemplate().CreateContent();
     }
 
-    private sealed class di
+    private sealed class PullingViewTemplateLoader
     {
         public MarketHomeTabPage root;
 
         public object LoadDataTemplate() => root.CreatePullToRefreshLabel();
     }
 
-    private sealed class dj
+    private sealed class RefreshingViewTemplateLoader
     {
         public MarketHomeTabPage root;
 
@@ -145,7 +145,7 @@ public partial class MarketHomeTabPage : BaseMarketTabContentPage<MarketHomeTabV
       });
    }
 
-    object LoadDataTemplate()
+    object CreateIconPresetsCardView()
     {
         var iconPresetsCardView = new IconPresetsCardView
         {
