@@ -273,20 +273,20 @@ namespace OblaDor.Maui.Application.Services
             // The wall-clock value is stored with a zero offset regardless of its Kind, e.g. 14:30
             // local becomes 14:30+00:00, so callers must pass the time to keep, not a converted
             // one.
-            var utcRedneringTime = new DateTimeOffset(DateTime.SpecifyKind(datetime, DateTimeKind.Unspecified), TimeSpan.Zero);
+            var utcRenderingTime = new DateTimeOffset(DateTime.SpecifyKind(datetime, DateTimeKind.Unspecified), TimeSpan.Zero);
             var marketPlanItemModel = _marketPlanRepository.GetMarketPlanItem(marketPlanItemId) ?? throw new InvalidDataException($"MarketPlanItem does not exist with marketPlanItemId: {marketPlanItemId}");
             if (marketPlanItemModel.schedule is null)
             {
                 marketPlanItemModel.schedule = new Schedule
                 {
-                    dateTime = utcRedneringTime,
+                    dateTime = utcRenderingTime,
                     createdOn = DateTimeOffset.UtcNow
                 };
             }
             else
             {
                 // Rescheduling keeps the original createdOn and replaces only the time.
-                marketPlanItemModel.schedule.dateTime = utcRedneringTime;
+                marketPlanItemModel.schedule.dateTime = utcRenderingTime;
             }
 
             _marketPlanRepository.SaveMarketPlanItem(marketPlanItemModel);

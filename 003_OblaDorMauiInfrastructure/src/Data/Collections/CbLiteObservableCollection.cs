@@ -53,7 +53,7 @@ public class CbLiteObservableCollection<TDataModelDeserializable, TModel> : Bett
 	{
 		// Old items are disposed before they are replaced, so callers must not keep references to
 		// previous items.
-		DiposeItems();
+		DisposeItems();
 
 		base.SetRange(items);
 
@@ -123,12 +123,12 @@ public class CbLiteObservableCollection<TDataModelDeserializable, TModel> : Bett
 		// disposed.
 		DisposeSubscription();
 		_results.Dispose();
-		DiposeItems();
+		DisposeItems();
 
 		_logger?.LogDisposed<CbLiteObservableCollection<TDataModelDeserializable, TModel>>(this);
 	}
 
-	private void DiposeItems()
+	private void DisposeItems()
 	{
 		foreach (var item in Items)
 		{

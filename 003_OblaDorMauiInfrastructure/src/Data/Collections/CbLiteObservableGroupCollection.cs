@@ -69,12 +69,12 @@ public class CbLiteObservableGroupCollection<TDataModelDeserializable, TModel, T
 	public override void SetRange(IEnumerable<TGroupedList> items)
 	{
 		// Previous groups are disposed before replacement, so views must not hold onto them.
-		DiposeItems();
+		DisposeItems();
 
 		base.SetRange(items);
 	}
 
-	private void DiposeItems()
+	private void DisposeItems()
 	{
 		foreach (var item in Items)
 		{
