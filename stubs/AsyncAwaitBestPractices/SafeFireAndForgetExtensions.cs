@@ -1,5 +1,5 @@
 // Stand-in for the AsyncAwaitBestPractices package (not served here): the one method the app calls,
-// written from its caller in 001_OblaDorMauiApplication/src/Extensions/TaskExtensions.cs.
+// written from its caller in OblaDor.Maui.Application/src/Extensions/TaskExtensions.cs.
 namespace AsyncAwaitBestPractices;
 
 public static class SafeFireAndForgetExtensions

@@ -1,6 +1,6 @@
 // Stand-in for the OneSignalSDK.DotNet package (not served here); written from the app's calls in
-// 003_OblaDorMauiInfrastructure/src/Navigation/PushNotificationService.cs, 003/Extensions/NotificationExtensions.cs
-// and 003/Logging/LogEventExtensions.cs. No device, no network: a tap is raised with RaiseClicked.
+// OblaDor.Maui.Infrastructure/src/Navigation/PushNotificationService.cs, OblaDor.Maui.Infrastructure/src/Extensions/NotificationExtensions.cs
+// and OblaDor.Maui.Infrastructure/src/Logging/LogEventExtensions.cs. No device, no network: a tap is raised with RaiseClicked.
 using OneSignalSDK.DotNet.Core.User;
 
 namespace OneSignalSDK.DotNet.Core.Notifications;

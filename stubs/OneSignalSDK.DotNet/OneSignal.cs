@@ -1,5 +1,5 @@
 // Stand-in for the OneSignalSDK.DotNet package (not served here); written from the app's calls in
-// 005_OblaDorMaui/src/Extensions/ServiceCollectionExtensions.cs and 005_OblaDorMaui/src/Handlers/UserChangedNotificationHandler.cs.
+// OblaDor.Maui/src/Extensions/ServiceCollectionExtensions.cs and OblaDor.Maui/src/Handlers/UserChangedNotificationHandler.cs.
 // It records what it is given and writes one line per call through System.Diagnostics.Trace (category "OneSignal").
 using OneSignalSDK.DotNet.Core.Debug;
 using OneSignalSDK.DotNet.Core.Notifications;

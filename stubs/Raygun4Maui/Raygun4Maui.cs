@@ -1,5 +1,5 @@
 // Stand-in for the Raygun4Maui package (not served here); written from the app's calls in
-// 003_OblaDorMauiInfrastructure/src/Logging/*.cs and 005_OblaDorMaui/src/Extensions/MauiBuilderExtensions.cs.
+// OblaDor.Maui.Infrastructure/src/Logging/*.cs and OblaDor.Maui/src/Extensions/MauiBuilderExtensions.cs.
 // Reports are kept in memory and written through System.Diagnostics.Trace (category "Raygun"); nothing is sent.
 using System.Diagnostics;
 using Microsoft.Extensions.DependencyInjection;

@@ -1,5 +1,5 @@
 // Stand-in for the Mindscape.Raygun4Net package (not served here); written from the app's calls in
-// 003_OblaDorMauiInfrastructure/src/Logging/*.cs and 005_OblaDorMaui/src/Extensions/MauiBuilderExtensions.cs.
+// OblaDor.Maui.Infrastructure/src/Logging/*.cs and OblaDor.Maui/src/Extensions/MauiBuilderExtensions.cs.
 // Nothing is sent or stored on disk.
 using System.Diagnostics;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Segment.Analytics.CSharp package (not served here); written from the app's calls
-// in 001_OblaDorMauiApplication/src/Services/SegmentAnalyticsService.cs. It records each call and
+// in OblaDor.Maui.Application/src/Services/SegmentAnalyticsService.cs. It records each call and
 // writes one line per call through System.Diagnostics.Trace (category "Segment"); nothing is sent.
 using System.Diagnostics;
 using System.Text.Json;

@@ -1,5 +1,5 @@
 // Stand-in for the Segment.Analytics.CSharp package (not served here); written from the app's calls
-// in 001_OblaDorMauiApplication/src/Services/SegmentAnalyticsService.cs. No network I/O.
+// in OblaDor.Maui.Application/src/Services/SegmentAnalyticsService.cs. No network I/O.
 namespace Segment.Analytics;
 
 /// <summary>Settings given to <see cref="Analytics"/>; the stand-in only keeps them.</summary>

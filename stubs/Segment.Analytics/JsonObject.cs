@@ -1,5 +1,5 @@
 // Stand-in for the Segment.Analytics.CSharp package (not served here); written from the app's calls
-// in 001_OblaDorMauiApplication/src/Services/SegmentAnalyticsService.cs (new JsonObject(), Add(string, string),
+// in OblaDor.Maui.Application/src/Services/SegmentAnalyticsService.cs (new JsonObject(), Add(string, string),
 // JsonSerializer.Deserialize<JsonObject>).
 using System.Text.Json;
 

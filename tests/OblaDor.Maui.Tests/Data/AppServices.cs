@@ -7,8 +7,8 @@ using OblaDor.Maui.Infrastructure.Extensions;
 namespace OblaDor.Maui.Tests.Data;
 
 /// <summary>
-/// The data layer as 005's MauiProgram joins it (UseDataServices, AddCalrorenOblaDorHttpClient,
-/// AddImageUrlValidator) from 005's appsettings.json, pointed at the stand-in server, over a fresh
+/// The data layer as the app's MauiProgram joins it (UseDataServices, AddCalrorenOblaDorHttpClient,
+/// AddImageUrlValidator) from the app's appsettings.json, pointed at the stand-in server, over a fresh
 /// database directory. Only for tests of the stand-in server collection, which run one at a time:
 /// the directory is passed through the process-wide CBL_STUB_DIR.
 /// </summary>

@@ -11,7 +11,7 @@ using OblaDor.Maui.Infrastructure.Data.Helpers;
 
 namespace OblaDor.Maui.Tests.Data;
 
-/// <summary>The data store wrapper (004's DataManager, QueryHelper and SyncManager) over the replacement.</summary>
+/// <summary>The data store wrapper (Extensions.CouchbaseLite's DataManager, QueryHelper and SyncManager) over the replacement.</summary>
 [Collection(StandInServerCollection.Name)]
 public class DataStoreTests(StandInServerFixture server)
 {

@@ -3,7 +3,7 @@ using OblaDor.Maui.Application.Navigation;
 namespace OblaDor.Maui.Services;
 
 /// <summary>
-/// A typed deep-link query parameter (001's IQueryParameter). The instance is a prototype: Parse turns a
+/// A typed deep-link query parameter (Application's IQueryParameter). The instance is a prototype: Parse turns a
 /// name=value pair from a link into a parameter of the same type, throwing InvalidDeepLinkException for an
 /// unknown name or a value of the wrong type.
 /// </summary>

@@ -61,7 +61,7 @@ public static class ServiceCollectionExtensions
         services.AddSingleton<IAlertService, AlertService>();
         services.AddSingleton<INavigationRouteManager, NavigationRouteManager>();
         services.AddSingleton<IPopupService, PopupService>();
-        // 003's interface: LandingPageModel and 003's RaygunLoggingService both take it.
+        // Infrastructure's interface: LandingPageModel and Infrastructure's RaygunLoggingService both take it.
         services.AddSingleton<Infrastructure.Services.IUserPreferencesService, Infrastructure.Services.UserPreferencesService>();
         services.AddSingleton<IMediaService, MediaService>();
         services.AddSingleton<ICustomTabHandler, CustomTabHandler>();
