@@ -36,12 +36,9 @@ namespace OblaDor.Maui.Infrastructure.Data.Collections
             _parser = parser;
             _errorHandler = errorHandler;
             _itemToAppend = itemToAppend;
-
-            // The subscription starts here, before the semaphore is created, so a notification
-            // fired during subscription would meet a null semaphore.
-            _subscription = _results.SubscribeForNotifications(OnQueryResultChanged, OnQueryResultError);
-
             _semaphore = new SemaphoreSlim(1, 1);
+
+            _subscription = _results.SubscribeForNotifications(OnQueryResultChanged, OnQueryResultError);
         }
 
         /// <summary>
