@@ -8,6 +8,7 @@ using Couchbase.Lite.Query;
 using Extensions.CouchbaseLite.Collections;
 using Extensions.CouchbaseLite.Models;
 using Microsoft.Extensions.Logging;
+using Microsoft.Maui.ApplicationModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 
@@ -67,13 +68,11 @@ namespace OblaDor.Maui.Infrastructure.Data.Collections
 
         private void OnQueryResultChanged(object sender, IEnumerable<TDataEntity> lastestResults)
         {
-            // Serializes rebuilds so two result notifications cannot interleave Clear and fill.
+            // Serializes rebuilds so the main thread receives them in the order they were made.
             _semaphore.Wait();
 
             try
             {
-                Items.Clear();
-
                 var itemsList = new List<TModel>();
 
                 // The appended item, e.g. a footer, is added only when at least one result exists,
@@ -95,7 +94,12 @@ namespace OblaDor.Maui.Infrastructure.Data.Collections
                     itemsList.Add(_itemToAppend);
                 }
 
-                AddRange(itemsList);
+                // The items are bound to views, so they are replaced on the main thread.
+                MainThread.BeginInvokeOnMainThread(() =>
+                {
+                    Items.Clear();
+                    AddRange(itemsList);
+                });
             }
             finally
             {

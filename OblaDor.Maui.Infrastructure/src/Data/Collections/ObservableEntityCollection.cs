@@ -1,5 +1,6 @@
 using OblaDor.Maui.Core.Models;
 using System.Collections.ObjectModel;
+using Microsoft.Maui.ApplicationModel;
 
 namespace OblaDor.Maui.Infrastructure.Data.Collections
 {
@@ -25,14 +26,17 @@ namespace OblaDor.Maui.Infrastructure.Data.Collections
         private void OnQueryResultChanged(object sender, IEnumerable<TEntity> lastestResults)
         {
             // Clear plus per-item Add raises one event per item, unlike the Reset-based AddRange
-            // classes.
-            Clear();
-
-            foreach (TEntity result in lastestResults)
+            // classes. The items are bound to views, so they are replaced on the main thread.
+            MainThread.BeginInvokeOnMainThread(() =>
             {
-                T item = parser(result);
-                Add(item);
-            }
+                Clear();
+
+                foreach (TEntity result in lastestResults)
+                {
+                    T item = parser(result);
+                    Add(item);
+                }
+            });
         }
 
         /// <summary>
