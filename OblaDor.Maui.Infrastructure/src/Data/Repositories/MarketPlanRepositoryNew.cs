@@ -65,6 +65,7 @@ namespace OblaDor.Maui.Infrastructure.Data.Repositories
 						     .GetPropertyExpression<MarketPlanItemEntity>("profileId")).EqualTo(
 						     Expression.String(user.Id.ToUpper())))
 					     .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<MarketPlanItemEntity>(false)))
+				     .GroupBy(_dataSource.QueryHelper.GetMetaIdExpression<MarketPlanItemEntity>())
 				     .OrderBy(
 					     Ordering.Expression(_dataSource.QueryHelper
 						     .GetPropertyExpression<MarketPlanItemEntity>("schedule")
@@ -152,6 +153,7 @@ namespace OblaDor.Maui.Infrastructure.Data.Repositories
 								 .EqualTo(_dataSource.QueryHelper.GetMetaIdExpression<MarketPlanItemEntity>())
 								 .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<ActivityEntity>(false))))
 					 .Where(whereClause)
+					 .GroupBy(_dataSource.QueryHelper.GetMetaIdExpression<MarketPlanItemEntity>())
 					 .OrderBy(sortByExhibitorNameOrDateCreated,
 						 Ordering.Expression(_dataSource.QueryHelper
 								 .GetPropertyExpression<MarketPlanItemEntity>("schedule")
@@ -239,6 +241,7 @@ namespace OblaDor.Maui.Infrastructure.Data.Repositories
 								 .EqualTo(_dataSource.QueryHelper.GetMetaIdExpression<MarketPlanItemEntity>())
 								 .And(_dataSource.QueryHelper.GetIsNotDeletedExpression<ActivityEntity>(false))))
 					 .Where(whereClause)
+					 .GroupBy(_dataSource.QueryHelper.GetMetaIdExpression<MarketPlanItemEntity>())
 					 .OrderBy(sortByBuildingDefault, sortByFloorDefault,
 						 Ordering.Expression(_dataSource.QueryHelper
 								 .GetPropertyExpression<MarketPlanItemEntity>("schedule")
